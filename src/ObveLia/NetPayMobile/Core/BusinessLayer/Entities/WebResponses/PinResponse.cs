@@ -1,0 +1,9 @@
+namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses
+{
+    /// <summary>
+    /// Adds nothing; success is judged from the HTTP status code alone.
+    /// </summary>
+    public class PinResponse : BaseResponse
+    {
+    }
+}
