@@ -7,7 +7,6 @@ using Android.OS;
 using Android.Views;
 using Android.Widget;
 using Android.Support.V7.App;
-using RestSharp.SimpleJson;
 using RestSharp;
 using NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.DcDate;
 using NetPayMobile.Core.BusinessLayer.Entities.WebResponses;

@@ -11,7 +11,6 @@ using Android.Text.Method;
 using Android.Text;
 using Android.Support.V7.App;
 using RestSharp;
-using RestSharp.SimpleJson;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.PaymentSummary;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using ObveLia.NetPayMobile.AndroidApp.Activities.Base;
@@ -143,9 +142,9 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
             }
             else if (navigationName == "EditRateAndQuantity")
             {
-                // The check only runs when the view model passes the EditRateAndQuantity action. A
+                // The check only runs when the view model passes the FieldValidation action. A
                 // field holding only spaces counts as empty.
-                if (parameter is BasePaymentSummaryViewModel.UIAction && (BasePaymentSummaryViewModel.UIAction)parameter == BasePaymentSummaryViewModel.UIAction.EditRateAndQuantity)
+                if (parameter is BasePaymentSummaryViewModel.UIAction && (BasePaymentSummaryViewModel.UIAction)parameter == BasePaymentSummaryViewModel.UIAction.FieldValidation)
                 {
                     if (string.IsNullOrWhiteSpace(editQuantityField.Text) ||
                        string.IsNullOrWhiteSpace(editRateField.Text))

@@ -17,7 +17,6 @@ using ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.DcDate;
 using ObveLia.NetPayMobile.AndroidApp.Adapters;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.PaymentSummary;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
-using ObveLia.NetPayMobile.Core.DataLayer.JSONDataObjects;
 using NetPayMobile.Core.Shared;
 using RestSharp;
 
@@ -386,7 +385,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
                 var act = parameter as LeaveDetailsViewModel.UIAction?;
                 // Validation runs only for the save action on the "LeaveDeatils" request. The name
                 // must match the spelling the view model sends exactly.
-                if (act != null && act == LeaveDetailsViewModel.UIAction.UiActionSave) {
+                if (act != null && act == LeaveDetailsViewModel.UIAction.FieldValidation) {
                     ValidateEditFields ();
                 }
             } else if (navigationName == "EditDcDate") {

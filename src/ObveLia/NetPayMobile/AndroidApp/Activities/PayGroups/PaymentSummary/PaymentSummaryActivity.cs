@@ -13,12 +13,10 @@ using ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.DcDate;
 using Android.Content;
 using Android.Content.PM;
 using Android.Support.V4.App;
-using ObveLia.NetPayMobile.Core.Interfaces;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using System.ComponentModel;
 using RestSharp;
 using System.Linq.Expressions;
-using System.Diagnostics;
 using ActionBar = Android.Support.V7.App.ActionBar;
 
 namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
@@ -699,7 +697,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
             }
             else if (navigationName == "EditAmount")
             {
-                if (parameter is BasePaymentSummaryViewModel.UIAction && (BasePaymentSummaryViewModel.UIAction)parameter == BasePaymentSummaryViewModel.UIAction.SAVE && string.IsNullOrWhiteSpace(FindViewById<EditText>(Resource.Id.plainText).Text))
+                if (parameter is BasePaymentSummaryViewModel.UIAction && (BasePaymentSummaryViewModel.UIAction)parameter == BasePaymentSummaryViewModel.UIAction.FieldValidation && string.IsNullOrWhiteSpace(FindViewById<EditText>(Resource.Id.plainText).Text))
                 {
                     ViewModel.IsFieldValid = true;
 

@@ -52,7 +52,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels
         /// <summary>
         /// With no subscriber attached the request is dropped without notice.
         /// </summary>
-        public void RequestNavigation(string navigationName, object arguments)
+        public void RequestNavigation(string navigationName, object arguments = null)
         {
             if (OnNavigationRequest != null)
             {

@@ -2,6 +2,7 @@ using System;
 using Cirrious.MvvmCross.ViewModels;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.ModelConstants;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers.Contracts;
+using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.Pin;
 
 namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.Login
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using RestSharp;
-using RestSharp.Contrib;
+using System.Web;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers.Contracts;
 

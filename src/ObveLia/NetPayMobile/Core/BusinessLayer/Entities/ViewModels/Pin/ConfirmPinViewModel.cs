@@ -1,9 +1,7 @@
 using System;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.ModelConstants;
-using ObveLia.NetPayMobile.Core.BusinessLayer.IOC;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers.Contracts;
 using Cirrious.MvvmCross.ViewModels;
-using ObveLia.NetPayMobile.Core.BusinessLayer.Utility;
 
 namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.Pin
 {

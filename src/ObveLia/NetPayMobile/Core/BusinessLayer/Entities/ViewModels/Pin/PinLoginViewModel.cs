@@ -1,6 +1,5 @@
 using System;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.ModelConstants;
-using ObveLia.NetPayMobile.Core.BusinessLayer.IOC;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers.Contracts;
 using Cirrious.MvvmCross.ViewModels;
 

@@ -1,0 +1,375 @@
+// Stand-in for Mono.Android: Java.Lang.Object, Android.OS (Bundle, IParcelable, Looper, Handler), Android.Runtime,
+// Android.Util and Android.Text as the app calls them. Looper is the phone's main thread: a SynchronizationContext
+// whose queue the device runs until the app is idle.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Threading;
+
+namespace Java.Lang
+{
+	public class Object : IDisposable
+	{
+		public IntPtr Handle => IntPtr.Zero;
+
+		public static implicit operator Object(string s) => s == null ? null : new JavaString(s);
+
+		public static explicit operator string(Object o) => o?.ToString();
+
+		public virtual void Dispose()
+		{
+		}
+	}
+
+	/// <summary>A .NET string handed to a Java.Lang.Object slot (a view's Tag, an adapter's item).</summary>
+	public sealed class JavaString : Object
+	{
+		private readonly string _value;
+
+		public JavaString(string value)
+		{
+			_value = value;
+		}
+
+		public override string ToString() => _value;
+
+		public override bool Equals(object obj) => obj is JavaString s ? s._value == _value : obj as string == _value;
+
+		public override int GetHashCode() => _value.GetHashCode();
+	}
+
+	public class Exception : System.Exception
+	{
+		public Exception(string message = null) : base(message)
+		{
+		}
+	}
+
+	public interface IRunnable
+	{
+		void Run();
+	}
+}
+
+namespace Android.Runtime
+{
+	[AttributeUsage(AttributeTargets.All)]
+	public sealed class RegisterAttribute : Attribute
+	{
+		public RegisterAttribute(string name)
+		{
+		}
+	}
+
+	[AttributeUsage(AttributeTargets.All)]
+	public sealed class PreserveAttribute : Attribute
+	{
+		public bool AllMembers { get; set; }
+	}
+
+	public interface IJavaObject
+	{
+	}
+}
+
+namespace Android.OS
+{
+	public interface IParcelable
+	{
+	}
+
+	public class Bundle : Java.Lang.Object, IParcelable
+	{
+		private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
+
+		public void PutString(string key, string value) => _values[key] = value;
+
+		public void PutInt(string key, int value) => _values[key] = value;
+
+		public void PutBoolean(string key, bool value) => _values[key] = value;
+
+		public void PutParcelable(string key, IParcelable value) => _values[key] = value;
+
+		public string GetString(string key) => _values.TryGetValue(key, out var v) ? v as string : null;
+
+		public int GetInt(string key, int defaultValue = 0) => _values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
+
+		public bool GetBoolean(string key, bool defaultValue = false) => _values.TryGetValue(key, out var v) && v is bool b ? b : defaultValue;
+
+		public IParcelable GetParcelable(string key) => _values.TryGetValue(key, out var v) ? v as IParcelable : null;
+
+		public bool ContainsKey(string key) => _values.ContainsKey(key);
+	}
+
+	/// <summary>The main thread's message queue. Stub-only: Reset, Post, RunUntilIdle, Idle, Crash.</summary>
+	public sealed class Looper
+	{
+		private readonly Queue<Action> _queue = new Queue<Action>();
+		private Thread _thread;
+		internal readonly LooperContext Context;
+
+		private Looper()
+		{
+			Context = new LooperContext(this);
+		}
+
+		public static Looper MainLooper { get; private set; } = new Looper();
+
+		public static Looper MyLooper() => MainLooper;
+
+		/// <summary>Stub-only: a layout pass run whenever the queue is empty; returns true when it did work.</summary>
+		public static Func<bool> Idle;
+
+		/// <summary>Stub-only: gets each exception thrown by queued work (an app crash on a phone).</summary>
+		public static Action<System.Exception> Crash;
+
+		/// <summary>Stub-only: pending async void operations started on the main thread.</summary>
+		public int PendingOperations;
+
+		public static void Reset()
+		{
+			MainLooper = new Looper();
+		}
+
+		public bool IsCurrentThread => _thread == Thread.CurrentThread;
+
+		public void Post(Action action)
+		{
+			lock (_queue)
+			{
+				_queue.Enqueue(action);
+				Monitor.PulseAll(_queue);
+			}
+		}
+
+		internal void Run(Action action)
+		{
+			try
+			{
+				action();
+			}
+			catch (System.Exception e)
+			{
+				if (Crash == null)
+				{
+					throw;
+				}
+				Crash(e);
+			}
+		}
+
+		/// <summary>Stub-only: runs queued work on the calling thread until nothing is queued for settleMs and busy() is false.</summary>
+		public void RunUntilIdle(Func<bool> busy = null, int settleMs = 150, int maxMs = 30000)
+		{
+			var old = SynchronizationContext.Current;
+			var oldThread = _thread;
+			SynchronizationContext.SetSynchronizationContext(Context);
+			_thread = Thread.CurrentThread;
+			var clock = Stopwatch.StartNew();
+			try
+			{
+				while (true)
+				{
+					Action next = null;
+					lock (_queue)
+					{
+						if (_queue.Count > 0)
+						{
+							next = _queue.Dequeue();
+						}
+					}
+					if (next != null)
+					{
+						Run(next);
+						continue;
+					}
+					if (Idle != null && Idle())
+					{
+						continue;
+					}
+					lock (_queue)
+					{
+						if (_queue.Count == 0)
+						{
+							Monitor.Wait(_queue, settleMs);
+						}
+						if (_queue.Count > 0)
+						{
+							continue;
+						}
+					}
+					if (busy != null && busy() && clock.ElapsedMilliseconds < maxMs)
+					{
+						continue;
+					}
+					break;
+				}
+			}
+			finally
+			{
+				_thread = oldThread;
+				SynchronizationContext.SetSynchronizationContext(old);
+			}
+		}
+	}
+
+	internal sealed class LooperContext : SynchronizationContext
+	{
+		private readonly Looper _looper;
+
+		public LooperContext(Looper looper)
+		{
+			_looper = looper;
+		}
+
+		public override void Post(SendOrPostCallback d, object state) => _looper.Post(() => d(state));
+
+		public override void Send(SendOrPostCallback d, object state)
+		{
+			if (_looper.IsCurrentThread)
+			{
+				d(state);
+				return;
+			}
+			using (var done = new ManualResetEventSlim())
+			{
+				_looper.Post(() =>
+				{
+					try
+					{
+						d(state);
+					}
+					finally
+					{
+						done.Set();
+					}
+				});
+				done.Wait();
+			}
+		}
+
+		public override void OperationStarted() => Interlocked.Increment(ref _looper.PendingOperations);
+
+		public override void OperationCompleted() => Interlocked.Decrement(ref _looper.PendingOperations);
+
+		public override SynchronizationContext CreateCopy() => this;
+	}
+
+	public class Handler : Java.Lang.Object
+	{
+		public Handler()
+		{
+		}
+
+		public Handler(Looper looper)
+		{
+		}
+
+		public bool Post(Action action)
+		{
+			Looper.MainLooper.Post(action);
+			return true;
+		}
+
+		public bool PostDelayed(Action action, long delayMillis)
+		{
+			var looper = Looper.MainLooper;
+			System.Threading.Tasks.Task.Delay((int)delayMillis).ContinueWith(_ => looper.Post(action));
+			return true;
+		}
+	}
+}
+
+namespace Android.Util
+{
+	public enum ComplexUnitType
+	{
+		Px = 0,
+		Dip = 1,
+		Sp = 2,
+		Pt = 3,
+		In = 4,
+		Mm = 5
+	}
+
+	public static class Log
+	{
+		public static int Debug(string tag, string msg) => 0;
+
+		public static int Info(string tag, string msg) => 0;
+
+		public static int Warn(string tag, string msg) => 0;
+
+		public static int Error(string tag, string msg) => 0;
+	}
+}
+
+namespace Android.Text
+{
+	[Flags]
+	public enum InputTypes
+	{
+		Null = 0,
+		ClassText = 1,
+		ClassNumber = 2,
+		ClassPhone = 3,
+		ClassDatetime = 4,
+		NumberFlagSigned = 4096,
+		NumberFlagDecimal = 8192,
+		TextVariationPassword = 128,
+		NumberVariationPassword = 16
+	}
+
+	public interface IEditable
+	{
+		int Length();
+	}
+
+	internal sealed class Editable : Java.Lang.Object, IEditable
+	{
+		private readonly string _text;
+
+		public Editable(string text)
+		{
+			_text = text ?? "";
+		}
+
+		public int Length() => _text.Length;
+
+		public override string ToString() => _text;
+	}
+
+	public class TextChangedEventArgs : EventArgs
+	{
+		public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after)
+		{
+			Text = text;
+			Start = start;
+			BeforeCount = before;
+			AfterCount = after;
+		}
+
+		public IEnumerable<char> Text { get; }
+		public int Start { get; }
+		public int BeforeCount { get; }
+		public int AfterCount { get; }
+	}
+
+	public class AfterTextChangedEventArgs : EventArgs
+	{
+		public AfterTextChangedEventArgs(IEditable editable)
+		{
+			Editable = editable;
+		}
+
+		public IEditable Editable { get; }
+	}
+}
+
+namespace Android.Text.Method
+{
+	public class PasswordTransformationMethod : Java.Lang.Object
+	{
+		public static PasswordTransformationMethod Instance { get; } = new PasswordTransformationMethod();
+	}
+}

@@ -1,0 +1,669 @@
+// Stand-in for Mono.Android: Android.Views (View, ViewGroup, LayoutInflater building one stand-in view per layout
+// element, menus from Resources/menu, MotionEvent) and Android.Resource (framework ids). Views keep state and raise
+// their events when the device touches them; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics.Drawables;
+
+namespace Android
+{
+	public static class Resource
+	{
+		public static class Id
+		{
+			public const int Home = 16908332;
+			public const int Content = 16908290;
+			public const int List = 16908298;
+			public const int Text1 = 16908308;
+			public const int Empty = 16908292;
+		}
+
+		public static class Layout
+		{
+			public const int SimpleListItem1 = 17367043;
+			public const int SimpleListItemSingleChoice = 17367055;
+			public const int SimpleSpinnerItem = 17367048;
+			public const int SimpleSpinnerDropDownItem = 17367049;
+		}
+
+		public static class Style
+		{
+			public const int ThemeHoloLightDialog = 16973935;
+		}
+	}
+}
+
+namespace Android.Views
+{
+	public enum ViewStates
+	{
+		Visible = 0,
+		Invisible = 4,
+		Gone = 8
+	}
+
+	[Flags]
+	public enum GravityFlags
+	{
+		NoGravity = 0,
+		Left = 3,
+		Right = 5,
+		Top = 48,
+		Bottom = 80,
+		Center = 17,
+		CenterVertical = 16,
+		CenterHorizontal = 1,
+		Start = 8388611,
+		End = 8388613
+	}
+
+	public enum WindowFeatures
+	{
+		NoTitle = 1,
+		ActionBar = 8
+	}
+
+	[Flags]
+	public enum SoftInput
+	{
+		StateUnspecified = 0,
+		StateHidden = 2,
+		StateAlwaysHidden = 3,
+		AdjustResize = 16,
+		AdjustPan = 32
+	}
+
+	public enum ShowAsAction
+	{
+		Never = 0,
+		IfRoom = 1,
+		Always = 2,
+		WithText = 4
+	}
+
+	public enum MotionEventActions
+	{
+		Down = 0,
+		Up = 1,
+		Move = 2,
+		Cancel = 3
+	}
+
+	public class Window : Java.Lang.Object
+	{
+		public bool RequestFeature(WindowFeatures featureId) => true;
+
+		public void SetSoftInputMode(SoftInput mode)
+		{
+		}
+
+		public void SetBackgroundDrawable(Drawable drawable)
+		{
+		}
+
+		public void SetBackgroundDrawableResource(int resId)
+		{
+		}
+	}
+
+	public class MotionEvent : Java.Lang.Object
+	{
+		private float _x, _y;
+
+		public MotionEvent(MotionEventActions action, float x, float y)
+		{
+			Action = action;
+			_x = x;
+			_y = y;
+		}
+
+		public MotionEventActions Action { get; }
+
+		public float GetX() => _x;
+
+		public float GetY() => _y;
+
+		public void SetLocation(float x, float y)
+		{
+			_x = x;
+			_y = y;
+		}
+	}
+
+	public class View : Java.Lang.Object
+	{
+		private ViewStates _visibility;
+
+		public View(Context context)
+		{
+			Context = context;
+		}
+
+		public Context Context { get; }
+
+		public int Id { get; set; }
+
+		public Java.Lang.Object Tag { get; set; }
+
+		public ViewStates Visibility
+		{
+			get => _visibility;
+			set => _visibility = value;
+		}
+
+		public bool Enabled { get; set; } = true;
+
+		public float Alpha { get; set; } = 1f;
+
+		public bool Clickable { get; set; } = true;
+
+		public bool Focusable { get; set; } = true;
+
+		public bool FocusableInTouchMode { get; set; } = true;
+
+		public bool Selected { get; set; }
+
+		public bool VerticalScrollBarEnabled { get; set; } = true;
+
+		public int Top => 0;
+
+		public int MinimumWidth { get; private set; }
+
+		public ViewGroup Parent { get; internal set; }
+
+		/// <summary>Stub-only: the XML attributes of the element this view was inflated from, by local name.</summary>
+		public IDictionary<string, string> LayoutAttributes { get; } = new Dictionary<string, string>();
+
+		public Drawable Background { get; set; }
+
+		/// <summary>Stub-only: the resource id of the last SetBackgroundResource (0 when none).</summary>
+		public int BackgroundResource => Background?.ResourceId ?? 0;
+
+		/// <summary>Stub-only: the colour of a colour background, as an ARGB int (null when none).</summary>
+		public int? BackgroundColor => (Background as ColorDrawable)?.Color.ToArgb();
+
+		internal Activity ContextMenuOwner;
+		internal IOnTouchListener TouchListener;
+
+		public event EventHandler Click;
+		public event EventHandler<LongClickEventArgs> LongClick;
+
+		public bool IsShown
+		{
+			get
+			{
+				for (var v = this; v != null; v = v.Parent)
+				{
+					if (v.Visibility != ViewStates.Visible || (v.Parent != null && !v.Parent.Shows(v)))
+					{
+						return false;
+					}
+				}
+				return true;
+			}
+		}
+
+		public View FindViewById(int id) => id == 0 ? null : FindViewTraversal(id);
+
+		public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
+
+		internal virtual View FindViewTraversal(int id) => Id == id ? this : null;
+
+		/// <summary>Stub-only: this view and every view under it, depth first.</summary>
+		public virtual IEnumerable<View> Descendants()
+		{
+			yield return this;
+		}
+
+		public void SetBackgroundResource(int resid) => Background = resid == 0 ? null : Context.Resources.GetDrawable(resid);
+
+		public void SetBackgroundColor(Android.Graphics.Color color) => Background = new ColorDrawable(color);
+
+		public void SetBackgroundDrawable(Drawable d) => Background = d;
+
+		public void SetMinimumWidth(int minWidth) => MinimumWidth = minWidth;
+
+		public void SetMinimumHeight(int minHeight)
+		{
+		}
+
+		public void SetOnTouchListener(IOnTouchListener l) => TouchListener = l;
+
+		public void SetScrollContainer(bool isScrollContainer)
+		{
+		}
+
+		public void SetPadding(int left, int top, int right, int bottom)
+		{
+		}
+
+		public void Invalidate()
+		{
+		}
+
+		public void RequestLayout()
+		{
+		}
+
+		public bool RequestFocus() => true;
+
+		/// <summary>A tap: raises Click; true when a listener took it.</summary>
+		public virtual bool PerformClick()
+		{
+			var handler = Click;
+			handler?.Invoke(this, EventArgs.Empty);
+			return handler != null;
+		}
+
+		/// <summary>A long press: LongClick when handled, else the context menu when registered.</summary>
+		public virtual bool PerformLongClick()
+		{
+			var handler = LongClick;
+			if (handler != null)
+			{
+				var args = new LongClickEventArgs(true);
+				handler(this, args);
+				if (args.Handled)
+				{
+					return true;
+				}
+			}
+			if (ContextMenuOwner != null)
+			{
+				ContextMenuOwner.ShowContextMenu(this, null);
+				return true;
+			}
+			return false;
+		}
+
+		/// <summary>Stub-only: lists ask their adapters for rows here; true when anything was redone.</summary>
+		internal virtual bool LayoutPass() => false;
+
+		/// <summary>Stub-only: applies one layout attribute (local name, raw value) while inflating.</summary>
+		internal virtual void Apply(string name, string value)
+		{
+			switch (name)
+			{
+				case "id":
+					Id = LayoutInflater.ParseId(value);
+					break;
+				case "visibility":
+					Visibility = value == "gone" ? ViewStates.Gone : value == "invisible" ? ViewStates.Invisible : ViewStates.Visible;
+					break;
+				case "enabled":
+					Enabled = value != "false";
+					break;
+				case "alpha":
+					Alpha = float.Parse(ResourceTable.Resolve(value), CultureInfo.InvariantCulture);
+					break;
+				case "tag":
+					Tag = ResourceTable.Resolve(value);
+					break;
+				case "focusableInTouchMode":
+					FocusableInTouchMode = value != "false";
+					break;
+				case "background":
+					if (value.StartsWith("@drawable/") || value.StartsWith("@mipmap/"))
+					{
+						Background = new Drawable { ResourceId = ResourceTable.Id(value.Substring(1)) };
+					}
+					else if (value.StartsWith("#") || value.StartsWith("@color/"))
+					{
+						Background = new ColorDrawable(new Android.Graphics.Color(ResourceTable.ParseColor(value)));
+					}
+					break;
+			}
+		}
+
+		public interface IOnTouchListener
+		{
+			bool OnTouch(View v, MotionEvent e);
+		}
+
+		public interface IOnClickListener
+		{
+			void OnClick(View v);
+		}
+
+		public void SetOnClickListener(IOnClickListener l)
+		{
+			Click += (s, e) => l.OnClick(this);
+		}
+
+		public class LongClickEventArgs : EventArgs
+		{
+			public LongClickEventArgs(bool handled)
+			{
+				Handled = handled;
+			}
+
+			public bool Handled { get; set; }
+		}
+	}
+
+	public class ViewGroup : View
+	{
+		protected readonly List<View> Children = new List<View>();
+
+		public ViewGroup(Context context) : base(context)
+		{
+		}
+
+		public int ChildCount => Children.Count;
+
+		public View GetChildAt(int index) => index >= 0 && index < Children.Count ? Children[index] : null;
+
+		public virtual void AddView(View child)
+		{
+			AddView(child, -1);
+		}
+
+		public virtual void AddView(View child, int index)
+		{
+			if (child.Parent != null)
+			{
+				throw new InvalidOperationException("The specified child already has a parent. You must call removeView() on the child's parent first.");
+			}
+			child.Parent = this;
+			if (index < 0)
+			{
+				Children.Add(child);
+			}
+			else
+			{
+				Children.Insert(index, child);
+			}
+		}
+
+		public virtual void RemoveView(View child)
+		{
+			if (Children.Remove(child))
+			{
+				child.Parent = null;
+			}
+		}
+
+		public virtual void RemoveAllViews()
+		{
+			Children.ForEach(c => c.Parent = null);
+			Children.Clear();
+		}
+
+		/// <summary>Stub-only: false for a child the group keeps off screen (a closed drawer).</summary>
+		public virtual bool Shows(View child) => true;
+
+		internal override View FindViewTraversal(int id)
+		{
+			if (Id == id)
+			{
+				return this;
+			}
+			foreach (var child in Children.ToList())
+			{
+				var found = child.FindViewTraversal(id);
+				if (found != null)
+				{
+					return found;
+				}
+			}
+			return null;
+		}
+
+		public override IEnumerable<View> Descendants() => new View[] { this }.Concat(Children.ToList().SelectMany(c => c.Descendants()));
+
+		internal override bool LayoutPass()
+		{
+			var worked = false;
+			foreach (var child in Children.ToList().Where(c => c.Visibility == ViewStates.Visible && Shows(c)))
+			{
+				worked |= child.LayoutPass();
+			}
+			return worked;
+		}
+
+		public class LayoutParams : Java.Lang.Object
+		{
+			public const int MatchParent = -1;
+			public const int WrapContent = -2;
+
+			public LayoutParams(int width, int height)
+			{
+			}
+		}
+	}
+
+	public class LayoutInflater : Java.Lang.Object
+	{
+		private static Dictionary<string, Type> _types;
+		private readonly Context _context;
+
+		public LayoutInflater(Context context)
+		{
+			_context = context;
+		}
+
+		public static LayoutInflater From(Context context) => new LayoutInflater(context);
+
+		public Context Context => _context;
+
+		public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
+
+		/// <summary>Inflates Resources/layout/&lt;name&gt;.xml; attached to root, returns root.</summary>
+		public View Inflate(int resource, ViewGroup root, bool attachToRoot)
+		{
+			var view = Build(XDocument.Load(ResourceTable.File(resource, "layout")).Root);
+			if (root != null && attachToRoot)
+			{
+				root.AddView(view);
+				return root;
+			}
+			return view;
+		}
+
+		internal static int ParseId(string value)
+		{
+			if (value.StartsWith("@android:id/"))
+			{
+				var field = typeof(Android.Resource.Id).GetFields().FirstOrDefault(f => string.Equals(f.Name, value.Substring(12), StringComparison.OrdinalIgnoreCase));
+				return field == null ? 0 : (int)field.GetValue(null);
+			}
+			var at = value.IndexOf("id/", StringComparison.Ordinal);
+			return at < 0 ? 0 : ResourceTable.Id(value.Substring(at));
+		}
+
+		private static Type TypeOf(string tag)
+		{
+			if (_types == null)
+			{
+				var order = new[] { "Android.Widget", "Android.Views", "Android.Webkit" };
+				_types = typeof(View).Assembly.GetTypes().Where(t => typeof(View).IsAssignableFrom(t) && !t.IsAbstract && t.IsPublic)
+					.OrderBy(t => Array.IndexOf(order, t.Namespace) is int i && i >= 0 ? i : 9)
+					.GroupBy(t => t.Name).ToDictionary(g => g.Key, g => g.First());
+			}
+			_types.TryGetValue(tag.Substring(tag.LastIndexOf('.') + 1), out var type);
+			return type;
+		}
+
+		private View Build(XElement element)
+		{
+			var tag = element.Name.LocalName;
+			if (tag == "include")
+			{
+				var layout = (string)element.Attribute("layout");
+				var included = Build(XDocument.Load(ResourceTable.File(ResourceTable.Id(layout.TrimStart('@')), "layout")).Root);
+				foreach (var a in element.Attributes().Where(a => a.Name.LocalName != "layout"))
+				{
+					included.LayoutAttributes[a.Name.LocalName] = a.Value;
+					included.Apply(a.Name.LocalName, a.Value);
+				}
+				return included;
+			}
+			var type = TypeOf(tag) ?? (element.HasElements || tag == "merge" ? typeof(Android.Widget.LinearLayout) : typeof(View));
+			var view = (View)Activator.CreateInstance(type, _context);
+			foreach (var a in element.Attributes().Where(a => !a.IsNamespaceDeclaration))
+			{
+				view.LayoutAttributes[a.Name.LocalName] = a.Value;
+				view.Apply(a.Name.LocalName, a.Value);
+			}
+			if (view is ViewGroup group && !(view is Android.Widget.AdapterView))
+			{
+				foreach (var child in element.Elements())
+				{
+					group.AddView(Build(child));
+				}
+			}
+			return view;
+		}
+	}
+
+	public interface IMenuItem
+	{
+		int ItemId { get; }
+		int GroupId { get; }
+		string Title { get; }
+		bool IsEnabled { get; }
+		bool IsVisible { get; }
+		bool IsChecked { get; }
+		IMenuItem SetEnabled(bool enabled);
+		IMenuItem SetVisible(bool visible);
+		IMenuItem SetChecked(bool isChecked);
+		IMenuItem SetTitle(string title);
+		IMenuItem SetIcon(int iconRes);
+		void SetShowAsAction(ShowAsAction actionEnum);
+	}
+
+	public interface IMenu
+	{
+		IMenuItem Add(string title);
+		IMenuItem Add(int groupId, int itemId, int order, string title);
+		IMenuItem FindItem(int id);
+		IMenuItem GetItem(int index);
+		int Size();
+		void Clear();
+		void RemoveItem(int id);
+		bool HasVisibleItems { get; }
+	}
+
+	public interface IContextMenu : IMenu
+	{
+		IContextMenu SetHeaderTitle(string title);
+	}
+
+	public interface IContextMenuContextMenuInfo
+	{
+	}
+
+	internal sealed class MenuItem : Java.Lang.Object, IMenuItem
+	{
+		public int ItemId { get; set; }
+		public int GroupId { get; set; }
+		public string Title { get; set; }
+		public bool IsEnabled { get; set; } = true;
+		public bool IsVisible { get; set; } = true;
+		public bool IsChecked { get; set; }
+		public int IconRes { get; set; }
+
+		public IMenuItem SetEnabled(bool enabled)
+		{
+			IsEnabled = enabled;
+			return this;
+		}
+
+		public IMenuItem SetVisible(bool visible)
+		{
+			IsVisible = visible;
+			return this;
+		}
+
+		public IMenuItem SetChecked(bool isChecked)
+		{
+			IsChecked = isChecked;
+			return this;
+		}
+
+		public IMenuItem SetTitle(string title)
+		{
+			Title = title;
+			return this;
+		}
+
+		public IMenuItem SetIcon(int iconRes)
+		{
+			IconRes = iconRes;
+			return this;
+		}
+
+		public void SetShowAsAction(ShowAsAction actionEnum)
+		{
+		}
+	}
+
+	/// <summary>Options and context menus: items in order.</summary>
+	internal sealed class Menu : Java.Lang.Object, IContextMenu
+	{
+		internal readonly List<MenuItem> Items = new List<MenuItem>();
+
+		public Menu(Context context)
+		{
+		}
+
+		public string HeaderTitle { get; private set; }
+
+		public IMenuItem Add(string title) => Add(0, 0, 0, title);
+
+		public IMenuItem Add(int groupId, int itemId, int order, string title)
+		{
+			var item = new MenuItem { GroupId = groupId, ItemId = itemId, Title = title };
+			Items.Add(item);
+			return item;
+		}
+
+		public IMenuItem FindItem(int id) => Items.FirstOrDefault(i => i.ItemId == id);
+
+		public IMenuItem GetItem(int index) => Items[index];
+
+		public int Size() => Items.Count;
+
+		public void Clear() => Items.Clear();
+
+		public void RemoveItem(int id) => Items.RemoveAll(i => i.ItemId == id);
+
+		public bool HasVisibleItems => Items.Any(i => i.IsVisible);
+
+		public IContextMenu SetHeaderTitle(string title)
+		{
+			HeaderTitle = title;
+			return this;
+		}
+	}
+
+	public class MenuInflater : Java.Lang.Object
+	{
+		private readonly Context _context;
+
+		public MenuInflater(Context context)
+		{
+			_context = context;
+		}
+
+		/// <summary>Adds the items of Resources/menu/&lt;name&gt;.xml (groups and sub-menus flattened) to the menu.</summary>
+		public void Inflate(int menuRes, IMenu menu)
+		{
+			foreach (var e in XDocument.Load(ResourceTable.File(menuRes, "menu")).Root.Descendants().Where(e => e.Name.LocalName == "item"))
+			{
+				string Attr(string name) => e.Attributes().FirstOrDefault(a => a.Name.LocalName == name)?.Value;
+				var item = (MenuItem)menu.Add(0, Attr("id") == null ? 0 : LayoutInflater.ParseId(Attr("id")), 0, ResourceTable.Resolve(Attr("title")) ?? "");
+				item.IsVisible = Attr("visible") != "false";
+				item.IsEnabled = Attr("enabled") != "false";
+				item.IsChecked = Attr("checked") == "true";
+			}
+		}
+	}
+}

@@ -1,0 +1,1213 @@
+// Stand-in for Mono.Android: Android.Widget (text views, buttons, images, layouts, lists with adapters, Toast),
+// Android.Webkit (WebView: records the page and the scripts run in it) and Android.Graphics. Plain state only.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Text;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+	public enum ToastLength
+	{
+		Short = 0,
+		Long = 1
+	}
+
+	public class Toast : Java.Lang.Object
+	{
+		private readonly string _text;
+
+		private Toast(string text)
+		{
+			_text = text;
+		}
+
+		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
+
+		public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.GetString(resId));
+
+		public void Show() => ActivityThread.Toasts.Add(_text);
+	}
+
+	public class TextView : View
+	{
+		private string _text = "";
+
+		public TextView(Context context) : base(context)
+		{
+		}
+
+		public enum BufferType
+		{
+			Normal = 0,
+			Spannable = 1,
+			Editable = 2
+		}
+
+		public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
+		public event EventHandler<TextChangedEventArgs> TextChanged;
+		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
+
+		/// <summary>Setting it (code or typing) raises BeforeTextChanged, TextChanged and AfterTextChanged.</summary>
+		public string Text
+		{
+			get => _text;
+			set
+			{
+				var old = _text;
+				value = value ?? "";
+				BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(old, 0, old.Length, value.Length));
+				_text = value;
+				OnTextSet();
+				TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, old.Length, value.Length));
+				AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(new Editable(value)));
+			}
+		}
+
+		internal virtual void OnTextSet()
+		{
+		}
+
+		public string Hint { get; set; }
+
+		public InputTypes InputType { get; set; } = InputTypes.ClassText;
+
+		/// <summary>ARGB of the text colour (black by default).</summary>
+		public int CurrentTextColor { get; private set; } = unchecked((int)0xff000000);
+
+		public float TextSize { get; set; } = 14;
+
+		public Typeface Typeface { get; private set; }
+
+		public GravityFlags Gravity { get; set; }
+
+		public Java.Lang.Object TransformationMethod { get; set; }
+
+		public void SetText(string text, BufferType type) => Text = text;
+
+		public void SetText(int resid) => Text = Context.GetString(resid);
+
+		public void SetTextColor(Color color) => CurrentTextColor = color.ToArgb();
+
+		public void SetTextSize(ComplexUnitType unit, float size) => TextSize = size;
+
+		public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
+
+		public void SetTypeface(Typeface tf) => Typeface = tf;
+
+		public void SetHint(int resid) => Hint = Context.GetString(resid);
+
+		internal override void Apply(string name, string value)
+		{
+			switch (name)
+			{
+				case "text":
+					_text = ResourceTable.Resolve(value) ?? "";
+					break;
+				case "hint":
+					Hint = ResourceTable.Resolve(value);
+					break;
+				case "textColor":
+					if (value.StartsWith("#") || value.StartsWith("@color/"))
+					{
+						CurrentTextColor = ResourceTable.ParseColor(value);
+					}
+					break;
+				case "inputType":
+					InputType = value.Contains("number") ? InputTypes.ClassNumber : value.Contains("Password") ? InputTypes.ClassText | InputTypes.TextVariationPassword : InputTypes.ClassText;
+					break;
+				default:
+					base.Apply(name, value);
+					break;
+			}
+		}
+	}
+
+	public class EditText : TextView
+	{
+		public EditText(Context context) : base(context)
+		{
+		}
+
+		public int SelectionStart { get; private set; }
+
+		public int SelectionEnd => SelectionStart;
+
+		public void SetSelection(int index)
+		{
+			if (index < 0 || index > Text.Length)
+			{
+				throw new IndexOutOfRangeException("setSelection(" + index + ") out of bounds");
+			}
+			SelectionStart = index;
+		}
+
+		internal override void OnTextSet() => SelectionStart = Math.Min(SelectionStart, Text.Length);
+	}
+
+	public class AutoCompleteTextView : EditText
+	{
+		public AutoCompleteTextView(Context context) : base(context)
+		{
+		}
+	}
+
+	public class Button : TextView
+	{
+		public Button(Context context) : base(context)
+		{
+		}
+	}
+
+	public class CompoundButton : Button
+	{
+		private bool _checked;
+
+		public CompoundButton(Context context) : base(context)
+		{
+		}
+
+		public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+
+		public bool Checked
+		{
+			get => _checked;
+			set
+			{
+				if (_checked != value)
+				{
+					_checked = value;
+					CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+				}
+			}
+		}
+
+		public void Toggle() => Checked = !Checked;
+
+		/// <summary>A tap toggles, then raises Click.</summary>
+		public override bool PerformClick()
+		{
+			Toggle();
+			base.PerformClick();
+			return true;
+		}
+
+		internal override void Apply(string name, string value)
+		{
+			if (name == "checked")
+			{
+				_checked = value == "true";
+			}
+			else
+			{
+				base.Apply(name, value);
+			}
+		}
+
+		public class CheckedChangeEventArgs : EventArgs
+		{
+			public CheckedChangeEventArgs(bool isChecked)
+			{
+				IsChecked = isChecked;
+			}
+
+			public bool IsChecked { get; }
+		}
+	}
+
+	public class CheckBox : CompoundButton
+	{
+		public CheckBox(Context context) : base(context)
+		{
+		}
+	}
+
+	public class Switch : CompoundButton
+	{
+		public Switch(Context context) : base(context)
+		{
+		}
+	}
+
+	public class RadioButton : CompoundButton
+	{
+		public RadioButton(Context context) : base(context)
+		{
+		}
+	}
+
+	public class ToggleButton : CompoundButton
+	{
+		public ToggleButton(Context context) : base(context)
+		{
+		}
+	}
+
+	public class ImageView : View
+	{
+		public ImageView(Context context) : base(context)
+		{
+		}
+
+		/// <summary>Stub-only: the resource id of the image shown (0 when none).</summary>
+		public int ImageResource { get; private set; }
+
+		public void SetImageResource(int resId) => ImageResource = resId;
+
+		public void SetImageDrawable(Drawable drawable) => ImageResource = drawable?.ResourceId ?? 0;
+
+		internal override void Apply(string name, string value)
+		{
+			if (name == "src")
+			{
+				ImageResource = ResourceTable.Id(value.TrimStart('@'));
+			}
+			else
+			{
+				base.Apply(name, value);
+			}
+		}
+	}
+
+	public class ImageButton : ImageView
+	{
+		public ImageButton(Context context) : base(context)
+		{
+		}
+	}
+
+	public class ProgressBar : View
+	{
+		public ProgressBar(Context context) : base(context)
+		{
+		}
+	}
+
+	public class Space : View
+	{
+		public Space(Context context) : base(context)
+		{
+		}
+	}
+
+	public class LinearLayout : ViewGroup
+	{
+		public LinearLayout(Context context) : base(context)
+		{
+		}
+	}
+
+	public class FrameLayout : ViewGroup
+	{
+		public FrameLayout(Context context) : base(context)
+		{
+		}
+	}
+
+	public class RelativeLayout : ViewGroup
+	{
+		public RelativeLayout(Context context) : base(context)
+		{
+		}
+	}
+
+	public class TableLayout : LinearLayout
+	{
+		public TableLayout(Context context) : base(context)
+		{
+		}
+	}
+
+	public class TableRow : LinearLayout
+	{
+		public TableRow(Context context) : base(context)
+		{
+		}
+	}
+
+	public class GridLayout : ViewGroup
+	{
+		public GridLayout(Context context) : base(context)
+		{
+		}
+	}
+
+	public class ScrollView : FrameLayout
+	{
+		public ScrollView(Context context) : base(context)
+		{
+		}
+	}
+
+	public class HorizontalScrollView : FrameLayout
+	{
+		public HorizontalScrollView(Context context) : base(context)
+		{
+		}
+	}
+
+	public class RadioGroup : LinearLayout
+	{
+		public RadioGroup(Context context) : base(context)
+		{
+		}
+	}
+
+	public class DatePicker : FrameLayout
+	{
+		public DatePicker(Context context) : base(context)
+		{
+		}
+
+		public int Year { get; private set; } = DateTime.Today.Year;
+		public int Month { get; private set; } = DateTime.Today.Month - 1;
+		public int DayOfMonth { get; private set; } = DateTime.Today.Day;
+		public long MinDate { get; set; }
+		public long MaxDate { get; set; }
+
+		public DateTime DateTime
+		{
+			get => new DateTime(Year, Month + 1, DayOfMonth);
+			set => UpdateDate(value.Year, value.Month - 1, value.Day);
+		}
+
+		public void UpdateDate(int year, int month, int dayOfMonth)
+		{
+			Year = year;
+			Month = month;
+			DayOfMonth = dayOfMonth;
+		}
+	}
+
+	public interface IAdapter
+	{
+		int Count { get; }
+		Java.Lang.Object GetItem(int position);
+		long GetItemId(int position);
+		View GetView(int position, View convertView, ViewGroup parent);
+	}
+
+	public interface IListAdapter : IAdapter
+	{
+	}
+
+	public interface ISpinnerAdapter : IAdapter
+	{
+	}
+
+	public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
+	{
+		internal event Action Changed;
+
+		public abstract int Count { get; }
+
+		public abstract Java.Lang.Object GetItem(int position);
+
+		public abstract long GetItemId(int position);
+
+		public abstract View GetView(int position, View convertView, ViewGroup parent);
+
+		public virtual bool HasStableIds => false;
+
+		public virtual bool IsEnabled(int position) => true;
+
+		public virtual int ViewTypeCount => 1;
+
+		public virtual int GetItemViewType(int position) => 0;
+
+		public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
+
+		public virtual void NotifyDataSetChanged() => Changed?.Invoke();
+
+		public virtual void NotifyDataSetInvalidated() => Changed?.Invoke();
+	}
+
+	public abstract class BaseAdapter<T> : BaseAdapter
+	{
+		public abstract T this[int position] { get; }
+
+		public override Java.Lang.Object GetItem(int position) => this[position] as Java.Lang.Object ?? (this[position] is string s ? (Java.Lang.Object)s : null);
+	}
+
+	/// <summary>Rows of text (the item's ToString) in a TextView each.</summary>
+	public class ArrayAdapter<T> : BaseAdapter<T>
+	{
+		private readonly Context _context;
+		private readonly List<T> _items;
+
+		public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects)
+		{
+			_context = context;
+			_items = objects.ToList();
+		}
+
+		public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, (IList<T>)objects)
+		{
+		}
+
+		public override T this[int position] => _items[position];
+
+		public override int Count => _items.Count;
+
+		public override long GetItemId(int position) => position;
+
+		public void SetDropDownViewResource(int resource)
+		{
+		}
+
+		public override View GetView(int position, View convertView, ViewGroup parent)
+		{
+			var view = convertView as TextView ?? new TextView(_context) { Id = Android.Resource.Id.Text1 };
+			view.Text = _items[position]?.ToString();
+			return view;
+		}
+	}
+
+	public interface IExpandableListAdapter
+	{
+		int GroupCount { get; }
+		int GetChildrenCount(int groupPosition);
+		Java.Lang.Object GetGroup(int groupPosition);
+		Java.Lang.Object GetChild(int groupPosition, int childPosition);
+		long GetGroupId(int groupPosition);
+		long GetChildId(int groupPosition, int childPosition);
+		bool HasStableIds { get; }
+		View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent);
+		View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
+		bool IsChildSelectable(int groupPosition, int childPosition);
+	}
+
+	public abstract class BaseExpandableListAdapter : Java.Lang.Object, IExpandableListAdapter
+	{
+		internal event Action Changed;
+
+		public abstract int GroupCount { get; }
+		public abstract int GetChildrenCount(int groupPosition);
+		public abstract Java.Lang.Object GetGroup(int groupPosition);
+		public abstract Java.Lang.Object GetChild(int groupPosition, int childPosition);
+		public abstract long GetGroupId(int groupPosition);
+		public abstract long GetChildId(int groupPosition, int childPosition);
+		public abstract bool HasStableIds { get; }
+		public abstract View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent);
+		public abstract View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
+		public abstract bool IsChildSelectable(int groupPosition, int childPosition);
+
+		public virtual void NotifyDataSetChanged() => Changed?.Invoke();
+
+		public virtual void NotifyDataSetInvalidated() => Changed?.Invoke();
+	}
+
+	public class AdapterView : ViewGroup
+	{
+		internal bool Dirty;
+
+		public AdapterView(Context context) : base(context)
+		{
+		}
+
+		public event EventHandler<ItemClickEventArgs> ItemClick;
+		public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
+		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
+
+		/// <summary>Rows the adapter has (plus footers in a list).</summary>
+		public virtual int Count => 0;
+
+		public int SelectedItemPosition { get; private set; } = -1;
+
+		public virtual void SetSelection(int position)
+		{
+			SelectedItemPosition = position;
+			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, position, position));
+		}
+
+		/// <summary>A tap on a row: raises ItemClick; true when a listener took it.</summary>
+		public bool PerformItemClick(View view, int position, long id)
+		{
+			var handler = ItemClick;
+			handler?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
+			return handler != null;
+		}
+
+		internal bool PerformItemLongClick(View view, int position, long id)
+		{
+			var handler = ItemLongClick;
+			if (handler == null)
+			{
+				return false;
+			}
+			var args = new ItemLongClickEventArgs(true, this, view, position, id);
+			handler(this, args);
+			return args.Handled;
+		}
+
+		public override void AddView(View child, int index) => throw new NotSupportedException("addView(View) is not supported in AdapterView");
+
+		internal void SetRows(IEnumerable<View> rows)
+		{
+			foreach (var old in Children)
+			{
+				old.Parent = null;
+			}
+			Children.Clear();
+			foreach (var row in rows)
+			{
+				(row.Parent as ViewGroup)?.RemoveView(row);
+				row.Parent = this;
+				Children.Add(row);
+			}
+		}
+
+		internal override bool LayoutPass()
+		{
+			var worked = false;
+			if (Dirty)
+			{
+				Dirty = false;
+				Refresh();
+				worked = true;
+			}
+			return base.LayoutPass() | worked;
+		}
+
+		internal virtual void Refresh()
+		{
+		}
+
+		public class ItemClickEventArgs : EventArgs
+		{
+			public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+			{
+				Parent = parent;
+				View = view;
+				Position = position;
+				Id = id;
+			}
+
+			public AdapterView Parent { get; }
+			public View View { get; }
+			public int Position { get; }
+			public long Id { get; }
+		}
+
+		public class ItemLongClickEventArgs : ItemClickEventArgs
+		{
+			public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
+			{
+				Handled = handled;
+			}
+
+			public bool Handled { get; set; }
+		}
+
+		public class ItemSelectedEventArgs : ItemClickEventArgs
+		{
+			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
+			{
+			}
+		}
+
+		public class AdapterContextMenuInfo : Java.Lang.Object, IContextMenuContextMenuInfo
+		{
+			public AdapterContextMenuInfo(View targetView, int position, long id)
+			{
+				TargetView = targetView;
+				Position = position;
+				Id = id;
+			}
+
+			public View TargetView { get; }
+			public int Position { get; }
+			public long Id { get; }
+		}
+	}
+
+	public class Spinner : AdapterView
+	{
+		private ISpinnerAdapter _adapter;
+
+		public Spinner(Context context) : base(context)
+		{
+		}
+
+		public ISpinnerAdapter Adapter
+		{
+			get => _adapter;
+			set
+			{
+				_adapter = value;
+				Dirty = true;
+			}
+		}
+
+		public override int Count => _adapter?.Count ?? 0;
+
+		public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 && SelectedItemPosition < Count ? _adapter.GetItem(SelectedItemPosition) : null;
+
+		internal override void Refresh()
+		{
+			SetRows(SelectedItemPosition >= 0 && SelectedItemPosition < Count ? new[] { _adapter.GetView(SelectedItemPosition, null, this) } : new View[0]);
+		}
+	}
+
+	/// <summary>Saved list state: expanded groups and the first shown position.</summary>
+	internal sealed class ListState : Java.Lang.Object, IParcelable
+	{
+		public int[] Expanded;
+		public int First;
+	}
+
+	public class AbsListView : AdapterView
+	{
+		public AbsListView(Context context) : base(context)
+		{
+		}
+
+		public int FirstVisiblePosition { get; protected set; }
+
+		public void InvalidateViews() => Dirty = true;
+
+		public virtual IParcelable OnSaveInstanceState() => new ListState { First = FirstVisiblePosition, Expanded = new int[0] };
+
+		public virtual void OnRestoreInstanceState(IParcelable state)
+		{
+			if (state is ListState s)
+			{
+				FirstVisiblePosition = s.First;
+			}
+		}
+	}
+
+	public class ListView : AbsListView
+	{
+		private IListAdapter _adapter;
+		protected readonly List<View> Footers = new List<View>();
+		protected readonly List<View> Headers = new List<View>();
+
+		public ListView(Context context) : base(context)
+		{
+		}
+
+		public IListAdapter Adapter
+		{
+			get => _adapter;
+			set
+			{
+				if (_adapter is BaseAdapter old)
+				{
+					old.Changed -= InvalidateViews;
+				}
+				_adapter = value;
+				if (value is BaseAdapter now)
+				{
+					now.Changed += InvalidateViews;
+				}
+				Rows.Clear();
+				Dirty = true;
+			}
+		}
+
+		/// <summary>Stub-only: the row views from the adapter, as last asked (no headers or footers).</summary>
+		public List<View> Rows { get; } = new List<View>();
+
+		public override int Count => (_adapter?.Count ?? 0) + Headers.Count + Footers.Count;
+
+		public Drawable Divider { get; set; }
+
+		public int DividerHeight { get; set; } = 1;
+
+		public int FooterViewsCount => Footers.Count;
+
+		public int HeaderViewsCount => Headers.Count;
+
+		public ChoiceMode ChoiceMode { get; set; }
+
+		public void AddFooterView(View v)
+		{
+			Footers.Add(v);
+			Dirty = true;
+		}
+
+		public bool RemoveFooterView(View v)
+		{
+			Dirty = true;
+			return Footers.Remove(v);
+		}
+
+		public void AddHeaderView(View v)
+		{
+			Headers.Add(v);
+			Dirty = true;
+		}
+
+		public void SetSelectionFromTop(int position, int y) => FirstVisiblePosition = position;
+
+		public override void SetSelection(int position)
+		{
+			FirstVisiblePosition = position;
+			base.SetSelection(position);
+		}
+
+		public void SetItemChecked(int position, bool value)
+		{
+		}
+
+		internal override void Refresh()
+		{
+			var count = _adapter?.Count ?? 0;
+			var old = Rows.ToList();
+			Rows.Clear();
+			for (var i = 0; i < count; i++)
+			{
+				Rows.Add(_adapter.GetView(i, i < old.Count ? old[i] : null, this));
+			}
+			SetRows(Headers.Concat(Rows).Concat(Footers));
+		}
+
+		/// <summary>Stub-only: a tap on row (adapter position): raises ItemClick with that position.</summary>
+		public void ClickRow(int row)
+		{
+			if (row < 0 || row >= Rows.Count)
+			{
+				throw new ArgumentOutOfRangeException(nameof(row), "no row " + row);
+			}
+			PerformItemClick(Rows[row], row + Headers.Count, _adapter.GetItemId(row));
+		}
+	}
+
+	public enum ChoiceMode
+	{
+		None = 0,
+		Single = 1,
+		Multiple = 2
+	}
+
+	public class ExpandableListView : ListView
+	{
+		private IExpandableListAdapter _adapter;
+		private readonly SortedSet<int> _expanded = new SortedSet<int>();
+		private Dictionary<(int, int), View> _views = new Dictionary<(int, int), View>();
+
+		public ExpandableListView(Context context) : base(context)
+		{
+		}
+
+		public event EventHandler<GroupClickEventArgs> GroupClick;
+		public event EventHandler<ChildClickEventArgs> ChildClick;
+		public event EventHandler<GroupExpandEventArgs> GroupExpand;
+		public event EventHandler<GroupCollapseEventArgs> GroupCollapse;
+
+		public IExpandableListAdapter ExpandableListAdapter => _adapter;
+
+		/// <summary>Stub-only: the shown rows as (group, child or -1, view), as last asked.</summary>
+		public List<(int Group, int Child, View View)> FlatRows { get; } = new List<(int, int, View)>();
+
+		public void SetAdapter(IExpandableListAdapter adapter)
+		{
+			if (_adapter is BaseExpandableListAdapter old)
+			{
+				old.Changed -= InvalidateViews;
+			}
+			_adapter = adapter;
+			if (adapter is BaseExpandableListAdapter now)
+			{
+				now.Changed += InvalidateViews;
+			}
+			_views.Clear();
+			Dirty = true;
+		}
+
+		public override int Count => FlatRows.Count + Footers.Count;
+
+		public void SetChildDivider(Drawable childDivider)
+		{
+		}
+
+		public void SetGroupIndicator(Drawable groupIndicator)
+		{
+		}
+
+		public bool ExpandGroup(int groupPos)
+		{
+			if (_adapter == null || groupPos < 0 || groupPos >= _adapter.GroupCount)
+			{
+				return false;
+			}
+			if (_expanded.Add(groupPos))
+			{
+				Dirty = true;
+				GroupExpand?.Invoke(this, new GroupExpandEventArgs(groupPos));
+				return true;
+			}
+			return false;
+		}
+
+		public bool CollapseGroup(int groupPos)
+		{
+			if (_expanded.Remove(groupPos))
+			{
+				Dirty = true;
+				GroupCollapse?.Invoke(this, new GroupCollapseEventArgs(groupPos));
+				return true;
+			}
+			return false;
+		}
+
+		public bool IsGroupExpanded(int groupPosition) => _expanded.Contains(groupPosition);
+
+		public override IParcelable OnSaveInstanceState() => new ListState { First = FirstVisiblePosition, Expanded = _expanded.ToArray() };
+
+		public override void OnRestoreInstanceState(IParcelable state)
+		{
+			base.OnRestoreInstanceState(state);
+			if (state is ListState s)
+			{
+				foreach (var g in s.Expanded)
+				{
+					ExpandGroup(g);
+				}
+			}
+		}
+
+		internal override void Refresh()
+		{
+			FlatRows.Clear();
+			var views = new Dictionary<(int, int), View>();
+			var groups = _adapter?.GroupCount ?? 0;
+			_expanded.RemoveWhere(g => g >= groups);
+			for (var g = 0; g < groups; g++)
+			{
+				var expanded = _expanded.Contains(g);
+				_views.TryGetValue((g, -1), out var old);
+				views[(g, -1)] = _adapter.GetGroupView(g, expanded, old, this);
+				FlatRows.Add((g, -1, views[(g, -1)]));
+				if (expanded)
+				{
+					var children = _adapter.GetChildrenCount(g);
+					for (var c = 0; c < children; c++)
+					{
+						_views.TryGetValue((g, c), out old);
+						views[(g, c)] = _adapter.GetChildView(g, c, c == children - 1, old, this);
+						FlatRows.Add((g, c, views[(g, c)]));
+					}
+				}
+			}
+			_views = views;
+			SetRows(Headers.Concat(FlatRows.Select(r => r.View)).Concat(Footers));
+		}
+
+		/// <summary>Stub-only: a tap on a group: GroupClick, and when not handled the group expands or collapses.</summary>
+		public void ClickGroup(int groupPos)
+		{
+			var row = FlatRows.FindIndex(r => r.Group == groupPos && r.Child == -1);
+			if (row < 0)
+			{
+				throw new ArgumentOutOfRangeException(nameof(groupPos), "no group " + groupPos);
+			}
+			var handler = GroupClick;
+			var args = new GroupClickEventArgs(handler != null, this, FlatRows[row].View, groupPos, _adapter.GetGroupId(groupPos));
+			handler?.Invoke(this, args);
+			if (!args.Handled && !CollapseGroup(groupPos))
+			{
+				ExpandGroup(groupPos);
+			}
+		}
+
+		/// <summary>Stub-only: a tap on a shown child row: raises ChildClick.</summary>
+		public void ClickChild(int groupPos, int childPos)
+		{
+			var row = FlatRows.FindIndex(r => r.Group == groupPos && r.Child == childPos);
+			if (row < 0)
+			{
+				throw new ArgumentOutOfRangeException(nameof(childPos), "no shown child " + groupPos + "/" + childPos);
+			}
+			ChildClick?.Invoke(this, new ChildClickEventArgs(true, this, FlatRows[row].View, groupPos, childPos, _adapter.GetChildId(groupPos, childPos)));
+		}
+
+		public class GroupClickEventArgs : EventArgs
+		{
+			public GroupClickEventArgs(bool handled, ExpandableListView parent, View clickedView, int groupPosition, long id)
+			{
+				Handled = handled;
+				Parent = parent;
+				ClickedView = clickedView;
+				GroupPosition = groupPosition;
+				Id = id;
+			}
+
+			public bool Handled { get; set; }
+			public ExpandableListView Parent { get; }
+			public View ClickedView { get; }
+			public int GroupPosition { get; }
+			public long Id { get; }
+		}
+
+		public class ChildClickEventArgs : EventArgs
+		{
+			public ChildClickEventArgs(bool handled, ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)
+			{
+				Handled = handled;
+				Parent = parent;
+				ClickedView = clickedView;
+				GroupPosition = groupPosition;
+				ChildPosition = childPosition;
+				Id = id;
+			}
+
+			public bool Handled { get; set; }
+			public ExpandableListView Parent { get; }
+			public View ClickedView { get; }
+			public int GroupPosition { get; }
+			public int ChildPosition { get; }
+			public long Id { get; }
+		}
+
+		public class GroupExpandEventArgs : EventArgs
+		{
+			public GroupExpandEventArgs(int groupPosition)
+			{
+				GroupPosition = groupPosition;
+			}
+
+			public int GroupPosition { get; }
+		}
+
+		public class GroupCollapseEventArgs : EventArgs
+		{
+			public GroupCollapseEventArgs(int groupPosition)
+			{
+				GroupPosition = groupPosition;
+			}
+
+			public int GroupPosition { get; }
+		}
+	}
+}
+
+namespace Android.Webkit
+{
+	public class WebSettings : Java.Lang.Object
+	{
+		public bool JavaScriptEnabled { get; set; }
+		public bool AllowUniversalAccessFromFileURLs { get; set; }
+		public bool AllowFileAccessFromFileURLs { get; set; }
+		public bool DomStorageEnabled { get; set; }
+		public bool BuiltInZoomControls { get; set; }
+		public bool LoadWithOverviewMode { get; set; }
+		public bool UseWideViewPort { get; set; }
+	}
+
+	public class WebViewClient : Java.Lang.Object
+	{
+		public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
+
+		public virtual void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon)
+		{
+		}
+
+		public virtual void OnPageFinished(WebView view, string url)
+		{
+		}
+	}
+
+	public class WebChromeClient : Java.Lang.Object
+	{
+	}
+
+	/// <summary>No script engine: a file page is read from the assets and recorded with its query; "javascript:" URLs are recorded as run in it.</summary>
+	public class WebView : Android.Widget.AbsoluteLayout
+	{
+		public WebView(Context context) : base(context)
+		{
+		}
+
+		public WebSettings Settings { get; } = new WebSettings();
+
+		public WebViewClient WebViewClient { get; private set; }
+
+		/// <summary>The page's URL (with its query), null before a page loads.</summary>
+		public string Url { get; private set; }
+
+		/// <summary>Stub-only: the page's text and the scripts run in it since it loaded.</summary>
+		public string PageSource { get; private set; }
+		public List<string> Scripts { get; } = new List<string>();
+
+		public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
+
+		public void SetWebChromeClient(WebChromeClient client)
+		{
+		}
+
+		public void AddJavascriptInterface(Java.Lang.Object obj, string interfaceName)
+		{
+		}
+
+		public void LoadUrl(string url)
+		{
+			if (url.StartsWith("javascript:"))
+			{
+				Scripts.Add(url.Substring("javascript:".Length));
+				return;
+			}
+			const string asset = "file:///android_asset/";
+			if (url.StartsWith(asset))
+			{
+				var path = url.Substring(asset.Length).Split('?', '#')[0];
+				using (var reader = new System.IO.StreamReader(Context.Assets.Open(Uri.UnescapeDataString(path))))
+				{
+					PageSource = reader.ReadToEnd();
+				}
+			}
+			else
+			{
+				PageSource = null;
+			}
+			Url = url;
+			Scripts.Clear();
+			WebViewClient?.OnPageFinished(this, url);
+		}
+
+		public void LoadData(string data, string mimeType, string encoding)
+		{
+			PageSource = data;
+			Url = "data:" + mimeType;
+			Scripts.Clear();
+		}
+
+		/// <summary>Stub-only: the page navigates to url (a link or script): the client may take it, else it loads.</summary>
+		public void Navigate(string url)
+		{
+			if (WebViewClient == null || !WebViewClient.ShouldOverrideUrlLoading(this, url))
+			{
+				LoadUrl(url);
+			}
+		}
+	}
+}
+
+namespace Android.Widget
+{
+	public class AbsoluteLayout : ViewGroup
+	{
+		public AbsoluteLayout(Context context) : base(context)
+		{
+		}
+	}
+}
+
+namespace Android.Graphics
+{
+	public struct Color
+	{
+		private readonly int _argb;
+
+		public Color(int argb)
+		{
+			_argb = argb;
+		}
+
+		public Color(int r, int g, int b) : this(r, g, b, 255)
+		{
+		}
+
+		public Color(int r, int g, int b, int a)
+		{
+			_argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff);
+		}
+
+		public byte A => (byte)(_argb >> 24);
+		public byte R => (byte)(_argb >> 16);
+		public byte G => (byte)(_argb >> 8);
+		public byte B => (byte)_argb;
+
+		public int ToArgb() => _argb;
+
+		public static implicit operator int(Color c) => c._argb;
+
+		public static Color Parse(string colorString) => new Color(Android.Content.Res.ResourceTable.ParseColor(colorString));
+
+		public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
+
+		public static Color Rgb(int red, int green, int blue) => new Color(red, green, blue);
+
+		public static readonly Color White = new Color(unchecked((int)0xffffffff));
+		public static readonly Color Black = new Color(unchecked((int)0xff000000));
+		public static readonly Color Transparent = new Color(0);
+		public static readonly Color Red = new Color(unchecked((int)0xffff0000));
+		public static readonly Color Green = new Color(unchecked((int)0xff00ff00));
+		public static readonly Color Blue = new Color(unchecked((int)0xff0000ff));
+		public static readonly Color Gray = new Color(unchecked((int)0xff888888));
+		public static readonly Color LightGray = new Color(unchecked((int)0xffcccccc));
+		public static readonly Color DarkGray = new Color(unchecked((int)0xff444444));
+
+		public override string ToString() => "#" + _argb.ToString("x8");
+	}
+
+	public enum TypefaceStyle
+	{
+		Normal = 0,
+		Bold = 1,
+		Italic = 2,
+		BoldItalic = 3
+	}
+
+	public class Typeface : Java.Lang.Object
+	{
+		private Typeface(string name)
+		{
+			Name = name;
+		}
+
+		/// <summary>Stub-only: the asset path or family name.</summary>
+		public string Name { get; }
+
+		public static Typeface Default { get; } = new Typeface("sans-serif");
+		public static Typeface DefaultBold { get; } = new Typeface("sans-serif-bold");
+
+		/// <summary>Opens the font asset: a missing one throws, as on a phone.</summary>
+		public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path)
+		{
+			mgr.Open(path).Dispose();
+			return new Typeface(path);
+		}
+
+		public static Typeface Create(Typeface family, TypefaceStyle style) => family ?? Default;
+	}
+
+	public class Bitmap : Java.Lang.Object
+	{
+	}
+}
+
+namespace Android.Graphics.Drawables
+{
+	public class Drawable : Java.Lang.Object
+	{
+		/// <summary>Stub-only: the drawable resource it came from (0 when none).</summary>
+		public int ResourceId { get; internal set; }
+
+		public int IntrinsicHeight => -1;
+	}
+
+	public class ColorDrawable : Drawable
+	{
+		public ColorDrawable(Color color)
+		{
+			Color = color;
+		}
+
+		public Color Color { get; set; }
+	}
+
+	public class BitmapDrawable : Drawable
+	{
+	}
+}
