@@ -21,19 +21,15 @@ namespace Android.App
 		public bool MainLauncher { get; set; }
 		public string Label { get; set; }
 		public string Theme { get; set; }
-		public string Icon { get; set; }
 		public bool NoHistory { get; set; }
 		public bool HardwareAccelerated { get; set; }
 		public ScreenOrientation ScreenOrientation { get; set; }
 		public SoftInput WindowSoftInputMode { get; set; }
-		public ConfigChanges ConfigurationChanges { get; set; }
-		public string Name { get; set; }
 	}
 
 	public enum ActionBarNavigationMode
 	{
 		Standard = 0,
-		List = 1,
 		Tabs = 2
 	}
 
@@ -274,8 +270,6 @@ namespace Android.App
 		/// <summary>Stub-only: NoHistory from [Activity] or the intent's flags.</summary>
 		public bool NoHistory => (Attribute?.NoHistory ?? false) || (Intent != null && Intent.Flags.HasFlag(ActivityFlags.NoHistory));
 
-		public Application Application => (Application)Android.App.Application.Context;
-
 		public LayoutInflater LayoutInflater => _inflater ?? (_inflater = new LayoutInflater(this));
 
 		public virtual MenuInflater MenuInflater => new MenuInflater(this);
@@ -297,8 +291,6 @@ namespace Android.App
 		public View FindViewById(int id) => ContentView?.FindViewById(id);
 
 		public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
-
-		public bool RequestWindowFeature(WindowFeatures featureId) => true;
 
 		public virtual void Finish()
 		{
@@ -324,23 +316,11 @@ namespace Android.App
 		{
 		}
 
-		protected virtual void OnPostCreate(Bundle savedInstanceState)
-		{
-		}
-
 		protected virtual void OnStart()
 		{
 		}
 
-		protected virtual void OnRestart()
-		{
-		}
-
 		protected virtual void OnResume()
-		{
-		}
-
-		protected virtual void OnPostResume()
 		{
 		}
 
@@ -353,10 +333,6 @@ namespace Android.App
 		}
 
 		protected virtual void OnDestroy()
-		{
-		}
-
-		public virtual void OnConfigurationChanged(Configuration newConfig)
 		{
 		}
 
@@ -374,20 +350,14 @@ namespace Android.App
 
 		internal void PerformStart()
 		{
-			var first = !IsStarted && !MenuInvalid && OptionsMenu == null;
 			IsStarted = true;
 			OnStart();
-			if (first)
-			{
-				OnPostCreate(null);
-			}
 		}
 
 		internal void PerformResume()
 		{
 			IsResumed = true;
 			OnResume();
-			OnPostResume();
 			if (OptionsMenu == null)
 			{
 				MenuInvalid = true;
@@ -416,8 +386,6 @@ namespace Android.App
 
 		public virtual bool OnCreateOptionsMenu(IMenu menu) => true;
 
-		public virtual bool OnPrepareOptionsMenu(IMenu menu) => true;
-
 		public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
 
 		public virtual void InvalidateOptionsMenu()
@@ -429,17 +397,12 @@ namespace Android.App
 		{
 			MenuInvalid = false;
 			var menu = new Menu(this);
-			OptionsMenu = OnCreateOptionsMenu(menu) && OnPrepareOptionsMenu(menu) ? menu : new Menu(this);
+			OptionsMenu = OnCreateOptionsMenu(menu) ? menu : new Menu(this);
 		}
 
 		public void RegisterForContextMenu(View view)
 		{
 			view.ContextMenuOwner = this;
-		}
-
-		public void UnregisterForContextMenu(View view)
-		{
-			view.ContextMenuOwner = null;
 		}
 
 		public virtual void OnCreateContextMenu(IContextMenu menu, View v, IContextMenuContextMenuInfo menuInfo)
@@ -485,16 +448,9 @@ namespace Android.App
 		public Activity Activity { get; internal set; }
 		public View View { get; internal set; }
 		public string Tag { get; internal set; }
-		public bool IsAdded => Manager != null;
 		public bool IsDetached { get; internal set; }
 		internal FragmentManager Manager;
 		internal int ContainerId;
-
-		public FragmentManager FragmentManager => Manager;
-
-		public virtual void OnAttach(Activity activity)
-		{
-		}
 
 		public virtual void OnCreate(Bundle savedInstanceState)
 		{
@@ -514,25 +470,8 @@ namespace Android.App
 		{
 		}
 
-		public virtual void OnPause()
-		{
-		}
-
-		public virtual void OnDestroyView()
-		{
-		}
-
-		public virtual void OnDestroy()
-		{
-		}
-
-		public string GetString(int resId) => Activity.GetString(resId);
-
-		public Resources Resources => Activity.Resources;
-
 		internal virtual void Create()
 		{
-			OnAttach(Activity);
 			OnCreate(null);
 			CreateView();
 		}
@@ -552,10 +491,8 @@ namespace Android.App
 
 		internal void DestroyView()
 		{
-			OnPause();
 			(View?.Parent as ViewGroup)?.RemoveView(View);
 			View = null;
-			OnDestroyView();
 		}
 	}
 
@@ -570,12 +507,6 @@ namespace Android.App
 		}
 
 		public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
-
-		public Fragment FindFragmentByTag(string tag) => Fragments.LastOrDefault(f => f.Tag == tag);
-
-		public Fragment FindFragmentById(int id) => Fragments.LastOrDefault(f => f.ContainerId == id);
-
-		public bool ExecutePendingTransactions() => true;
 	}
 
 	public class FragmentTransaction : Java.Lang.Object
@@ -601,7 +532,7 @@ namespace Android.App
 
 		public FragmentTransaction Add(int containerViewId, Fragment fragment) => Add(containerViewId, fragment, null);
 
-		public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Op(() =>
+		private FragmentTransaction Add(int containerViewId, Fragment fragment, string tag) => Op(() =>
 		{
 			fragment.Manager = _manager;
 			fragment.Activity = _manager.Activity;
@@ -610,27 +541,6 @@ namespace Android.App
 			_manager.Fragments.Add(fragment);
 			fragment.Create();
 		});
-
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment) => Replace(containerViewId, fragment, null);
-
-		public FragmentTransaction Replace(int containerViewId, Fragment fragment, string tag)
-		{
-			Op(() => _manager.Fragments.Where(f => f.ContainerId == containerViewId).ToList().ForEach(RemoveNow));
-			return Add(containerViewId, fragment, tag);
-		}
-
-		public FragmentTransaction Remove(Fragment fragment) => Op(() => RemoveNow(fragment));
-
-		private void RemoveNow(Fragment fragment)
-		{
-			if (fragment.View != null)
-			{
-				fragment.DestroyView();
-			}
-			fragment.OnDestroy();
-			_manager.Fragments.Remove(fragment);
-			fragment.Manager = null;
-		}
 
 		public FragmentTransaction Detach(Fragment fragment) => Op(() =>
 		{
@@ -650,10 +560,6 @@ namespace Android.App
 			}
 		});
 
-		public FragmentTransaction AddToBackStack(string name) => this;
-
-		public FragmentTransaction SetTransition(int transit) => this;
-
 		public int Commit()
 		{
 			if (_committed)
@@ -664,8 +570,6 @@ namespace Android.App
 			Looper.MainLooper.Post(() => _ops.ForEach(op => op()));
 			return 0;
 		}
-
-		public int CommitAllowingStateLoss() => Commit();
 	}
 
 	public class DialogFragment : Fragment
@@ -684,13 +588,9 @@ namespace Android.App
 			}
 		}
 
-		public bool ShowsDialog { get; set; } = true;
-
 		public virtual Dialog OnCreateDialog(Bundle savedInstanceState) => new Dialog(Activity);
 
 		public int Show(FragmentTransaction transaction, string tag) => transaction.Add(this, tag).Commit();
-
-		public void Show(FragmentManager manager, string tag) => Show(manager.BeginTransaction(), tag);
 
 		public virtual void Dismiss()
 		{
@@ -704,17 +604,8 @@ namespace Android.App
 			}
 		}
 
-		public virtual void OnDismiss(IDialogInterface dialog)
-		{
-		}
-
-		public virtual void OnCancel(IDialogInterface dialog)
-		{
-		}
-
 		internal override void Create()
 		{
-			OnAttach(Activity);
 			OnCreate(null);
 			Dialog = OnCreateDialog(null);
 			Dialog.Fragment = this;
@@ -758,26 +649,11 @@ namespace Android.App
 		public bool Cancelable { get; private set; } = true;
 		public View ContentView { get; private set; }
 
-		public event EventHandler DismissEvent;
-		public event EventHandler CancelEvent;
-
-		public void SetTitle(string title) => Title = title;
-
 		public void SetTitle(int titleId) => Title = Context.GetString(titleId);
 
 		public void SetCancelable(bool flag) => Cancelable = flag;
 
-		public void SetCanceledOnTouchOutside(bool cancel)
-		{
-		}
-
 		public void SetContentView(View view) => ContentView = view;
-
-		public void SetContentView(int layoutResID) => ContentView = new LayoutInflater(Context).Inflate(layoutResID, null);
-
-		public View FindViewById(int id) => ContentView?.FindViewById(id);
-
-		public T FindViewById<T>(int id) where T : View => (T)FindViewById(id);
 
 		public virtual void Show()
 		{
@@ -798,26 +674,13 @@ namespace Android.App
 			}
 			IsShowing = false;
 			_owner?.Dialogs.Remove(this);
-			DismissEvent?.Invoke(this, EventArgs.Empty);
-			Fragment?.OnDismiss(this);
 			Fragment?.Gone();
 		}
 
-		public void Hide() => Dismiss();
-
 		public void Cancel()
 		{
-			CancelEvent?.Invoke(this, EventArgs.Empty);
-			Fragment?.OnCancel(this);
 			Dismiss();
 		}
-	}
-
-	public enum DialogButtonType
-	{
-		Positive = -1,
-		Negative = -2,
-		Neutral = -3
 	}
 
 	public class AlertDialog : Dialog
@@ -826,132 +689,60 @@ namespace Android.App
 		{
 		}
 
-		/// <summary>Stub-only: message, buttons and list items as set.</summary>
+		/// <summary>Stub-only: the message and the single-choice items as set.</summary>
 		public string Message { get; private set; }
-		public readonly Dictionary<DialogButtonType, (string Text, EventHandler<DialogClickEventArgs> Handler)> Buttons = new Dictionary<DialogButtonType, (string, EventHandler<DialogClickEventArgs>)>();
-		public string[] Items { get; internal set; }
-		public int CheckedItem { get; internal set; } = -1;
-		internal EventHandler<DialogClickEventArgs> ItemHandler;
-		internal bool SingleChoice;
+		public string[] Items { get; private set; }
+		public int CheckedItem { get; private set; } = -1;
+		private EventHandler<DialogClickEventArgs> _itemHandler;
 
-		public virtual void SetMessage(string message) => Message = message;
+		public void SetMessage(string message) => Message = message;
 
-		public void SetButton(DialogButtonType which, string text, EventHandler<DialogClickEventArgs> handler) => Buttons[which] = (text, handler);
-
-		/// <summary>Stub-only: a tap on a button: its handler, then the dialog closes.</summary>
-		public void ClickButton(DialogButtonType which)
-		{
-			if (!Buttons.TryGetValue(which, out var b))
-			{
-				throw new InvalidOperationException("no such button");
-			}
-			b.Handler?.Invoke(this, new DialogClickEventArgs((int)which));
-			Dismiss();
-		}
-
-		/// <summary>Stub-only: a tap on list item index (a plain list closes; a single-choice list stays open).</summary>
-		public virtual void ClickItem(int index)
+		/// <summary>Stub-only: a tap on list item index (a single-choice list stays open: the handler closes it).</summary>
+		public void ClickItem(int index)
 		{
 			if (Items == null || index < 0 || index >= Items.Length)
 			{
 				throw new ArgumentOutOfRangeException(nameof(index), "no item " + index);
 			}
 			CheckedItem = index;
-			ItemHandler?.Invoke(this, new DialogClickEventArgs(index));
-			if (!SingleChoice)
-			{
-				Dismiss();
-			}
+			_itemHandler?.Invoke(this, new DialogClickEventArgs(index));
 		}
 
 		public class Builder : Java.Lang.Object
 		{
-			private readonly Context _context;
-			private readonly List<Action<AlertDialog>> _steps = new List<Action<AlertDialog>>();
+			private readonly AlertDialog _dialog;
 
 			public Builder(Context context)
 			{
-				_context = context;
+				_dialog = new AlertDialog(context);
 			}
 
-			private Builder Step(Action<AlertDialog> step)
+			public Builder SetTitle(int titleId)
 			{
-				_steps.Add(step);
+				_dialog.SetTitle(titleId);
 				return this;
 			}
 
-			public Builder SetTitle(string title) => Step(d => d.SetTitle(title));
-			public Builder SetTitle(int titleId) => Step(d => d.SetTitle(titleId));
-			public Builder SetMessage(string message) => Step(d => d.SetMessage(message));
-			public Builder SetMessage(int messageId) => Step(d => d.SetMessage(_context.GetString(messageId)));
-			public Builder SetCancelable(bool cancelable) => Step(d => d.SetCancelable(cancelable));
-			public Builder SetView(View view) => Step(d => d.SetContentView(view));
-			public Builder SetIcon(int iconId) => this;
-			public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton(DialogButtonType.Positive, text, handler));
-			public Builder SetPositiveButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetPositiveButton(_context.GetString(textId), handler);
-			public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton(DialogButtonType.Negative, text, handler));
-			public Builder SetNegativeButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNegativeButton(_context.GetString(textId), handler);
-			public Builder SetNeutralButton(string text, EventHandler<DialogClickEventArgs> handler) => Step(d => d.SetButton(DialogButtonType.Neutral, text, handler));
-			public Builder SetNeutralButton(int textId, EventHandler<DialogClickEventArgs> handler) => SetNeutralButton(_context.GetString(textId), handler);
-
-			public Builder SetItems(string[] items, EventHandler<DialogClickEventArgs> handler) => Step(d =>
+			public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler)
 			{
-				d.Items = items;
-				d.ItemHandler = handler;
-			});
-
-			public Builder SetSingleChoiceItems(string[] items, int checkedItem, EventHandler<DialogClickEventArgs> handler) => Step(d =>
-			{
-				d.Items = items;
-				d.CheckedItem = checkedItem;
-				d.ItemHandler = handler;
-				d.SingleChoice = true;
-			});
-
-			public Builder SetSingleChoiceItems(IListAdapter adapter, int checkedItem, EventHandler<DialogClickEventArgs> handler) =>
-				SetSingleChoiceItems(Enumerable.Range(0, adapter.Count).Select(i => adapter.GetItem(i)?.ToString()).ToArray(), checkedItem, handler);
-
-			public AlertDialog Create()
-			{
-				var dialog = new AlertDialog(_context);
-				_steps.ForEach(s => s(dialog));
-				return dialog;
+				_dialog.Items = items;
+				_dialog.CheckedItem = checkedItem;
+				_dialog._itemHandler = handler;
+				return this;
 			}
 
 			public AlertDialog Show()
 			{
-				var dialog = Create();
-				dialog.Show();
-				return dialog;
+				_dialog.Show();
+				return _dialog;
 			}
 		}
-	}
-
-	public enum ProgressDialogStyle
-	{
-		Spinner = 0,
-		Horizontal = 1
 	}
 
 	public class ProgressDialog : AlertDialog
 	{
 		public ProgressDialog(Context context) : base(context)
 		{
-		}
-
-		public bool Indeterminate { get; set; } = true;
-
-		public void SetProgressStyle(ProgressDialogStyle style)
-		{
-		}
-
-		public static ProgressDialog Show(Context context, string title, string message)
-		{
-			var dialog = new ProgressDialog(context);
-			dialog.SetTitle(title);
-			dialog.SetMessage(message);
-			dialog.Show();
-			return dialog;
 		}
 	}
 
@@ -968,17 +759,12 @@ namespace Android.App
 
 		public DatePicker DatePicker { get; }
 
-		public event EventHandler<DateSetEventArgs> DateSet;
-
-		public void UpdateDate(int year, int monthOfYear, int dayOfMonth) => DatePicker.UpdateDate(year, monthOfYear, dayOfMonth);
-
 		/// <summary>Stub-only: the user sets a date and taps OK.</summary>
 		public void Pick(DateTime date)
 		{
 			DatePicker.UpdateDate(date.Year, date.Month - 1, date.Day);
 			var args = new DateSetEventArgs(DatePicker, date.Year, date.Month - 1, date.Day);
 			_callBack?.Invoke(this, args);
-			DateSet?.Invoke(this, args);
 			Dismiss();
 		}
 

@@ -16,22 +16,17 @@ namespace Android.Content
 {
 	public enum FileCreationMode
 	{
-		Private = 0,
-		WorldReadable = 1,
-		WorldWriteable = 2,
-		Append = 32768
+		Private = 0
 	}
 
 	[Flags]
 	public enum ActivityFlags
 	{
 		NoHistory = 0x40000000,
-		SingleTop = 0x20000000,
 		NewTask = 0x10000000,
 		ClearTop = 0x04000000,
 		NoAnimation = 0x00010000,
-		ClearTask = 0x00008000,
-		ReorderToFront = 0x00020000
+		ClearTask = 0x00008000
 	}
 
 	public abstract class Context : Java.Lang.Object
@@ -42,11 +37,7 @@ namespace Android.Content
 
 		public virtual Context ApplicationContext => Application.Context;
 
-		public virtual string PackageName => ResourceTable.PackageName;
-
 		public string GetString(int resId) => Resources.GetString(resId);
-
-		public string GetString(int resId, params object[] formatArgs) => Resources.GetString(resId, formatArgs);
 
 		public virtual void SetTheme(int resid)
 		{
@@ -87,10 +78,6 @@ namespace Android.Content
 	{
 		private readonly Dictionary<string, object> _extras = new Dictionary<string, object>();
 
-		public Intent()
-		{
-		}
-
 		public Intent(Context packageContext, Type type)
 		{
 			ComponentType = type;
@@ -101,21 +88,9 @@ namespace Android.Content
 
 		public ActivityFlags Flags { get; set; }
 
-		public Intent SetFlags(ActivityFlags flags)
-		{
-			Flags = flags;
-			return this;
-		}
-
 		public Intent AddFlags(ActivityFlags flags)
 		{
 			Flags |= flags;
-			return this;
-		}
-
-		public Intent SetClass(Context context, Type type)
-		{
-			ComponentType = type;
 			return this;
 		}
 
@@ -127,13 +102,8 @@ namespace Android.Content
 
 		public Intent PutExtra(string name, string value) => Put(name, value);
 		public Intent PutExtra(string name, int value) => Put(name, value);
-		public Intent PutExtra(string name, long value) => Put(name, value);
 		public Intent PutExtra(string name, bool value) => Put(name, value);
-		public Intent PutExtra(string name, double value) => Put(name, value);
-		public Intent PutExtra(string name, float value) => Put(name, value);
 		public Intent PutExtra(string name, IParcelable value) => Put(name, value);
-		public Intent PutExtra(string name, Java.IO.ISerializable value) => Put(name, value);
-		public Intent PutExtras(Bundle extras) => this;
 
 		public bool HasExtra(string name) => _extras.ContainsKey(name);
 
@@ -141,15 +111,9 @@ namespace Android.Content
 
 		public int GetIntExtra(string name, int defaultValue) => _extras.TryGetValue(name, out var v) && v is int i ? i : defaultValue;
 
-		public long GetLongExtra(string name, long defaultValue) => _extras.TryGetValue(name, out var v) && v is long i ? i : defaultValue;
-
 		public bool GetBooleanExtra(string name, bool defaultValue) => _extras.TryGetValue(name, out var v) && v is bool b ? b : defaultValue;
 
-		public double GetDoubleExtra(string name, double defaultValue) => _extras.TryGetValue(name, out var v) && v is double d ? d : defaultValue;
-
 		public IParcelable GetParcelableExtra(string name) => _extras.TryGetValue(name, out var v) ? v as IParcelable : null;
-
-		public Java.IO.ISerializable GetSerializableExtra(string name) => _extras.TryGetValue(name, out var v) ? v as Java.IO.ISerializable : null;
 
 		/// <summary>Stub-only: every extra by name.</summary>
 		public IReadOnlyDictionary<string, object> Extras => _extras;
@@ -158,22 +122,13 @@ namespace Android.Content
 	public interface ISharedPreferences
 	{
 		IDictionary<string, object> All { get; }
-		bool Contains(string key);
 		string GetString(string key, string defValue);
-		int GetInt(string key, int defValue);
-		long GetLong(string key, long defValue);
-		bool GetBoolean(string key, bool defValue);
-		float GetFloat(string key, float defValue);
 		ISharedPreferencesEditor Edit();
 	}
 
 	public interface ISharedPreferencesEditor
 	{
 		ISharedPreferencesEditor PutString(string key, string value);
-		ISharedPreferencesEditor PutInt(string key, int value);
-		ISharedPreferencesEditor PutLong(string key, long value);
-		ISharedPreferencesEditor PutBoolean(string key, bool value);
-		ISharedPreferencesEditor PutFloat(string key, float value);
 		ISharedPreferencesEditor Remove(string key);
 		ISharedPreferencesEditor Clear();
 		bool Commit();
@@ -234,27 +189,13 @@ namespace Android.Content
 			}
 		}
 
-		public bool Contains(string key)
+		public string GetString(string key, string defValue)
 		{
 			lock (_values)
 			{
-				return _values.ContainsKey(key);
+				return _values.TryGetValue(key, out var v) && v is string t ? t : defValue;
 			}
 		}
-
-		private T Get<T>(string key, T defValue)
-		{
-			lock (_values)
-			{
-				return _values.TryGetValue(key, out var v) && v is T t ? t : defValue;
-			}
-		}
-
-		public string GetString(string key, string defValue) => Get(key, defValue);
-		public int GetInt(string key, int defValue) => Get(key, defValue);
-		public long GetLong(string key, long defValue) => Get(key, defValue);
-		public bool GetBoolean(string key, bool defValue) => Get(key, defValue);
-		public float GetFloat(string key, float defValue) => Get(key, defValue);
 
 		public ISharedPreferencesEditor Edit() => new Editor(this);
 
@@ -303,10 +244,6 @@ namespace Android.Content
 			}
 
 			public ISharedPreferencesEditor PutString(string key, string value) => Put(key, value);
-			public ISharedPreferencesEditor PutInt(string key, int value) => Put(key, value);
-			public ISharedPreferencesEditor PutLong(string key, long value) => Put(key, value);
-			public ISharedPreferencesEditor PutBoolean(string key, bool value) => Put(key, value);
-			public ISharedPreferencesEditor PutFloat(string key, float value) => Put(key, value);
 
 			public ISharedPreferencesEditor Remove(string key)
 			{
@@ -332,13 +269,6 @@ namespace Android.Content
 	}
 }
 
-namespace Java.IO
-{
-	public interface ISerializable
-	{
-	}
-}
-
 namespace Android.Content.PM
 {
 	public enum ScreenOrientation
@@ -351,22 +281,10 @@ namespace Android.Content.PM
 		Sensor = 4,
 		Nosensor = 5
 	}
-
-	[Flags]
-	public enum ConfigChanges
-	{
-		Orientation = 128,
-		KeyboardHidden = 32,
-		ScreenSize = 1024
-	}
 }
 
 namespace Android.Content.Res
 {
-	public class Configuration : Java.Lang.Object
-	{
-	}
-
 	/// <summary>Stub-only: the app's resources: ids by name from its generated Resource class, values from Resources/values.</summary>
 	public static class ResourceTable
 	{
@@ -408,8 +326,6 @@ namespace Android.Content.Res
 
 		/// <summary>The folder the app's Resources/, Assets/ and Properties/ were copied to.</summary>
 		public static string AppFolder => Path.GetDirectoryName(AppAssembly?.Location ?? typeof(ResourceTable).Assembly.Location);
-
-		public static string PackageName => (string)Manifest()?.Attribute("package") ?? "app";
 
 		private static void Load()
 		{
@@ -581,15 +497,22 @@ namespace Android.Content.Res
 
 		public string GetString(int id) => ResourceTable.Unescape(ResourceTable.Value(id, "string").Value);
 
-		public string GetString(int id, params object[] formatArgs) => string.Format(Regex.Replace(GetString(id), @"%(\d+)\$[sd]", m => "{" + (int.Parse(m.Groups[1].Value) - 1) + "}"), formatArgs);
-
-		public string GetText(int id) => GetString(id);
-
-		public string[] GetStringArray(int id) => ResourceTable.Value(id, "array").Elements().Select(e => ResourceTable.Resolve(e.Value)).ToArray();
-
-		public Android.Graphics.Color GetColor(int id) => new Android.Graphics.Color(ResourceTable.ParseColor(ResourceTable.Value(id, "color").Value));
-
-		public float GetDimension(int id) => float.Parse(Regex.Match(ResourceTable.Value(id, "dimen").Value, @"-?[\d.]+").Value, System.Globalization.CultureInfo.InvariantCulture);
+		/// <summary>A colour value, or the default colour of a colour-state-list XML file (a &lt;selector&gt; of items with android:color).</summary>
+		public Android.Graphics.Color GetColor(int id)
+		{
+			var name = ResourceTable.Name(id);
+			if (name != null && !name.StartsWith("color/"))
+			{
+				var file = ResourceTable.File(id, name.Substring(0, name.IndexOf('/')));
+				var color = file.EndsWith(".xml") ? XDocument.Load(file).Root.DescendantsAndSelf().Select(e => e.Attributes().FirstOrDefault(a => a.Name.LocalName == "color")?.Value).LastOrDefault(c => c != null) : null;
+				if (color == null)
+				{
+					throw new NotFoundException("File " + Path.GetFileName(file) + " from color state list resource ID #0x" + id.ToString("x"));
+				}
+				return new Android.Graphics.Color(ResourceTable.ParseColor(color));
+			}
+			return new Android.Graphics.Color(ResourceTable.ParseColor(ResourceTable.Value(id, "color").Value));
+		}
 
 		public Android.Graphics.Drawables.Drawable GetDrawable(int id)
 		{
@@ -601,8 +524,6 @@ namespace Android.Content.Res
 			ResourceTable.File(id, "drawable");
 			return new Android.Graphics.Drawables.Drawable { ResourceId = id };
 		}
-
-		public Configuration Configuration { get; } = new Configuration();
 	}
 
 	public class AssetManager : Java.Lang.Object
@@ -618,12 +539,6 @@ namespace Android.Content.Res
 				throw new Java.IO.FileNotFoundException(fileName);
 			}
 			return File.OpenRead(file);
-		}
-
-		public string[] List(string path)
-		{
-			var dir = Path.Combine(ResourceTable.AppFolder, "Assets", path);
-			return Directory.Exists(dir) ? Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).ToArray() : new string[0];
 		}
 	}
 }

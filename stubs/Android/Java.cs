@@ -44,29 +44,10 @@ namespace Java.Lang
 		{
 		}
 	}
-
-	public interface IRunnable
-	{
-		void Run();
-	}
 }
 
 namespace Android.Runtime
 {
-	[AttributeUsage(AttributeTargets.All)]
-	public sealed class RegisterAttribute : Attribute
-	{
-		public RegisterAttribute(string name)
-		{
-		}
-	}
-
-	[AttributeUsage(AttributeTargets.All)]
-	public sealed class PreserveAttribute : Attribute
-	{
-		public bool AllMembers { get; set; }
-	}
-
 	public interface IJavaObject
 	{
 	}
@@ -80,25 +61,6 @@ namespace Android.OS
 
 	public class Bundle : Java.Lang.Object, IParcelable
 	{
-		private readonly Dictionary<string, object> _values = new Dictionary<string, object>();
-
-		public void PutString(string key, string value) => _values[key] = value;
-
-		public void PutInt(string key, int value) => _values[key] = value;
-
-		public void PutBoolean(string key, bool value) => _values[key] = value;
-
-		public void PutParcelable(string key, IParcelable value) => _values[key] = value;
-
-		public string GetString(string key) => _values.TryGetValue(key, out var v) ? v as string : null;
-
-		public int GetInt(string key, int defaultValue = 0) => _values.TryGetValue(key, out var v) && v is int i ? i : defaultValue;
-
-		public bool GetBoolean(string key, bool defaultValue = false) => _values.TryGetValue(key, out var v) && v is bool b ? b : defaultValue;
-
-		public IParcelable GetParcelable(string key) => _values.TryGetValue(key, out var v) ? v as IParcelable : null;
-
-		public bool ContainsKey(string key) => _values.ContainsKey(key);
 	}
 
 	/// <summary>The main thread's message queue. Stub-only: Reset, Post, RunUntilIdle, Idle, Crash.</summary>
@@ -114,8 +76,6 @@ namespace Android.OS
 		}
 
 		public static Looper MainLooper { get; private set; } = new Looper();
-
-		public static Looper MyLooper() => MainLooper;
 
 		/// <summary>Stub-only: a layout pass run whenever the queue is empty; returns true when it did work.</summary>
 		public static Func<bool> Idle;
@@ -255,29 +215,6 @@ namespace Android.OS
 		public override SynchronizationContext CreateCopy() => this;
 	}
 
-	public class Handler : Java.Lang.Object
-	{
-		public Handler()
-		{
-		}
-
-		public Handler(Looper looper)
-		{
-		}
-
-		public bool Post(Action action)
-		{
-			Looper.MainLooper.Post(action);
-			return true;
-		}
-
-		public bool PostDelayed(Action action, long delayMillis)
-		{
-			var looper = Looper.MainLooper;
-			System.Threading.Tasks.Task.Delay((int)delayMillis).ContinueWith(_ => looper.Post(action));
-			return true;
-		}
-	}
 }
 
 namespace Android.Util
@@ -286,22 +223,9 @@ namespace Android.Util
 	{
 		Px = 0,
 		Dip = 1,
-		Sp = 2,
-		Pt = 3,
-		In = 4,
-		Mm = 5
+		Sp = 2
 	}
 
-	public static class Log
-	{
-		public static int Debug(string tag, string msg) => 0;
-
-		public static int Info(string tag, string msg) => 0;
-
-		public static int Warn(string tag, string msg) => 0;
-
-		public static int Error(string tag, string msg) => 0;
-	}
 }
 
 namespace Android.Text
@@ -309,12 +233,8 @@ namespace Android.Text
 	[Flags]
 	public enum InputTypes
 	{
-		Null = 0,
 		ClassText = 1,
 		ClassNumber = 2,
-		ClassPhone = 3,
-		ClassDatetime = 4,
-		NumberFlagSigned = 4096,
 		NumberFlagDecimal = 8192,
 		TextVariationPassword = 128,
 		NumberVariationPassword = 16
@@ -368,8 +288,8 @@ namespace Android.Text
 
 namespace Android.Text.Method
 {
+	/// <summary>Nothing in the app calls a member of this namespace; the class keeps it in existence.</summary>
 	public class PasswordTransformationMethod : Java.Lang.Object
 	{
-		public static PasswordTransformationMethod Instance { get; } = new PasswordTransformationMethod();
 	}
 }

@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using Android.Content;
-using Android.Content.Res;
 using Android.Graphics.Drawables;
 using Android.OS;
 using Android.Views;
@@ -45,10 +44,10 @@ namespace Android.Support.V4.App
 
 namespace Android.Support.V4.View
 {
+	/// <summary>Nothing in the app calls a member of this namespace; the class keeps it in existence.</summary>
 	public static class GravityCompat
 	{
 		public const int Start = 8388611;
-		public const int End = 8388613;
 	}
 }
 
@@ -85,19 +84,7 @@ namespace Android.Support.V4.Widget
 		public void SetDrawerListener(IDrawerListener listener)
 		{
 			_listeners.Clear();
-			AddDrawerListener(listener);
-		}
-
-		public void AddDrawerListener(IDrawerListener listener) => _listeners.Add(listener);
-
-		public void RemoveDrawerListener(IDrawerListener listener) => _listeners.Remove(listener);
-
-		public void SetDrawerShadow(int resId, int gravity)
-		{
-		}
-
-		public void SetDrawerLockMode(int lockMode)
-		{
+			_listeners.Add(listener);
 		}
 
 		public void OpenDrawer(int gravity) => OpenDrawer(Drawer(Side(gravity)));
@@ -133,27 +120,23 @@ namespace Android.Support.V4.Widget
 		public void CloseDrawers() => _open.ToList().ForEach(CloseDrawer);
 
 		public bool IsDrawerOpen(int drawerGravity) => Drawer(Side(drawerGravity)) is Android.Views.View v && _open.Contains(v);
-
-		public bool IsDrawerOpen(Android.Views.View drawer) => _open.Contains(drawer);
-
-		public bool IsDrawerVisible(int drawerGravity) => IsDrawerOpen(drawerGravity);
 	}
 }
 
 namespace Android.Support.V7.Widget
 {
+	/// <summary>Nothing in the app calls a member of this namespace; the class keeps it in existence.</summary>
 	public class Toolbar : ViewGroup
 	{
 		public Toolbar(Context context) : base(context)
 		{
 		}
-
-		public string Title { get; set; }
 	}
 }
 
 namespace Android.Support.Design.Widget
 {
+	/// <summary>Nothing in the app calls a member of this namespace; the class keeps it in existence.</summary>
 	public class NavigationView : FrameLayout
 	{
 		public NavigationView(Context context) : base(context)
@@ -173,18 +156,8 @@ namespace Android.Support.V7.App
 
 		public ActionBar SupportActionBar => _actionBar ?? (_actionBar = new ActionBar(this));
 
-		public void SetSupportActionBar(Android.Support.V7.Widget.Toolbar toolbar)
-		{
-		}
-
-		public void SupportInvalidateOptionsMenu() => InvalidateOptionsMenu();
-
 		/// <summary>Stub-only: the drawer toggle made for this activity, if any (it shows the home button).</summary>
 		public ActionBarDrawerToggle DrawerToggle { get; internal set; }
-	}
-
-	public class ActionBarActivity : AppCompatActivity
-	{
 	}
 
 	public class ActionBar : Java.Lang.Object
@@ -200,19 +173,7 @@ namespace Android.Support.V7.App
 		/// <summary>Stub-only: the flags as set.</summary>
 		public bool DisplayHomeAsUpEnabled { get; private set; }
 		public bool HomeButtonEnabled { get; private set; }
-		public bool IsShowing { get; private set; } = true;
-
-		public string Title
-		{
-			get => _activity.Title;
-			set => _activity.Title = value;
-		}
-
-		public string Subtitle { get; set; }
-
 		public int NavigationMode { get; set; }
-
-		public Android.Views.View CustomView { get; private set; }
 
 		public int TabCount => _tabs.Count;
 
@@ -223,46 +184,6 @@ namespace Android.Support.V7.App
 		public void SetDisplayHomeAsUpEnabled(bool showHomeAsUp) => DisplayHomeAsUpEnabled = showHomeAsUp;
 
 		public void SetHomeButtonEnabled(bool enabled) => HomeButtonEnabled = enabled;
-
-		public void SetDisplayShowHomeEnabled(bool showHome)
-		{
-		}
-
-		public void SetDisplayShowTitleEnabled(bool showTitle)
-		{
-		}
-
-		public void SetDisplayShowCustomEnabled(bool showCustom)
-		{
-		}
-
-		public void SetDisplayUseLogoEnabled(bool useLogo)
-		{
-		}
-
-		public void SetIcon(int resId)
-		{
-		}
-
-		public void SetLogo(int resId)
-		{
-		}
-
-		public void SetHomeAsUpIndicator(int resId)
-		{
-		}
-
-		public void SetBackgroundDrawable(Drawable d)
-		{
-		}
-
-		public void SetCustomView(int resId) => CustomView = _activity.LayoutInflater.Inflate(resId, null);
-
-		public void SetCustomView(Android.Views.View view) => CustomView = view;
-
-		public void Hide() => IsShowing = false;
-
-		public void Show() => IsShowing = true;
 
 		public Tab NewTab() => new Tab(this);
 
@@ -278,14 +199,6 @@ namespace Android.Support.V7.App
 				SelectTab(tab);
 			}
 		}
-
-		public void RemoveAllTabs()
-		{
-			_tabs.Clear();
-			SelectedTab = null;
-		}
-
-		public void SetSelectedNavigationItem(int position) => SelectTab(GetTabAt(position));
 
 		/// <summary>Unselects the current tab and selects this one, each listener given one fragment transaction.</summary>
 		public void SelectTab(Tab tab)
@@ -328,20 +241,12 @@ namespace Android.Support.V7.App
 			}
 
 			public int Position { get; internal set; } = -1;
-			public string Text { get; private set; }
 			public Android.Views.View CustomView { get; private set; }
-			public Java.Lang.Object Tag { get; set; }
 			internal ITabListener Listener;
 
 			public Tab SetTabListener(ITabListener listener)
 			{
 				Listener = listener;
-				return this;
-			}
-
-			public Tab SetText(string text)
-			{
-				Text = text;
 				return this;
 			}
 
@@ -351,15 +256,6 @@ namespace Android.Support.V7.App
 				return this;
 			}
 
-			public Tab SetCustomView(Android.Views.View view)
-			{
-				CustomView = view;
-				return this;
-			}
-
-			public Tab SetIcon(int resId) => this;
-
-			public void Select() => _bar.SelectTab(this);
 		}
 	}
 
@@ -377,24 +273,13 @@ namespace Android.Support.V7.App
 			}
 		}
 
-		public ActionBarDrawerToggle(Android.App.Activity activity, DrawerLayout drawerLayout, Android.Support.V7.Widget.Toolbar toolbar, int openDrawerContentDescRes, int closeDrawerContentDescRes)
-			: this(activity, drawerLayout, openDrawerContentDescRes, closeDrawerContentDescRes)
-		{
-		}
-
-		public bool DrawerIndicatorEnabled { get; set; } = true;
-
 		public void SyncState()
-		{
-		}
-
-		public void OnConfigurationChanged(Configuration newConfig)
 		{
 		}
 
 		public bool OnOptionsItemSelected(IMenuItem item)
 		{
-			if (item == null || item.ItemId != Android.Resource.Id.Home || !DrawerIndicatorEnabled)
+			if (item == null || item.ItemId != Android.Resource.Id.Home)
 			{
 				return false;
 			}

@@ -19,23 +19,6 @@ namespace Android
 		public static class Id
 		{
 			public const int Home = 16908332;
-			public const int Content = 16908290;
-			public const int List = 16908298;
-			public const int Text1 = 16908308;
-			public const int Empty = 16908292;
-		}
-
-		public static class Layout
-		{
-			public const int SimpleListItem1 = 17367043;
-			public const int SimpleListItemSingleChoice = 17367055;
-			public const int SimpleSpinnerItem = 17367048;
-			public const int SimpleSpinnerDropDownItem = 17367049;
-		}
-
-		public static class Style
-		{
-			public const int ThemeHoloLightDialog = 16973935;
 		}
 	}
 }
@@ -55,62 +38,30 @@ namespace Android.Views
 		NoGravity = 0,
 		Left = 3,
 		Right = 5,
-		Top = 48,
-		Bottom = 80,
-		Center = 17,
-		CenterVertical = 16,
-		CenterHorizontal = 1,
 		Start = 8388611,
 		End = 8388613
 	}
 
 	public enum WindowFeatures
 	{
-		NoTitle = 1,
-		ActionBar = 8
+		NoTitle = 1
 	}
 
 	[Flags]
 	public enum SoftInput
 	{
-		StateUnspecified = 0,
-		StateHidden = 2,
-		StateAlwaysHidden = 3,
-		AdjustResize = 16,
 		AdjustPan = 32
-	}
-
-	public enum ShowAsAction
-	{
-		Never = 0,
-		IfRoom = 1,
-		Always = 2,
-		WithText = 4
 	}
 
 	public enum MotionEventActions
 	{
 		Down = 0,
-		Up = 1,
-		Move = 2,
-		Cancel = 3
+		Move = 2
 	}
 
 	public class Window : Java.Lang.Object
 	{
 		public bool RequestFeature(WindowFeatures featureId) => true;
-
-		public void SetSoftInputMode(SoftInput mode)
-		{
-		}
-
-		public void SetBackgroundDrawable(Drawable drawable)
-		{
-		}
-
-		public void SetBackgroundDrawableResource(int resId)
-		{
-		}
 	}
 
 	public class MotionEvent : Java.Lang.Object
@@ -139,8 +90,6 @@ namespace Android.Views
 
 	public class View : Java.Lang.Object
 	{
-		private ViewStates _visibility;
-
 		public View(Context context)
 		{
 			Context = context;
@@ -152,23 +101,13 @@ namespace Android.Views
 
 		public Java.Lang.Object Tag { get; set; }
 
-		public ViewStates Visibility
-		{
-			get => _visibility;
-			set => _visibility = value;
-		}
+		public ViewStates Visibility { get; set; }
 
 		public bool Enabled { get; set; } = true;
 
 		public float Alpha { get; set; } = 1f;
 
-		public bool Clickable { get; set; } = true;
-
-		public bool Focusable { get; set; } = true;
-
 		public bool FocusableInTouchMode { get; set; } = true;
-
-		public bool Selected { get; set; }
 
 		public bool VerticalScrollBarEnabled { get; set; } = true;
 
@@ -226,33 +165,13 @@ namespace Android.Views
 
 		public void SetBackgroundColor(Android.Graphics.Color color) => Background = new ColorDrawable(color);
 
-		public void SetBackgroundDrawable(Drawable d) => Background = d;
-
 		public void SetMinimumWidth(int minWidth) => MinimumWidth = minWidth;
-
-		public void SetMinimumHeight(int minHeight)
-		{
-		}
 
 		public void SetOnTouchListener(IOnTouchListener l) => TouchListener = l;
 
 		public void SetScrollContainer(bool isScrollContainer)
 		{
 		}
-
-		public void SetPadding(int left, int top, int right, int bottom)
-		{
-		}
-
-		public void Invalidate()
-		{
-		}
-
-		public void RequestLayout()
-		{
-		}
-
-		public bool RequestFocus() => true;
 
 		/// <summary>A tap: raises Click; true when a listener took it.</summary>
 		public virtual bool PerformClick()
@@ -325,16 +244,6 @@ namespace Android.Views
 		public interface IOnTouchListener
 		{
 			bool OnTouch(View v, MotionEvent e);
-		}
-
-		public interface IOnClickListener
-		{
-			void OnClick(View v);
-		}
-
-		public void SetOnClickListener(IOnClickListener l)
-		{
-			Click += (s, e) => l.OnClick(this);
 		}
 
 		public class LongClickEventArgs : EventArgs
@@ -427,16 +336,6 @@ namespace Android.Views
 			}
 			return worked;
 		}
-
-		public class LayoutParams : Java.Lang.Object
-		{
-			public const int MatchParent = -1;
-			public const int WrapContent = -2;
-
-			public LayoutParams(int width, int height)
-			{
-			}
-		}
 	}
 
 	public class LayoutInflater : Java.Lang.Object
@@ -448,10 +347,6 @@ namespace Android.Views
 		{
 			_context = context;
 		}
-
-		public static LayoutInflater From(Context context) => new LayoutInflater(context);
-
-		public Context Context => _context;
 
 		public View Inflate(int resource, ViewGroup root) => Inflate(resource, root, root != null);
 
@@ -526,34 +421,23 @@ namespace Android.Views
 	public interface IMenuItem
 	{
 		int ItemId { get; }
-		int GroupId { get; }
 		string Title { get; }
 		bool IsEnabled { get; }
 		bool IsVisible { get; }
-		bool IsChecked { get; }
 		IMenuItem SetEnabled(bool enabled);
 		IMenuItem SetVisible(bool visible);
-		IMenuItem SetChecked(bool isChecked);
-		IMenuItem SetTitle(string title);
-		IMenuItem SetIcon(int iconRes);
-		void SetShowAsAction(ShowAsAction actionEnum);
 	}
 
 	public interface IMenu
 	{
-		IMenuItem Add(string title);
 		IMenuItem Add(int groupId, int itemId, int order, string title);
 		IMenuItem FindItem(int id);
 		IMenuItem GetItem(int index);
 		int Size();
-		void Clear();
-		void RemoveItem(int id);
-		bool HasVisibleItems { get; }
 	}
 
 	public interface IContextMenu : IMenu
 	{
-		IContextMenu SetHeaderTitle(string title);
 	}
 
 	public interface IContextMenuContextMenuInfo
@@ -563,12 +447,9 @@ namespace Android.Views
 	internal sealed class MenuItem : Java.Lang.Object, IMenuItem
 	{
 		public int ItemId { get; set; }
-		public int GroupId { get; set; }
 		public string Title { get; set; }
 		public bool IsEnabled { get; set; } = true;
 		public bool IsVisible { get; set; } = true;
-		public bool IsChecked { get; set; }
-		public int IconRes { get; set; }
 
 		public IMenuItem SetEnabled(bool enabled)
 		{
@@ -581,28 +462,6 @@ namespace Android.Views
 			IsVisible = visible;
 			return this;
 		}
-
-		public IMenuItem SetChecked(bool isChecked)
-		{
-			IsChecked = isChecked;
-			return this;
-		}
-
-		public IMenuItem SetTitle(string title)
-		{
-			Title = title;
-			return this;
-		}
-
-		public IMenuItem SetIcon(int iconRes)
-		{
-			IconRes = iconRes;
-			return this;
-		}
-
-		public void SetShowAsAction(ShowAsAction actionEnum)
-		{
-		}
 	}
 
 	/// <summary>Options and context menus: items in order.</summary>
@@ -614,13 +473,9 @@ namespace Android.Views
 		{
 		}
 
-		public string HeaderTitle { get; private set; }
-
-		public IMenuItem Add(string title) => Add(0, 0, 0, title);
-
 		public IMenuItem Add(int groupId, int itemId, int order, string title)
 		{
-			var item = new MenuItem { GroupId = groupId, ItemId = itemId, Title = title };
+			var item = new MenuItem { ItemId = itemId, Title = title };
 			Items.Add(item);
 			return item;
 		}
@@ -630,18 +485,6 @@ namespace Android.Views
 		public IMenuItem GetItem(int index) => Items[index];
 
 		public int Size() => Items.Count;
-
-		public void Clear() => Items.Clear();
-
-		public void RemoveItem(int id) => Items.RemoveAll(i => i.ItemId == id);
-
-		public bool HasVisibleItems => Items.Any(i => i.IsVisible);
-
-		public IContextMenu SetHeaderTitle(string title)
-		{
-			HeaderTitle = title;
-			return this;
-		}
 	}
 
 	public class MenuInflater : Java.Lang.Object
@@ -662,7 +505,6 @@ namespace Android.Views
 				var item = (MenuItem)menu.Add(0, Attr("id") == null ? 0 : LayoutInflater.ParseId(Attr("id")), 0, ResourceTable.Resolve(Attr("title")) ?? "");
 				item.IsVisible = Attr("visible") != "false";
 				item.IsEnabled = Attr("enabled") != "false";
-				item.IsChecked = Attr("checked") == "true";
 			}
 		}
 	}

@@ -33,8 +33,6 @@ namespace Android.Widget
 
 		public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text);
 
-		public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.GetString(resId));
-
 		public void Show() => ActivityThread.Toasts.Add(_text);
 	}
 
@@ -53,7 +51,6 @@ namespace Android.Widget
 			Editable = 2
 		}
 
-		public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
 		public event EventHandler<TextChangedEventArgs> TextChanged;
 		public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
 
@@ -65,7 +62,6 @@ namespace Android.Widget
 			{
 				var old = _text;
 				value = value ?? "";
-				BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(old, 0, old.Length, value.Length));
 				_text = value;
 				OnTextSet();
 				TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, old.Length, value.Length));
@@ -88,13 +84,7 @@ namespace Android.Widget
 
 		public Typeface Typeface { get; private set; }
 
-		public GravityFlags Gravity { get; set; }
-
-		public Java.Lang.Object TransformationMethod { get; set; }
-
 		public void SetText(string text, BufferType type) => Text = text;
-
-		public void SetText(int resid) => Text = Context.GetString(resid);
 
 		public void SetTextColor(Color color) => CurrentTextColor = color.ToArgb();
 
@@ -102,9 +92,6 @@ namespace Android.Widget
 
 		public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = tf;
 
-		public void SetTypeface(Typeface tf) => Typeface = tf;
-
-		public void SetHint(int resid) => Hint = Context.GetString(resid);
 
 		internal override void Apply(string name, string value)
 		{
@@ -140,8 +127,6 @@ namespace Android.Widget
 
 		public int SelectionStart { get; private set; }
 
-		public int SelectionEnd => SelectionStart;
-
 		public void SetSelection(int index)
 		{
 			if (index < 0 || index > Text.Length)
@@ -152,13 +137,6 @@ namespace Android.Widget
 		}
 
 		internal override void OnTextSet() => SelectionStart = Math.Min(SelectionStart, Text.Length);
-	}
-
-	public class AutoCompleteTextView : EditText
-	{
-		public AutoCompleteTextView(Context context) : base(context)
-		{
-		}
 	}
 
 	public class Button : TextView
@@ -238,20 +216,6 @@ namespace Android.Widget
 		}
 	}
 
-	public class RadioButton : CompoundButton
-	{
-		public RadioButton(Context context) : base(context)
-		{
-		}
-	}
-
-	public class ToggleButton : CompoundButton
-	{
-		public ToggleButton(Context context) : base(context)
-		{
-		}
-	}
-
 	public class ImageView : View
 	{
 		public ImageView(Context context) : base(context)
@@ -278,27 +242,6 @@ namespace Android.Widget
 		}
 	}
 
-	public class ImageButton : ImageView
-	{
-		public ImageButton(Context context) : base(context)
-		{
-		}
-	}
-
-	public class ProgressBar : View
-	{
-		public ProgressBar(Context context) : base(context)
-		{
-		}
-	}
-
-	public class Space : View
-	{
-		public Space(Context context) : base(context)
-		{
-		}
-	}
-
 	public class LinearLayout : ViewGroup
 	{
 		public LinearLayout(Context context) : base(context)
@@ -320,44 +263,9 @@ namespace Android.Widget
 		}
 	}
 
-	public class TableLayout : LinearLayout
-	{
-		public TableLayout(Context context) : base(context)
-		{
-		}
-	}
-
-	public class TableRow : LinearLayout
-	{
-		public TableRow(Context context) : base(context)
-		{
-		}
-	}
-
-	public class GridLayout : ViewGroup
-	{
-		public GridLayout(Context context) : base(context)
-		{
-		}
-	}
-
 	public class ScrollView : FrameLayout
 	{
 		public ScrollView(Context context) : base(context)
-		{
-		}
-	}
-
-	public class HorizontalScrollView : FrameLayout
-	{
-		public HorizontalScrollView(Context context) : base(context)
-		{
-		}
-	}
-
-	public class RadioGroup : LinearLayout
-	{
-		public RadioGroup(Context context) : base(context)
 		{
 		}
 	}
@@ -371,14 +279,8 @@ namespace Android.Widget
 		public int Year { get; private set; } = DateTime.Today.Year;
 		public int Month { get; private set; } = DateTime.Today.Month - 1;
 		public int DayOfMonth { get; private set; } = DateTime.Today.Day;
-		public long MinDate { get; set; }
-		public long MaxDate { get; set; }
-
-		public DateTime DateTime
-		{
-			get => new DateTime(Year, Month + 1, DayOfMonth);
-			set => UpdateDate(value.Year, value.Month - 1, value.Day);
-		}
+		/// <summary>Stub-only: the date shown.</summary>
+		public DateTime DateTime => new DateTime(Year, Month + 1, DayOfMonth);
 
 		public void UpdateDate(int year, int month, int dayOfMonth)
 		{
@@ -400,11 +302,7 @@ namespace Android.Widget
 	{
 	}
 
-	public interface ISpinnerAdapter : IAdapter
-	{
-	}
-
-	public abstract class BaseAdapter : Java.Lang.Object, IListAdapter, ISpinnerAdapter
+	public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
 	{
 		internal event Action Changed;
 
@@ -416,19 +314,7 @@ namespace Android.Widget
 
 		public abstract View GetView(int position, View convertView, ViewGroup parent);
 
-		public virtual bool HasStableIds => false;
-
-		public virtual bool IsEnabled(int position) => true;
-
-		public virtual int ViewTypeCount => 1;
-
-		public virtual int GetItemViewType(int position) => 0;
-
-		public virtual View GetDropDownView(int position, View convertView, ViewGroup parent) => GetView(position, convertView, parent);
-
 		public virtual void NotifyDataSetChanged() => Changed?.Invoke();
-
-		public virtual void NotifyDataSetInvalidated() => Changed?.Invoke();
 	}
 
 	public abstract class BaseAdapter<T> : BaseAdapter
@@ -436,40 +322,6 @@ namespace Android.Widget
 		public abstract T this[int position] { get; }
 
 		public override Java.Lang.Object GetItem(int position) => this[position] as Java.Lang.Object ?? (this[position] is string s ? (Java.Lang.Object)s : null);
-	}
-
-	/// <summary>Rows of text (the item's ToString) in a TextView each.</summary>
-	public class ArrayAdapter<T> : BaseAdapter<T>
-	{
-		private readonly Context _context;
-		private readonly List<T> _items;
-
-		public ArrayAdapter(Context context, int textViewResourceId, IList<T> objects)
-		{
-			_context = context;
-			_items = objects.ToList();
-		}
-
-		public ArrayAdapter(Context context, int textViewResourceId, T[] objects) : this(context, textViewResourceId, (IList<T>)objects)
-		{
-		}
-
-		public override T this[int position] => _items[position];
-
-		public override int Count => _items.Count;
-
-		public override long GetItemId(int position) => position;
-
-		public void SetDropDownViewResource(int resource)
-		{
-		}
-
-		public override View GetView(int position, View convertView, ViewGroup parent)
-		{
-			var view = convertView as TextView ?? new TextView(_context) { Id = Android.Resource.Id.Text1 };
-			view.Text = _items[position]?.ToString();
-			return view;
-		}
 	}
 
 	public interface IExpandableListAdapter
@@ -502,8 +354,6 @@ namespace Android.Widget
 		public abstract bool IsChildSelectable(int groupPosition, int childPosition);
 
 		public virtual void NotifyDataSetChanged() => Changed?.Invoke();
-
-		public virtual void NotifyDataSetInvalidated() => Changed?.Invoke();
 	}
 
 	public class AdapterView : ViewGroup
@@ -515,19 +365,9 @@ namespace Android.Widget
 		}
 
 		public event EventHandler<ItemClickEventArgs> ItemClick;
-		public event EventHandler<ItemLongClickEventArgs> ItemLongClick;
-		public event EventHandler<ItemSelectedEventArgs> ItemSelected;
 
 		/// <summary>Rows the adapter has (plus footers in a list).</summary>
 		public virtual int Count => 0;
-
-		public int SelectedItemPosition { get; private set; } = -1;
-
-		public virtual void SetSelection(int position)
-		{
-			SelectedItemPosition = position;
-			ItemSelected?.Invoke(this, new ItemSelectedEventArgs(this, null, position, position));
-		}
 
 		/// <summary>A tap on a row: raises ItemClick; true when a listener took it.</summary>
 		public bool PerformItemClick(View view, int position, long id)
@@ -535,18 +375,6 @@ namespace Android.Widget
 			var handler = ItemClick;
 			handler?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
 			return handler != null;
-		}
-
-		internal bool PerformItemLongClick(View view, int position, long id)
-		{
-			var handler = ItemLongClick;
-			if (handler == null)
-			{
-				return false;
-			}
-			var args = new ItemLongClickEventArgs(true, this, view, position, id);
-			handler(this, args);
-			return args.Handled;
 		}
 
 		public override void AddView(View child, int index) => throw new NotSupportedException("addView(View) is not supported in AdapterView");
@@ -598,63 +426,12 @@ namespace Android.Widget
 			public long Id { get; }
 		}
 
-		public class ItemLongClickEventArgs : ItemClickEventArgs
-		{
-			public ItemLongClickEventArgs(bool handled, AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
-			{
-				Handled = handled;
-			}
-
-			public bool Handled { get; set; }
-		}
-
-		public class ItemSelectedEventArgs : ItemClickEventArgs
-		{
-			public ItemSelectedEventArgs(AdapterView parent, View view, int position, long id) : base(parent, view, position, id)
-			{
-			}
-		}
-
-		public class AdapterContextMenuInfo : Java.Lang.Object, IContextMenuContextMenuInfo
-		{
-			public AdapterContextMenuInfo(View targetView, int position, long id)
-			{
-				TargetView = targetView;
-				Position = position;
-				Id = id;
-			}
-
-			public View TargetView { get; }
-			public int Position { get; }
-			public long Id { get; }
-		}
 	}
 
 	public class Spinner : AdapterView
 	{
-		private ISpinnerAdapter _adapter;
-
 		public Spinner(Context context) : base(context)
 		{
-		}
-
-		public ISpinnerAdapter Adapter
-		{
-			get => _adapter;
-			set
-			{
-				_adapter = value;
-				Dirty = true;
-			}
-		}
-
-		public override int Count => _adapter?.Count ?? 0;
-
-		public Java.Lang.Object SelectedItem => SelectedItemPosition >= 0 && SelectedItemPosition < Count ? _adapter.GetItem(SelectedItemPosition) : null;
-
-		internal override void Refresh()
-		{
-			SetRows(SelectedItemPosition >= 0 && SelectedItemPosition < Count ? new[] { _adapter.GetView(SelectedItemPosition, null, this) } : new View[0]);
 		}
 	}
 
@@ -690,7 +467,6 @@ namespace Android.Widget
 	{
 		private IListAdapter _adapter;
 		protected readonly List<View> Footers = new List<View>();
-		protected readonly List<View> Headers = new List<View>();
 
 		public ListView(Context context) : base(context)
 		{
@@ -718,17 +494,11 @@ namespace Android.Widget
 		/// <summary>Stub-only: the row views from the adapter, as last asked (no headers or footers).</summary>
 		public List<View> Rows { get; } = new List<View>();
 
-		public override int Count => (_adapter?.Count ?? 0) + Headers.Count + Footers.Count;
+		public override int Count => (_adapter?.Count ?? 0) + Footers.Count;
 
 		public Drawable Divider { get; set; }
 
 		public int DividerHeight { get; set; } = 1;
-
-		public int FooterViewsCount => Footers.Count;
-
-		public int HeaderViewsCount => Headers.Count;
-
-		public ChoiceMode ChoiceMode { get; set; }
 
 		public void AddFooterView(View v)
 		{
@@ -736,29 +506,7 @@ namespace Android.Widget
 			Dirty = true;
 		}
 
-		public bool RemoveFooterView(View v)
-		{
-			Dirty = true;
-			return Footers.Remove(v);
-		}
-
-		public void AddHeaderView(View v)
-		{
-			Headers.Add(v);
-			Dirty = true;
-		}
-
 		public void SetSelectionFromTop(int position, int y) => FirstVisiblePosition = position;
-
-		public override void SetSelection(int position)
-		{
-			FirstVisiblePosition = position;
-			base.SetSelection(position);
-		}
-
-		public void SetItemChecked(int position, bool value)
-		{
-		}
 
 		internal override void Refresh()
 		{
@@ -769,7 +517,7 @@ namespace Android.Widget
 			{
 				Rows.Add(_adapter.GetView(i, i < old.Count ? old[i] : null, this));
 			}
-			SetRows(Headers.Concat(Rows).Concat(Footers));
+			SetRows(Rows.Concat(Footers));
 		}
 
 		/// <summary>Stub-only: a tap on row (adapter position): raises ItemClick with that position.</summary>
@@ -779,15 +527,8 @@ namespace Android.Widget
 			{
 				throw new ArgumentOutOfRangeException(nameof(row), "no row " + row);
 			}
-			PerformItemClick(Rows[row], row + Headers.Count, _adapter.GetItemId(row));
+			PerformItemClick(Rows[row], row, _adapter.GetItemId(row));
 		}
-	}
-
-	public enum ChoiceMode
-	{
-		None = 0,
-		Single = 1,
-		Multiple = 2
 	}
 
 	public class ExpandableListView : ListView
@@ -802,8 +543,6 @@ namespace Android.Widget
 
 		public event EventHandler<GroupClickEventArgs> GroupClick;
 		public event EventHandler<ChildClickEventArgs> ChildClick;
-		public event EventHandler<GroupExpandEventArgs> GroupExpand;
-		public event EventHandler<GroupCollapseEventArgs> GroupCollapse;
 
 		public IExpandableListAdapter ExpandableListAdapter => _adapter;
 
@@ -831,10 +570,6 @@ namespace Android.Widget
 		{
 		}
 
-		public void SetGroupIndicator(Drawable groupIndicator)
-		{
-		}
-
 		public bool ExpandGroup(int groupPos)
 		{
 			if (_adapter == null || groupPos < 0 || groupPos >= _adapter.GroupCount)
@@ -844,7 +579,6 @@ namespace Android.Widget
 			if (_expanded.Add(groupPos))
 			{
 				Dirty = true;
-				GroupExpand?.Invoke(this, new GroupExpandEventArgs(groupPos));
 				return true;
 			}
 			return false;
@@ -855,7 +589,6 @@ namespace Android.Widget
 			if (_expanded.Remove(groupPos))
 			{
 				Dirty = true;
-				GroupCollapse?.Invoke(this, new GroupCollapseEventArgs(groupPos));
 				return true;
 			}
 			return false;
@@ -901,7 +634,7 @@ namespace Android.Widget
 				}
 			}
 			_views = views;
-			SetRows(Headers.Concat(FlatRows.Select(r => r.View)).Concat(Footers));
+			SetRows(FlatRows.Select(r => r.View).Concat(Footers));
 		}
 
 		/// <summary>Stub-only: a tap on a group: GroupClick, and when not handled the group expands or collapses.</summary>
@@ -970,25 +703,6 @@ namespace Android.Widget
 			public long Id { get; }
 		}
 
-		public class GroupExpandEventArgs : EventArgs
-		{
-			public GroupExpandEventArgs(int groupPosition)
-			{
-				GroupPosition = groupPosition;
-			}
-
-			public int GroupPosition { get; }
-		}
-
-		public class GroupCollapseEventArgs : EventArgs
-		{
-			public GroupCollapseEventArgs(int groupPosition)
-			{
-				GroupPosition = groupPosition;
-			}
-
-			public int GroupPosition { get; }
-		}
 	}
 }
 
@@ -998,28 +712,12 @@ namespace Android.Webkit
 	{
 		public bool JavaScriptEnabled { get; set; }
 		public bool AllowUniversalAccessFromFileURLs { get; set; }
-		public bool AllowFileAccessFromFileURLs { get; set; }
 		public bool DomStorageEnabled { get; set; }
-		public bool BuiltInZoomControls { get; set; }
-		public bool LoadWithOverviewMode { get; set; }
-		public bool UseWideViewPort { get; set; }
 	}
 
 	public class WebViewClient : Java.Lang.Object
 	{
 		public virtual bool ShouldOverrideUrlLoading(WebView view, string url) => false;
-
-		public virtual void OnPageStarted(WebView view, string url, Android.Graphics.Bitmap favicon)
-		{
-		}
-
-		public virtual void OnPageFinished(WebView view, string url)
-		{
-		}
-	}
-
-	public class WebChromeClient : Java.Lang.Object
-	{
 	}
 
 	/// <summary>No script engine: a file page is read from the assets and recorded with its query; "javascript:" URLs are recorded as run in it.</summary>
@@ -1042,14 +740,6 @@ namespace Android.Webkit
 
 		public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
 
-		public void SetWebChromeClient(WebChromeClient client)
-		{
-		}
-
-		public void AddJavascriptInterface(Java.Lang.Object obj, string interfaceName)
-		{
-		}
-
 		public void LoadUrl(string url)
 		{
 			if (url.StartsWith("javascript:"))
@@ -1071,14 +761,6 @@ namespace Android.Webkit
 				PageSource = null;
 			}
 			Url = url;
-			Scripts.Clear();
-			WebViewClient?.OnPageFinished(this, url);
-		}
-
-		public void LoadData(string data, string mimeType, string encoding)
-		{
-			PageSource = data;
-			Url = "data:" + mimeType;
 			Scripts.Clear();
 		}
 
@@ -1114,39 +796,9 @@ namespace Android.Graphics
 			_argb = argb;
 		}
 
-		public Color(int r, int g, int b) : this(r, g, b, 255)
-		{
-		}
-
-		public Color(int r, int g, int b, int a)
-		{
-			_argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff);
-		}
-
-		public byte A => (byte)(_argb >> 24);
-		public byte R => (byte)(_argb >> 16);
-		public byte G => (byte)(_argb >> 8);
-		public byte B => (byte)_argb;
-
 		public int ToArgb() => _argb;
 
-		public static implicit operator int(Color c) => c._argb;
-
-		public static Color Parse(string colorString) => new Color(Android.Content.Res.ResourceTable.ParseColor(colorString));
-
-		public static Color Argb(int alpha, int red, int green, int blue) => new Color(red, green, blue, alpha);
-
-		public static Color Rgb(int red, int green, int blue) => new Color(red, green, blue);
-
 		public static readonly Color White = new Color(unchecked((int)0xffffffff));
-		public static readonly Color Black = new Color(unchecked((int)0xff000000));
-		public static readonly Color Transparent = new Color(0);
-		public static readonly Color Red = new Color(unchecked((int)0xffff0000));
-		public static readonly Color Green = new Color(unchecked((int)0xff00ff00));
-		public static readonly Color Blue = new Color(unchecked((int)0xff0000ff));
-		public static readonly Color Gray = new Color(unchecked((int)0xff888888));
-		public static readonly Color LightGray = new Color(unchecked((int)0xffcccccc));
-		public static readonly Color DarkGray = new Color(unchecked((int)0xff444444));
 
 		public override string ToString() => "#" + _argb.ToString("x8");
 	}
@@ -1154,9 +806,7 @@ namespace Android.Graphics
 	public enum TypefaceStyle
 	{
 		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldItalic = 3
+		Bold = 1
 	}
 
 	public class Typeface : Java.Lang.Object
@@ -1169,22 +819,14 @@ namespace Android.Graphics
 		/// <summary>Stub-only: the asset path or family name.</summary>
 		public string Name { get; }
 
-		public static Typeface Default { get; } = new Typeface("sans-serif");
-		public static Typeface DefaultBold { get; } = new Typeface("sans-serif-bold");
-
 		/// <summary>Opens the font asset: a missing one throws, as on a phone.</summary>
 		public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path)
 		{
 			mgr.Open(path).Dispose();
 			return new Typeface(path);
 		}
-
-		public static Typeface Create(Typeface family, TypefaceStyle style) => family ?? Default;
 	}
 
-	public class Bitmap : Java.Lang.Object
-	{
-	}
 }
 
 namespace Android.Graphics.Drawables
@@ -1193,8 +835,6 @@ namespace Android.Graphics.Drawables
 	{
 		/// <summary>Stub-only: the drawable resource it came from (0 when none).</summary>
 		public int ResourceId { get; internal set; }
-
-		public int IntrinsicHeight => -1;
 	}
 
 	public class ColorDrawable : Drawable
@@ -1205,9 +845,5 @@ namespace Android.Graphics.Drawables
 		}
 
 		public Color Color { get; set; }
-	}
-
-	public class BitmapDrawable : Drawable
-	{
 	}
 }

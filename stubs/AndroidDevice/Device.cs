@@ -123,12 +123,6 @@ namespace AndroidDevice
 
 		public string Click(string id)
 		{
-			var dialog = TopDialog as AlertDialog;
-			var button = id == "button1" ? DialogButtonType.Positive : id == "button2" ? DialogButtonType.Negative : id == "button3" ? DialogButtonType.Neutral : (DialogButtonType)0;
-			if (dialog != null && button != 0 && dialog.Buttons.ContainsKey(button))
-			{
-				return Touch(() => dialog.ClickButton(button));
-			}
 			var view = Find<View>(id);
 			if (!view.Enabled)
 			{
@@ -307,8 +301,7 @@ namespace AndroidDevice
 			return sb.ToString();
 		}
 
-		private static string TabText(ActionBar.Tab tab) => tab.Text != null ? "\"" + tab.Text + "\"" :
-			string.Join(" ", tab.CustomView?.Descendants().OfType<TextView>().Where(t => t.IsShown && t.Text != "").Select(t => "\"" + t.Text + "\"") ?? new string[0]);
+		private static string TabText(ActionBar.Tab tab) => string.Join(" ", tab.CustomView?.Descendants().OfType<TextView>().Where(t => t.IsShown && t.Text != "").Select(t => "\"" + t.Text + "\"") ?? new string[0]);
 
 		private static IEnumerable<string> MenuItems(IMenu menu)
 		{
@@ -343,10 +336,6 @@ namespace AndroidDevice
 			if (dialog.ContentView != null)
 			{
 				Print(sb, dialog.ContentView, "  ");
-			}
-			foreach (var b in alert?.Buttons.OrderBy(b => -(int)b.Key).ToList() ?? new List<KeyValuePair<DialogButtonType, (string, EventHandler<Android.Content.DialogClickEventArgs>)>>())
-			{
-				sb.AppendLine("  [button" + (-(int)b.Key) + "] Button \"" + b.Value.Item1 + "\"");
 			}
 		}
 
