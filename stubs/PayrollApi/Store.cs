@@ -114,7 +114,10 @@ namespace PayrollApi
 			if (u == null || u.Password != password)
 			{
 				if (u != null && (_failures[u.Username] = _failures.GetValueOrDefault(u.Username) + 1) >= 5)
+				{
 					_locked.Add(u.Username);
+					CheckLocked(u);
+				}
 				throw new ApiError(401, "Invalid username or password.");
 			}
 			_failures[u.Username] = 0;
