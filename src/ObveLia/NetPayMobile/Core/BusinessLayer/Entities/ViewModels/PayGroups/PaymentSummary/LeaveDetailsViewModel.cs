@@ -670,8 +670,6 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
 
         private async void GetLeaveDetails()
         {
-            try
-            {
                 // && binds tighter than ||. The placeholder type or a missing date stops the fetch
                 // unless the type is Annual Leave Cash Up. A load already in progress, or types
                 // not yet loaded, always stops it.
@@ -680,6 +678,8 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
                     return;
                 }
 
+            try
+            {
                 IsLoading = true;
                 _isGettingLeaveItem = true;
 
@@ -716,7 +716,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
                 else
                 {
                     // On failure the screen is rolled back to the last good response. Both
-                    // branches re-enter setters that fetch again.
+                    // branches re-enter setters, whose fetch returns at once while the flag is set.
                     if (LeaveDetailsResponse != null)
                     {
                         if (_previousSelectedLeaveTypeName != null && !_previousSelectedLeaveTypeName.Equals(SelectedLeaveTypeName))
