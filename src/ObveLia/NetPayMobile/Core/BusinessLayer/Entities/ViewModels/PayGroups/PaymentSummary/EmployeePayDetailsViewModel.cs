@@ -320,7 +320,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
         /// </summary>
         private async void ForceDaysPaidInput()
         {
-            await ShowAlertAsync("Please fill in Days Paid first", "Unpaid Employee");
+            await ShowAlertAsync("Unpaid Employee", "Please fill in Days Paid first");
             EditAmount("Days Paid", EmployeePayDetails.Data.EmployeeInfo.PayType);
         }
         /// <summary>
