@@ -86,6 +86,9 @@ namespace Android.OS
 		/// <summary>Stub-only: pending async void operations started on the main thread.</summary>
 		public int PendingOperations;
 
+		/// <summary>Stub-only: how many queued actions have run.</summary>
+		public int Runs;
+
 		public static void Reset()
 		{
 			MainLooper = new Looper();
@@ -104,6 +107,7 @@ namespace Android.OS
 
 		internal void Run(Action action)
 		{
+			Runs++;
 			try
 			{
 				action();

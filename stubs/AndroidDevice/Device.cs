@@ -56,6 +56,7 @@ namespace AndroidDevice
 		public static Device Start(string apiUrl, string dataFolder = null, bool throwOnAppError = true)
 		{
 			HttpWatch.Enable();
+			HttpWatch.Created = 0;
 			Cirrious.CrossCore.Mvx.Reset();
 			if (apiUrl != null)
 			{
@@ -238,7 +239,7 @@ namespace AndroidDevice
 		{
 			var looper = Looper.MainLooper;
 			looper.Post(touch);
-			looper.RunUntilIdle(() => HttpWatch.InFlight > 0 || (looper.PendingOperations > 0 && !WaitingOnUser()));
+			looper.RunUntilIdle(() => HttpWatch.Busy(looper) || (looper.PendingOperations > 0 && !WaitingOnUser()));
 			if (ThrowOnAppError && Errors.Count > errors)
 			{
 				throw new AppCrashException(Errors[errors], Screen());
@@ -484,11 +485,27 @@ namespace AndroidDevice
 		}
 	}
 
-	/// <summary>Counts HTTP requests in flight (System.Net.Http's diagnostic events), so the device waits for answers.</summary>
-	internal sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+	/// <summary>
+	/// Counts HTTP requests in flight (System.Net.Http's diagnostic events), so the device waits for answers; also a
+	/// request made (WebRequest.Create, as RestSharp does) but not yet sent from the thread pool, and a response whose
+	/// continuation the looper has not run yet (up to 3 s).
+	/// </summary>
+	internal sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>, System.Net.IWebRequestCreate
 	{
-		public static int InFlight;
+		public static int InFlight, Created;
 		private static bool _enabled;
+		private static int _runsAtStop = -1;
+		private static long _stopAt;
+
+		public static bool Busy(Looper looper) => InFlight > 0 || Created > 0 || (looper.Runs == _runsAtStop && Environment.TickCount64 - _stopAt < 3000);
+
+#pragma warning disable SYSLIB0014
+		public System.Net.WebRequest Create(Uri uri)
+		{
+			Interlocked.Increment(ref Created);
+			return System.Net.WebRequest.CreateDefault(uri);
+		}
+#pragma warning restore SYSLIB0014
 
 		public static void Enable()
 		{
@@ -496,6 +513,9 @@ namespace AndroidDevice
 			{
 				_enabled = true;
 				DiagnosticListener.AllListeners.Subscribe(new HttpWatch());
+#pragma warning disable SYSLIB0014
+				System.Net.WebRequest.RegisterPrefix("http://127.0.0.1", new HttpWatch());
+#pragma warning restore SYSLIB0014
 			}
 		}
 
@@ -512,9 +532,15 @@ namespace AndroidDevice
 			if (e.Key == "System.Net.Http.HttpRequestOut.Start")
 			{
 				Interlocked.Increment(ref InFlight);
+				if (Created > 0)
+				{
+					Interlocked.Decrement(ref Created);
+				}
 			}
 			else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
 			{
+				_stopAt = Environment.TickCount64;
+				_runsAtStop = Looper.MainLooper.Runs;
 				Interlocked.Decrement(ref InFlight);
 			}
 		}
