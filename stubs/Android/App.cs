@@ -358,9 +358,10 @@ namespace Android.App
 		{
 			IsResumed = true;
 			OnResume();
+			// As on a phone, the options menu exists once the activity shows, before any later answer comes in.
 			if (OptionsMenu == null)
 			{
-				MenuInvalid = true;
+				BuildOptionsMenu();
 			}
 		}
 

@@ -86,7 +86,7 @@ namespace Android.OS
 		/// <summary>Stub-only: pending async void operations started on the main thread.</summary>
 		public int PendingOperations;
 
-		/// <summary>Stub-only: how many queued actions have run.</summary>
+		/// <summary>Stub-only: how many posted actions have run.</summary>
 		public int Runs;
 
 		public static void Reset()
@@ -107,7 +107,6 @@ namespace Android.OS
 
 		internal void Run(Action action)
 		{
-			Runs++;
 			try
 			{
 				action();
@@ -144,6 +143,7 @@ namespace Android.OS
 					}
 					if (next != null)
 					{
+						Runs++;
 						Run(next);
 						continue;
 					}
