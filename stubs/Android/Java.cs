@@ -89,6 +89,9 @@ namespace Android.OS
 		/// <summary>Stub-only: how many posted actions have run.</summary>
 		public int Runs;
 
+		/// <summary>Stub-only: true while the main thread runs an action.</summary>
+		public volatile bool InAction;
+
 		public static void Reset()
 		{
 			MainLooper = new Looper();
@@ -107,6 +110,7 @@ namespace Android.OS
 
 		internal void Run(Action action)
 		{
+			InAction = true;
 			try
 			{
 				action();
@@ -118,6 +122,10 @@ namespace Android.OS
 					throw;
 				}
 				Crash(e);
+			}
+			finally
+			{
+				InAction = false;
 			}
 		}
 

@@ -488,7 +488,8 @@ namespace AndroidDevice
 	/// <summary>
 	/// Counts HTTP requests in flight (System.Net.Http's diagnostic events), so the device waits for answers; also a
 	/// request made (WebRequest.Create, as RestSharp does) but not yet sent from the thread pool, and a response whose
-	/// continuation the looper has not run yet (up to 3 s).
+	/// continuation the looper has not run yet (up to 3 s). A response waits (up to 2 s) while the main thread runs an
+	/// action, as a phone's network is never quicker than the screen's own work.
 	/// </summary>
 	internal sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>, System.Net.IWebRequestCreate
 	{
@@ -539,6 +540,11 @@ namespace AndroidDevice
 			}
 			else if (e.Key == "System.Net.Http.HttpRequestOut.Stop")
 			{
+				var looper = Looper.MainLooper;
+				for (var waited = 0; looper.InAction && !looper.IsCurrentThread && waited < 2000; waited++)
+				{
+					Thread.Sleep(1);
+				}
 				_stopAt = Environment.TickCount64;
 				_runsAtStop = Looper.MainLooper.Runs;
 				Interlocked.Decrement(ref InFlight);
