@@ -346,7 +346,7 @@ namespace NetPayMobile.Tests
 			{
 				new ExpandableListViewSubHeading("Days Paid", 5, AmountType.Number, true),
 				new ExpandableListViewSubHeading("Salary", 100, AmountType.Credit, true),
-				new ExpandableListViewSubHeading("Termination Pay", 50, AmountType.Credit, false),
+				new ExpandableListViewSubHeading("Back Pay", 50, AmountType.Credit, false),
 				new ExpandableListViewSubHeading("Other", null, AmountType.Credit, true)
 			});
 			heading.TotalAmount = 999;
