@@ -86,6 +86,12 @@ namespace Android.OS
 		/// <summary>Stub-only: pending async void operations started on the main thread.</summary>
 		public int PendingOperations;
 
+		/// <summary>Stub-only: how many posted actions have run.</summary>
+		public int Runs;
+
+		/// <summary>Stub-only: true while the main thread runs an action.</summary>
+		public volatile bool InAction;
+
 		public static void Reset()
 		{
 			MainLooper = new Looper();
@@ -104,6 +110,7 @@ namespace Android.OS
 
 		internal void Run(Action action)
 		{
+			InAction = true;
 			try
 			{
 				action();
@@ -115,6 +122,10 @@ namespace Android.OS
 					throw;
 				}
 				Crash(e);
+			}
+			finally
+			{
+				InAction = false;
 			}
 		}
 
@@ -140,6 +151,7 @@ namespace Android.OS
 					}
 					if (next != null)
 					{
+						Runs++;
 						Run(next);
 						continue;
 					}
