@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net;
-using System.Net.Http;
 using System.Reflection;
-using System.Text;
-using System.Text.Json;
 using System.Threading.Tasks;
 using AndroidDevice;
 using NetPayMobile.Core.Shared;
@@ -108,9 +105,8 @@ namespace NetPayMobile.Tests
 		{
 			using (var app = new AppSession())
 			{
-				// Another client saves a leave line for unpaid employee 106: the packet is made without a DC date.
-				SaveLeaveOverApi(app, 106, "{\"LeaveId\":-1,\"PayPacketId\":-1,\"LeaveCode\":\"S\",\"FromDate\":\"2026-12-08T00:00:00\",\"ToDate\":\"2026-12-08T00:00:00\"}");
-				var d = OpenEmployee(app, "alice", 5);
+				// Ben Carter's packet has no DC date yet.
+				var d = OpenEmployee(app, "alice", 1);
 				d.Group("expandableListView", 2);
 				Pick(d, "typeHolder", "4");
 				Dates(d, "2026-12-10", "2026-12-10");
@@ -164,7 +160,10 @@ namespace NetPayMobile.Tests
 				Assert.DoesNotContain("date picker", d.Click("fromDateHolder"));
 				Assert.DoesNotContain("list picker", d.Click("typeHolder"));
 				Assert.Contains("[amountValue] TextView \"$600.00\"", d.Type("rateValue", "40"));
-				Assert.Contains("\"Annual Leave\"  [EmployeePayDetailsChildView_AmountTextView] \"$600.00\"", d.Menu("selectDone"));
+				Assert.Contains("EditDcDateActivity", d.Menu("selectDone"));
+				d.Menu("save_dc_date_menu");
+				d.Pick("2026-12-16");
+				Assert.Contains("\"Annual Leave\"  [EmployeePayDetailsChildView_AmountTextView] \"$600.00\"", d.Click("ConfirmEditDCDateButton"));
 
 				// Split leave: all read-only, no Save.
 				d.Back();
@@ -444,22 +443,6 @@ namespace NetPayMobile.Tests
 				if (method.Name == "RetrieveLeaveItem")
 					return Task.FromResult<IRestResponse<LeaveDetailsResponse>>(new RestResponse<LeaveDetailsResponse> { Data = Reply, StatusCode = HttpStatusCode.OK, ResponseStatus = ResponseStatus.Completed });
 				return new TaskCompletionSource<IRestResponse<LeaveDetailsResponse>>().Task;
-			}
-		}
-
-		private static void SaveLeaveOverApi(AppSession app, int employeeId, string body)
-		{
-			using (var http = new HttpClient())
-			{
-				var login = new HttpRequestMessage(HttpMethod.Post, app.Api.BaseUrl + "/login/v1") { Content = new StringContent("{\"Username\":\"alice\",\"Password\":\"Passw0rd!\"}", Encoding.UTF8, "application/json") };
-				login.Headers.Add("X-DeviceId", "other");
-				login.Headers.Add("X-Theme", "x");
-				var token = JsonDocument.Parse(http.Send(login).Content.ReadAsStringAsync().Result).RootElement.GetProperty("Token").GetString();
-				var save = new HttpRequestMessage(HttpMethod.Post, app.Api.BaseUrl + "/leaveitem/v1/" + employeeId + "?PayPeriod=2026-12-13T00:00:00") { Content = new StringContent(body, Encoding.UTF8, "application/json") };
-				save.Headers.Add("X-DeviceId", "other");
-				save.Headers.Add("X-Username", "alice");
-				save.Headers.Add("X-ApiKey", token);
-				Assert.True(http.Send(save).IsSuccessStatusCode);
 			}
 		}
 	}

@@ -1,12 +1,10 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using System.Reflection;
 using Cirrious.CrossCore.Converters;
 using ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.Converters;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.PaymentSummary;
-using PayrollApi;
 using Xunit;
 
 namespace NetPayMobile.Tests
@@ -22,13 +20,6 @@ namespace NetPayMobile.Tests
 			app.LogIn(user);
 			app.Device.Click("NegativeButton");
 			return app.Device.Url(SummaryUrl);
-		}
-
-		/// <summary>The seed gives every packet a DC date; this takes one away on the server, as for a packet saved without one.</summary>
-		private static void DropDcDate(AppSession app, int payPacketId)
-		{
-			var store = (Store)typeof(ApiServer).GetField("Store", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app.Api);
-			store.PayPackets.Single(p => p.PayPacketId == payPacketId).TempDcDate = null;
 		}
 
 		/// <summary>Confirms the EditDcDateActivity open on the screen with the given date.</summary>
@@ -159,8 +150,7 @@ namespace NetPayMobile.Tests
 				app.Device.Type("edit_quantity", "2");
 				Assert.Contains("\"Allowances\" tag \"expanded\"  [EmployeePayDetailsParentView_TotalAmountTextView] \"$30.00\"", app.Device.Click("save_button"));
 
-				// A packet without a DC date goes through EditDcDateActivity.
-				DropDcDate(app, 5002);
+				// Ben Carter's packet has no DC date yet: the save goes through EditDcDateActivity.
 				app.Device.Back();
 				app.Device.Item("PaymentSummaryListView", 1);
 				app.Device.Group("expandableListView", 0);
@@ -192,19 +182,19 @@ namespace NetPayMobile.Tests
 				Assert.Contains("[Message] TextView \"Please fill the empty field\"", screen);
 				app.Device.Click("OkButton");
 				app.Device.Type("plainText", "4");
-				screen = app.Device.Click("btnSaveEditAmount");
+				Assert.Contains("EditDcDateActivity", app.Device.Click("btnSaveEditAmount"));
+				ConfirmDcDate(app, "2026-12-18");
+				screen = app.Device.Group("expandableListView", 0);
 				Assert.Contains("child 0/0: [EmployeePayDetailsChildView_TitleTextView] \"Days Paid\"  [EmployeePayDetailsChildView_AmountTextView] \"4\"", screen);
 				Assert.Contains("\"Ordinary Hours\"  [EmployeePayDetailsChildView_AmountTextView] \"$855.00\"", screen);
 
-				DropDcDate(app, 5002);
+				// Now that the packet has a DC date, the save goes straight to the server.
 				app.Device.Back();
 				app.Device.Item("PaymentSummaryListView", 1);
 				app.Device.Group("expandableListView", 0);
 				app.Device.Child("expandableListView", 0, 0);
 				app.Device.Type("plainText", "2.5");
-				Assert.Contains("EditDcDateActivity", app.Device.Click("btnSaveEditAmount"));
-				ConfirmDcDate(app, "2026-12-18");
-				screen = app.Device.Group("expandableListView", 0);
+				screen = app.Device.Click("btnSaveEditAmount");
 				Assert.Contains("\"Days Paid\"  [EmployeePayDetailsChildView_AmountTextView] \"2.5\"", screen);
 				Assert.Contains("\"Ordinary Hours\"  [EmployeePayDetailsChildView_AmountTextView] \"$534.38\"", screen);
 				Assert.Equal(5002, DetailsViewModel(app).PayPacketId);
