@@ -51,8 +51,6 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups
         {
             public event ActionBarDrawerChangedEventHandler DrawerOpened;
             public event ActionBarDrawerChangedEventHandler DrawerClosed;
-            public event ActionBarDrawerChangedEventHandler DrawerSlide;
-            public event ActionBarDrawerChangedEventHandler DrawerStateChanged;
 
             public DrawerEventsToggle(Activity activity, DrawerLayout drawerLayout, int openDrawerContentDescRes, int closeDrawerContentDescRes)
                 : base(activity, drawerLayout, openDrawerContentDescRes, closeDrawerContentDescRes)
@@ -69,18 +67,6 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups
             {
                 base.OnDrawerClosed(drawerView);
                 DrawerClosed?.Invoke(this, new ActionBarDrawerEventArgs { DrawerView = drawerView });
-            }
-
-            public override void OnDrawerSlide(View drawerView, float slideOffset)
-            {
-                base.OnDrawerSlide(drawerView, slideOffset);
-                DrawerSlide?.Invoke(this, new ActionBarDrawerEventArgs { DrawerView = drawerView, SlideOffset = slideOffset });
-            }
-
-            public override void OnDrawerStateChanged(int newState)
-            {
-                base.OnDrawerStateChanged(newState);
-                DrawerStateChanged?.Invoke(this, new ActionBarDrawerEventArgs { NewState = newState });
             }
         }
     }
