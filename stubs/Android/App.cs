@@ -300,18 +300,6 @@ namespace Android.App
 
 		public virtual void OnBackPressed() => Finish();
 
-		public void RunOnUiThread(Action action)
-		{
-			if (Looper.MainLooper.IsCurrentThread)
-			{
-				action();
-			}
-			else
-			{
-				Looper.MainLooper.Post(action);
-			}
-		}
-
 		protected virtual void OnCreate(Bundle savedInstanceState)
 		{
 		}

@@ -122,9 +122,6 @@ namespace Android.Views
 
 		public Drawable Background { get; set; }
 
-		/// <summary>Stub-only: the resource id of the last SetBackgroundResource (0 when none).</summary>
-		public int BackgroundResource => Background?.ResourceId ?? 0;
-
 		/// <summary>Stub-only: the colour of a colour background, as an ARGB int (null when none).</summary>
 		public int? BackgroundColor => (Background as ColorDrawable)?.Color.ToArgb();
 

@@ -227,8 +227,6 @@ namespace Android.Widget
 
 		public void SetImageResource(int resId) => ImageResource = resId;
 
-		public void SetImageDrawable(Drawable drawable) => ImageResource = drawable?.ResourceId ?? 0;
-
 		internal override void Apply(string name, string value)
 		{
 			if (name == "src")

@@ -14,8 +14,6 @@ namespace Cirrious.CrossCore
 	{
 		private static MvxSimpleIoCContainer _container = new MvxSimpleIoCContainer();
 
-		public static MvxSimpleIoCContainer IocProvider { get { return _container; } }
-
 		public static void RegisterSingleton<TInterface>(TInterface instance) where TInterface : class
 		{
 			_container.RegisterSingleton(typeof(TInterface), instance);
