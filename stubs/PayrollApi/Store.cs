@@ -121,6 +121,8 @@ namespace PayrollApi
 				throw new ApiError(401, "Invalid username or password.");
 			}
 			_failures[u.Username] = 0;
+			foreach (var pin in _pins.Where(kv => kv.Key.StartsWith(u.Username.ToLowerInvariant() + "|")))
+				pin.Value.Fails = 0;
 			return Session(u);
 		}
 
@@ -131,13 +133,11 @@ namespace PayrollApi
 			var key = (name ?? "").ToLowerInvariant() + "|" + device;
 			if (u == null || !_pins.TryGetValue(key, out var p))
 				throw new ApiError(401, "PIN is not set up on this device.");
-			if (p.Value != pin)
+			// The third wrong PIN in a row locks the PIN, kept, until the user's next password login.
+			if (p.Fails >= 3 || p.Value != pin)
 			{
 				if (++p.Fails >= 3)
-				{
-					_pins.Remove(key);
 					throw new ApiError(403, "Login attempt exceeded, please log in with your password.");
-				}
 				throw new ApiError(401, "Incorrect PIN, please try again.");
 			}
 			p.Fails = 0;

@@ -147,6 +147,10 @@ namespace NetPayMobile.Tests
 				}
 				Assert.Contains("\"You have exceeded the maximum number of PIN attempts. Please enter your password.\"", Keys(app, "1111"));
 				Assert.Contains("== LoginActivity", app.Device.Click("OkButton"));
+
+				Assert.Contains("== PayGroupsActivity", app.LogIn("alice"));
+				Assert.Contains("== PinLoginActivity", app.Restart());
+				Assert.Contains("== PayGroupsActivity", Keys(app, "2468"));
 			}
 		}
 

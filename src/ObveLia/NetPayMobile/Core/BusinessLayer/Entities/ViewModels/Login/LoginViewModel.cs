@@ -97,7 +97,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.Login
 														// Only the lockout error gets its own alert here;
 														// other errors are left to
 														// IsResponseOkAndHandleError.
-														if (result.Data?.Error?.ToLower().Contains("login attempt exceeded") == true)
+														if (result.Data != null && result.Data.Error != null && result.Data.Error.ToLower().Contains("login attempt exceeded"))
 														{
 															await ShowAlertAsync(result.Data.Error);
 														}

@@ -37,7 +37,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.Pin
 				{
 					// After too many PIN attempts the user is sent to password entry instead of
 					// trying again.
-					if (result.Data.Error.ToLower().Contains("login attempt exceeded"))
+					if (result.Data != null && result.Data.Error != null && result.Data.Error.ToLower().Contains("login attempt exceeded"))
 					{
 						await ShowAlertAsync("You have exceeded the maximum number of PIN attempts. Please enter your password.");
 						RequestNavigation(NavForgotPin);
