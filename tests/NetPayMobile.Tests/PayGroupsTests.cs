@@ -102,12 +102,22 @@ namespace NetPayMobile.Tests
 				screen = d.Pick("0");
 				Assert.Contains("[label_pay_type] TextView \"All pays\"", screen);
 				Assert.Contains("[number_of_pays_container] LinearLayout\n", screen.Replace("\r", ""));
+				d.Click("pay_type_selection_container");
+				Assert.Contains("[label_pay_type] TextView \"Manual pays only\"", d.Pick("1"));
 				Assert.Contains("date picker \"Select Direct Credit Date\" 2026-12-16", d.Menu("edit_dc_date_button"));
 				Assert.Contains("[textview_dc_date] TextView \"Thu, 17 Dec 2026\"", d.Pick("2026-12-17"));
 				Assert.Contains("[Message] TextView \"Pay run processed and authorised.\"", d.Click("button_go"));
 				Assert.Contains("PayGroupsActivity", d.Click("OkButton"));
 
-				// Both runs went with the chosen date: they are authorised now and keep it.
+				// The manual run went with the chosen date; the normal pays go next, with all pays.
+				screen = d.Url(Launch("launchProcessAndAuthorise", 1001, "2026-12-13T00:00:00"));
+				Assert.Contains("[label_pay_type] TextView \"All pays\"", screen);
+				Assert.Contains("[imageview_manual_pay] ImageView drawable/manualpaystatus2", screen);
+				Assert.Contains("[Message] TextView \"Pay run processed and authorised.\"", d.Click("button_go"));
+				d.Click("OkButton");
+				Assert.Matches("\"PayGroupId\":\"1001\"[^}]*\"NormalPayRunStatus\":2,\"ManualPayRunStatus\":2", d.Url(Page + "?getPayGroups"));
+
+				// Both runs are authorised now and keep the chosen date.
 				screen = d.Url(Launch("launchProcessAndAuthorise", 1001, "2026-12-13T00:00:00"));
 				Assert.Contains("[textview_dc_date] TextView \"Thu, 17 Dec 2026\"", screen);
 				Assert.Contains("[imageview_normal_pay] ImageView drawable/normalpaystatus2", screen);
@@ -205,7 +215,7 @@ namespace NetPayMobile.Tests
 			vm.PayRun = Run(1, 0, 0, 0, blank, "2026-12-15T00:00:00");
 			Assert.Equal("False,False,False,True", Flags());
 			vm.PayRun = Run(0, 2, 1, 1, blank, "2026-12-15T00:00:00");
-			Assert.Equal("False,False,True,False", Flags());
+			Assert.Equal("False,False,False,False", Flags());
 			vm.PayRun = Run(2, 0, 1, 0, blank, "2026-12-15T00:00:00");
 			Assert.Equal("False,False,False,False", Flags());
 

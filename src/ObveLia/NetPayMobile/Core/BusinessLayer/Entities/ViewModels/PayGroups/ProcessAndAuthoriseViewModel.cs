@@ -114,10 +114,11 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups
 				PayRun.NormalPayRunStatus == (int)PayRunStatus.NotProcessed &&
 				(PayRun.NoOfManualPaysDc > 0 || PayRun.NoOfManualPaysNonDc > 0);
 
-			// Manual pay is on by default only when manual pays exist and the normal run is not
-			// yet processed.
+			// Manual pay is on by default only when manual pays exist and neither run is
+			// processed yet.
 			IsManualPay = (PayRun.NoOfManualPaysDc > 0 || PayRun.NoOfManualPaysNonDc > 0) &&
-				PayRun.NormalPayRunStatus == (int)PayRunStatus.NotProcessed;
+				PayRun.NormalPayRunStatus == (int)PayRunStatus.NotProcessed &&
+				PayRun.ManualPayRunStatus == (int)PayRunStatus.NotProcessed;
 
 			IsManualPayHidden = PayRun.NoOfManualPaysDc == 0 && PayRun.NoOfManualPaysNonDc == 0;
 
