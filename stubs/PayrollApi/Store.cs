@@ -492,7 +492,9 @@ namespace PayrollApi
 				throw new ApiError(404, "Pay packet not found.");
 			Writable(p);
 			var c = Calc(e, b.LeaveCode, Date(b.FromDate, "from date"), Date(b.ToDate, "to date"), null);
-			var hours = b.Hours > 0 ? b.Hours.Value : b.Days > 0 ? b.Days.Value * e.HoursPerDay : c.Hours.Value;
+			// In weeks mode the screen hides the hours of an employee whose leave is in days: the days sent price it.
+			var byDays = Weekly(u, b.LeaveCode) && Unit(e, b.LeaveCode) == "Days";
+			var hours = b.Hours > 0 && !byDays ? b.Hours.Value : b.Days > 0 ? b.Days.Value * e.HoursPerDay : c.Hours.Value;
 			var rate = b.Rate > 0 ? (Weekly(u, b.LeaveCode) && Hpw(e) > 0 ? Math.Round(b.Rate.Value / Hpw(e), 4) : b.Rate.Value) : c.Rate.Value;
 			(l.LeaveCode, l.FromDate, l.ToDate, l.Hours, l.Rate) = (b.LeaveCode, c.FromDate, c.ToDate, hours, rate);
 			l.Days = b.Days > 0 ? b.Days : e.HoursPerDay == 0 ? 0 : R2(hours / e.HoursPerDay);

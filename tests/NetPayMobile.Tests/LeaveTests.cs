@@ -249,6 +249,15 @@ namespace NetPayMobile.Tests
 				Assert.Contains("[amountValue] TextView \"$600.00\"", s);
 				Assert.Contains("\"Annual Leave\"  [leaveBalanceValue] \"52.00 Hours (1.30 Weeks)\"", s);
 				Assert.Contains("child 1/2: [EmployeePayDetailsChildView_TitleTextView] \"Annual Leave\"  [EmployeePayDetailsChildView_AmountTextView] \"$600.00\"", d.Menu("selectDone"));
+
+				// Chloe Davis is paid by days: the hours are hidden, and the days typed price the line.
+				d.Back();
+				d.Item("PaymentSummaryListView", 2);
+				d.Group("expandableListView", 2);
+				Pick(d, "typeHolder", "0");
+				Dates(d, "2026-12-07", "2026-12-08");
+				Assert.Contains("[amountValue] TextView \"$230.77\"", d.Type("daysValue", "1"));
+				Assert.Contains("child 1/1: [EmployeePayDetailsChildView_TitleTextView] \"Annual Leave\"  [EmployeePayDetailsChildView_AmountTextView] \"$230.77\"", d.Menu("selectDone"));
 			}
 		}
 
@@ -294,6 +303,7 @@ namespace NetPayMobile.Tests
 				vm.HoursStr = "4";
 				Assert.Equal(12m, vm.LeaveBalances["Lieu"].Balance);
 				vm.SelectedLeaveTypeName = "Annual Leave Cash Up";
+				Assert.Equal(8m, vm.LeaveBalances["Lieu"].Balance);
 				vm.HoursStr = "8";
 				Assert.Equal(32m, vm.LeaveBalances["Annual Leave"].Balance);
 
@@ -309,6 +319,8 @@ namespace NetPayMobile.Tests
 				vm.HoursStr = "4";
 				Assert.Equal(12m, vm.LeaveBalances["Lieu"].Balances[0]);
 				Assert.Equal("$4,000.00", vm.Amount);
+				vm.SelectedLeaveTypeName = "Sick Leave";
+				Assert.Equal(new decimal?[] { 8m, null, null }, vm.LeaveBalances["Lieu"].Balances);
 			}
 			finally
 			{

@@ -174,13 +174,18 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
             {
                 if (_selectedLeaveTypeName != value)
                 {
-                    // Before switching type, the outgoing category's Balance is reset to its
-                    // baseline, so the old category does not keep showing the amounts entered
-                    // under it.
+                    // Before switching type, the outgoing category's Balance (and, in weeks mode,
+                    // Balances) is reset to its baseline, so the old category does not keep
+                    // showing the amounts entered under it.
+                    var outgoingLeaveCategoryKey = ResolveLeaveTypeName();
                     if (SelectedLeaveTypeName != null && LeaveBalances != null &&
-                        LeaveBalances.ContainsKey(SelectedLeaveTypeName))
+                        LeaveBalances.ContainsKey(outgoingLeaveCategoryKey))
                     {
-                        LeaveBalances[SelectedLeaveTypeName].Balance = LeaveBalances[SelectedLeaveTypeName].TempBalance;
+                        LeaveBalances[outgoingLeaveCategoryKey].Balance = LeaveBalances[outgoingLeaveCategoryKey].TempBalance;
+                        if (GlobalFlags.UseLeaveInWeeks)
+                        {
+                            LeaveBalances[outgoingLeaveCategoryKey].Balances = new List<decimal?>(LeaveBalances[outgoingLeaveCategoryKey].TempBalances);
+                        }
                         RaisePropertyChanged(() => LeaveBalances);
                     }
                     // The previous name is kept so GetLeaveDetails can switch back to it if the
