@@ -214,7 +214,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.DcDate
 
             else if (navigationName == "LeaveDeatils")
             {
-                NavigateToEmployeePayDetails(parameter as bool?); // Takes in EditedLeaveItem
+                NavigateToEmployeePayDetails(parameter as bool?); // Takes in whether the leave group opens expanded
             }
 
         }
