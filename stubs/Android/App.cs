@@ -29,7 +29,6 @@ namespace Android.App
 
 	public enum ActionBarNavigationMode
 	{
-		Standard = 0,
 		Tabs = 2
 	}
 
@@ -193,11 +192,6 @@ namespace Android.App
 				}
 				return;
 			}
-			if (top.OpenContextMenu != null)
-			{
-				top.OpenContextMenu = null;
-				return;
-			}
 			top.OnBackPressed();
 		}
 
@@ -260,9 +254,6 @@ namespace Android.App
 		/// <summary>Stub-only: the options menu as last built (null before).</summary>
 		public IMenu OptionsMenu { get; private set; }
 
-		/// <summary>Stub-only: the context menu open after a long press (null when none).</summary>
-		public IContextMenu OpenContextMenu { get; set; }
-
 		internal bool MenuInvalid;
 
 		internal ActivityAttribute Attribute => GetType().GetCustomAttribute<ActivityAttribute>(false);
@@ -276,16 +267,9 @@ namespace Android.App
 
 		public FragmentManager FragmentManager => _fragmentManager ?? (_fragmentManager = new FragmentManager(this));
 
-		public Window Window { get; } = new Window();
-
 		public virtual void SetContentView(int layoutResID)
 		{
 			ContentView = LayoutInflater.Inflate(layoutResID, null);
-		}
-
-		public virtual void SetContentView(View view)
-		{
-			ContentView = view;
 		}
 
 		public View FindViewById(int id) => ContentView?.FindViewById(id);
@@ -304,19 +288,7 @@ namespace Android.App
 		{
 		}
 
-		protected virtual void OnStart()
-		{
-		}
-
 		protected virtual void OnResume()
-		{
-		}
-
-		protected virtual void OnPause()
-		{
-		}
-
-		protected virtual void OnStop()
 		{
 		}
 
@@ -339,7 +311,6 @@ namespace Android.App
 		internal void PerformStart()
 		{
 			IsStarted = true;
-			OnStart();
 		}
 
 		internal void PerformResume()
@@ -356,13 +327,11 @@ namespace Android.App
 		internal void PerformPause()
 		{
 			IsResumed = false;
-			OnPause();
 		}
 
 		internal void PerformStop()
 		{
 			IsStarted = false;
-			OnStop();
 		}
 
 		internal void PerformDestroy()
@@ -398,8 +367,6 @@ namespace Android.App
 		{
 		}
 
-		public virtual bool OnContextItemSelected(IMenuItem item) => false;
-
 		/// <summary>Stub-only: a tap on an options menu item (Android.Resource.Id.Home for the home/up button).</summary>
 		public bool PerformOptionsItem(int itemId)
 		{
@@ -411,24 +378,10 @@ namespace Android.App
 			return OnOptionsItemSelected(item);
 		}
 
-		/// <summary>Stub-only: a tap on an item of the open context menu, which then closes.</summary>
-		public bool PerformContextItem(int itemId)
-		{
-			var item = OpenContextMenu?.FindItem(itemId);
-			if (item == null || !item.IsVisible || !item.IsEnabled)
-			{
-				throw new InvalidOperationException("no enabled context menu item " + (ResourceTable.Name(itemId) ?? itemId.ToString()));
-			}
-			OpenContextMenu = null;
-			return OnContextItemSelected(item);
-		}
-
-		/// <summary>Stub-only: the context menu of a long-pressed view, opened when it has items.</summary>
+		/// <summary>Stub-only: a long-pressed view asks its activity for its context menu (the app adds no item, so none opens).</summary>
 		internal void ShowContextMenu(View v, IContextMenuContextMenuInfo info)
 		{
-			var menu = new Menu(this);
-			OnCreateContextMenu(menu, v, info);
-			OpenContextMenu = menu.Size() > 0 ? menu : null;
+			OnCreateContextMenu(new Menu(this), v, info);
 		}
 	}
 
@@ -451,14 +404,6 @@ namespace Android.App
 		{
 		}
 
-		public virtual void OnStart()
-		{
-		}
-
-		public virtual void OnResume()
-		{
-		}
-
 		internal virtual void Create()
 		{
 			OnCreate(null);
@@ -474,8 +419,6 @@ namespace Android.App
 				container.AddView(View);
 			}
 			OnActivityCreated(null);
-			OnStart();
-			OnResume();
 		}
 
 		internal void DestroyView()
@@ -605,9 +548,7 @@ namespace Android.App
 				Dialog.SetContentView(View);
 			}
 			OnActivityCreated(null);
-			OnStart();
 			Dialog.Show();
-			OnResume();
 		}
 
 		internal void Gone()

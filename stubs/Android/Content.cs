@@ -114,14 +114,10 @@ namespace Android.Content
 		public bool GetBooleanExtra(string name, bool defaultValue) => _extras.TryGetValue(name, out var v) && v is bool b ? b : defaultValue;
 
 		public IParcelable GetParcelableExtra(string name) => _extras.TryGetValue(name, out var v) ? v as IParcelable : null;
-
-		/// <summary>Stub-only: every extra by name.</summary>
-		public IReadOnlyDictionary<string, object> Extras => _extras;
 	}
 
 	public interface ISharedPreferences
 	{
-		IDictionary<string, object> All { get; }
 		string GetString(string key, string defValue);
 		ISharedPreferencesEditor Edit();
 	}
@@ -132,7 +128,6 @@ namespace Android.Content
 		ISharedPreferencesEditor Remove(string key);
 		ISharedPreferencesEditor Clear();
 		bool Commit();
-		void Apply();
 	}
 
 	/// <summary>A preferences file kept as JSON in the device's data folder (shared_prefs/name.json).</summary>
@@ -175,17 +170,6 @@ namespace Android.Content
 					_open[file] = prefs = new SharedPreferences(file);
 				}
 				return prefs;
-			}
-		}
-
-		public IDictionary<string, object> All
-		{
-			get
-			{
-				lock (_values)
-				{
-					return new Dictionary<string, object>(_values);
-				}
 			}
 		}
 
@@ -263,8 +247,6 @@ namespace Android.Content
 				_prefs.Write(_changes, _removed, _clear);
 				return true;
 			}
-
-			public void Apply() => Commit();
 		}
 	}
 }
@@ -273,13 +255,7 @@ namespace Android.Content.PM
 {
 	public enum ScreenOrientation
 	{
-		Unspecified = -1,
-		Landscape = 0,
-		Portrait = 1,
-		User = 2,
-		Behind = 3,
-		Sensor = 4,
-		Nosensor = 5
+		Portrait = 1
 	}
 }
 
@@ -358,7 +334,7 @@ namespace Android.Content.Res
 						var tag = e.Name.LocalName == "item" ? (string)e.Attribute("type") : e.Name.LocalName;
 						if (name != null && tag != null)
 						{
-							values[(tag.EndsWith("array") ? "array" : tag) + "/" + name] = e;
+							values[tag + "/" + name] = e;
 						}
 					}
 				}
@@ -380,10 +356,6 @@ namespace Android.Content.Res
 		{
 			Load();
 			var parts = kindAndName.Split('/');
-			if (parts.Length == 2 && parts[0] == "dimen")
-			{
-				parts[0] = "dimension";
-			}
 			return parts.Length == 2 && _byName.TryGetValue(parts[0] + "/" + parts[1].Replace('.', '_'), out var id) ? id : 0;
 		}
 
@@ -416,10 +388,6 @@ namespace Android.Content.Res
 		{
 			var name = Name(id);
 			var e = name == null ? null : Value(kind, name.Substring(name.IndexOf('/') + 1));
-			if (e == null && name != null && kind == "style")
-			{
-				e = Value(kind, name.Substring(name.IndexOf('/') + 1).Replace('_', '.'));
-			}
 			if (e == null)
 			{
 				throw new Resources.NotFoundException("String resource ID #0x" + id.ToString("x") + (name == null ? "" : " (" + name + ")"));
@@ -427,14 +395,14 @@ namespace Android.Content.Res
 			return e;
 		}
 
-		/// <summary>Resolves "@string/x" (and @color, @dimen) references in an attribute value; other text is returned unescaped.</summary>
+		/// <summary>Resolves "@string/x" (and @color) references in an attribute value; other text is returned unescaped.</summary>
 		public static string Resolve(string value)
 		{
 			if (value == null)
 			{
 				return null;
 			}
-			var m = Regex.Match(value, "^@(?:android:)?(string|color|dimen|integer|bool)/(.+)$");
+			var m = Regex.Match(value, "^@(string|color)/(.+)$");
 			if (m.Success)
 			{
 				var e = Value(m.Groups[1].Value, m.Groups[2].Value);

@@ -27,14 +27,14 @@ namespace Android.Gms.Analytics
 
 		public void SetScreenName(string screenName) => _screenName = screenName;
 
-		public void Send(IDictionary<string, string> hit) => ActivityThread.Hits.Add(_trackingId + " " + (hit != null && hit.TryGetValue("&cd", out var name) ? name : _screenName));
+		public void Send(IDictionary<string, string> hit) => ActivityThread.Hits.Add(_trackingId + " " + _screenName);
 	}
 
 	public static class HitBuilders
 	{
 		public class ScreenViewBuilder : Java.Lang.Object
 		{
-			public IDictionary<string, string> Build() => new Dictionary<string, string> { ["&t"] = "screenview" };
+			public IDictionary<string, string> Build() => new Dictionary<string, string>();
 		}
 	}
 }

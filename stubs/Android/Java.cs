@@ -10,11 +10,7 @@ namespace Java.Lang
 {
 	public class Object : IDisposable
 	{
-		public IntPtr Handle => IntPtr.Zero;
-
 		public static implicit operator Object(string s) => s == null ? null : new JavaString(s);
-
-		public static explicit operator string(Object o) => o?.ToString();
 
 		public virtual void Dispose()
 		{
@@ -32,10 +28,6 @@ namespace Java.Lang
 		}
 
 		public override string ToString() => _value;
-
-		public override bool Equals(object obj) => obj is JavaString s ? s._value == _value : obj as string == _value;
-
-		public override int GetHashCode() => _value.GetHashCode();
 	}
 
 	public class Exception : System.Exception
@@ -196,30 +188,6 @@ namespace Android.OS
 
 		public override void Post(SendOrPostCallback d, object state) => _looper.Post(() => d(state));
 
-		public override void Send(SendOrPostCallback d, object state)
-		{
-			if (_looper.IsCurrentThread)
-			{
-				d(state);
-				return;
-			}
-			using (var done = new ManualResetEventSlim())
-			{
-				_looper.Post(() =>
-				{
-					try
-					{
-						d(state);
-					}
-					finally
-					{
-						done.Set();
-					}
-				});
-				done.Wait();
-			}
-		}
-
 		public override void OperationStarted() => Interlocked.Increment(ref _looper.PendingOperations);
 
 		public override void OperationCompleted() => Interlocked.Decrement(ref _looper.PendingOperations);
@@ -233,8 +201,6 @@ namespace Android.Util
 {
 	public enum ComplexUnitType
 	{
-		Px = 0,
-		Dip = 1,
 		Sp = 2
 	}
 
@@ -248,53 +214,15 @@ namespace Android.Text
 		ClassText = 1,
 		ClassNumber = 2,
 		NumberFlagDecimal = 8192,
-		TextVariationPassword = 128,
-		NumberVariationPassword = 16
-	}
-
-	public interface IEditable
-	{
-		int Length();
-	}
-
-	internal sealed class Editable : Java.Lang.Object, IEditable
-	{
-		private readonly string _text;
-
-		public Editable(string text)
-		{
-			_text = text ?? "";
-		}
-
-		public int Length() => _text.Length;
-
-		public override string ToString() => _text;
+		TextVariationPassword = 128
 	}
 
 	public class TextChangedEventArgs : EventArgs
 	{
-		public TextChangedEventArgs(IEnumerable<char> text, int start, int before, int after)
-		{
-			Text = text;
-			Start = start;
-			BeforeCount = before;
-			AfterCount = after;
-		}
-
-		public IEnumerable<char> Text { get; }
-		public int Start { get; }
-		public int BeforeCount { get; }
-		public int AfterCount { get; }
 	}
 
 	public class AfterTextChangedEventArgs : EventArgs
 	{
-		public AfterTextChangedEventArgs(IEditable editable)
-		{
-			Editable = editable;
-		}
-
-		public IEditable Editable { get; }
 	}
 }
 

@@ -3,7 +3,6 @@
 // their events when the device touches them; nothing is drawn.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
@@ -35,11 +34,7 @@ namespace Android.Views
 	[Flags]
 	public enum GravityFlags
 	{
-		NoGravity = 0,
-		Left = 3,
-		Right = 5,
-		Start = 8388611,
-		End = 8388613
+		Left = 3
 	}
 
 	public enum WindowFeatures
@@ -122,14 +117,10 @@ namespace Android.Views
 
 		public Drawable Background { get; set; }
 
-		/// <summary>Stub-only: the colour of a colour background, as an ARGB int (null when none).</summary>
-		public int? BackgroundColor => (Background as ColorDrawable)?.Color.ToArgb();
-
 		internal Activity ContextMenuOwner;
 		internal IOnTouchListener TouchListener;
 
 		public event EventHandler Click;
-		public event EventHandler<LongClickEventArgs> LongClick;
 
 		public bool IsShown
 		{
@@ -178,19 +169,9 @@ namespace Android.Views
 			return handler != null;
 		}
 
-		/// <summary>A long press: LongClick when handled, else the context menu when registered.</summary>
+		/// <summary>A long press: the context menu when registered.</summary>
 		public virtual bool PerformLongClick()
 		{
-			var handler = LongClick;
-			if (handler != null)
-			{
-				var args = new LongClickEventArgs(true);
-				handler(this, args);
-				if (args.Handled)
-				{
-					return true;
-				}
-			}
 			if (ContextMenuOwner != null)
 			{
 				ContextMenuOwner.ShowContextMenu(this, null);
@@ -216,41 +197,12 @@ namespace Android.Views
 				case "enabled":
 					Enabled = value != "false";
 					break;
-				case "alpha":
-					Alpha = float.Parse(ResourceTable.Resolve(value), CultureInfo.InvariantCulture);
-					break;
-				case "tag":
-					Tag = ResourceTable.Resolve(value);
-					break;
-				case "focusableInTouchMode":
-					FocusableInTouchMode = value != "false";
-					break;
-				case "background":
-					if (value.StartsWith("@drawable/") || value.StartsWith("@mipmap/"))
-					{
-						Background = new Drawable { ResourceId = ResourceTable.Id(value.Substring(1)) };
-					}
-					else if (value.StartsWith("#") || value.StartsWith("@color/"))
-					{
-						Background = new ColorDrawable(new Android.Graphics.Color(ResourceTable.ParseColor(value)));
-					}
-					break;
 			}
 		}
 
 		public interface IOnTouchListener
 		{
 			bool OnTouch(View v, MotionEvent e);
-		}
-
-		public class LongClickEventArgs : EventArgs
-		{
-			public LongClickEventArgs(bool handled)
-			{
-				Handled = handled;
-			}
-
-			public bool Handled { get; set; }
 		}
 	}
 
@@ -361,11 +313,6 @@ namespace Android.Views
 
 		internal static int ParseId(string value)
 		{
-			if (value.StartsWith("@android:id/"))
-			{
-				var field = typeof(Android.Resource.Id).GetFields().FirstOrDefault(f => string.Equals(f.Name, value.Substring(12), StringComparison.OrdinalIgnoreCase));
-				return field == null ? 0 : (int)field.GetValue(null);
-			}
 			var at = value.IndexOf("id/", StringComparison.Ordinal);
 			return at < 0 ? 0 : ResourceTable.Id(value.Substring(at));
 		}
@@ -386,18 +333,7 @@ namespace Android.Views
 		private View Build(XElement element)
 		{
 			var tag = element.Name.LocalName;
-			if (tag == "include")
-			{
-				var layout = (string)element.Attribute("layout");
-				var included = Build(XDocument.Load(ResourceTable.File(ResourceTable.Id(layout.TrimStart('@')), "layout")).Root);
-				foreach (var a in element.Attributes().Where(a => a.Name.LocalName != "layout"))
-				{
-					included.LayoutAttributes[a.Name.LocalName] = a.Value;
-					included.Apply(a.Name.LocalName, a.Value);
-				}
-				return included;
-			}
-			var type = TypeOf(tag) ?? (element.HasElements || tag == "merge" ? typeof(Android.Widget.LinearLayout) : typeof(View));
+			var type = TypeOf(tag) ?? (element.HasElements ? typeof(Android.Widget.LinearLayout) : typeof(View));
 			var view = (View)Activator.CreateInstance(type, _context);
 			foreach (var a in element.Attributes().Where(a => !a.IsNamespaceDeclaration))
 			{

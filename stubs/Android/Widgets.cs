@@ -18,7 +18,6 @@ namespace Android.Widget
 {
 	public enum ToastLength
 	{
-		Short = 0,
 		Long = 1
 	}
 
@@ -46,9 +45,7 @@ namespace Android.Widget
 
 		public enum BufferType
 		{
-			Normal = 0,
-			Spannable = 1,
-			Editable = 2
+			Normal = 0
 		}
 
 		public event EventHandler<TextChangedEventArgs> TextChanged;
@@ -60,20 +57,11 @@ namespace Android.Widget
 			get => _text;
 			set
 			{
-				var old = _text;
-				value = value ?? "";
-				_text = value;
-				OnTextSet();
-				TextChanged?.Invoke(this, new TextChangedEventArgs(value, 0, old.Length, value.Length));
-				AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(new Editable(value)));
+				_text = value ?? "";
+				TextChanged?.Invoke(this, new TextChangedEventArgs());
+				AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs());
 			}
 		}
-
-		internal virtual void OnTextSet()
-		{
-		}
-
-		public string Hint { get; set; }
 
 		public InputTypes InputType { get; set; } = InputTypes.ClassText;
 
@@ -100,15 +88,6 @@ namespace Android.Widget
 				case "text":
 					_text = ResourceTable.Resolve(value) ?? "";
 					break;
-				case "hint":
-					Hint = ResourceTable.Resolve(value);
-					break;
-				case "textColor":
-					if (value.StartsWith("#") || value.StartsWith("@color/"))
-					{
-						CurrentTextColor = ResourceTable.ParseColor(value);
-					}
-					break;
 				case "inputType":
 					InputType = value.Contains("number") ? InputTypes.ClassNumber : value.Contains("Password") ? InputTypes.ClassText | InputTypes.TextVariationPassword : InputTypes.ClassText;
 					break;
@@ -125,18 +104,13 @@ namespace Android.Widget
 		{
 		}
 
-		public int SelectionStart { get; private set; }
-
 		public void SetSelection(int index)
 		{
 			if (index < 0 || index > Text.Length)
 			{
 				throw new IndexOutOfRangeException("setSelection(" + index + ") out of bounds");
 			}
-			SelectionStart = index;
 		}
-
-		internal override void OnTextSet() => SelectionStart = Math.Min(SelectionStart, Text.Length);
 	}
 
 	public class Button : TextView
@@ -164,7 +138,7 @@ namespace Android.Widget
 				if (_checked != value)
 				{
 					_checked = value;
-					CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+					CheckedChange?.Invoke(this, new CheckedChangeEventArgs());
 				}
 			}
 		}
@@ -179,26 +153,8 @@ namespace Android.Widget
 			return true;
 		}
 
-		internal override void Apply(string name, string value)
-		{
-			if (name == "checked")
-			{
-				_checked = value == "true";
-			}
-			else
-			{
-				base.Apply(name, value);
-			}
-		}
-
 		public class CheckedChangeEventArgs : EventArgs
 		{
-			public CheckedChangeEventArgs(bool isChecked)
-			{
-				IsChecked = isChecked;
-			}
-
-			public bool IsChecked { get; }
 		}
 	}
 
@@ -226,18 +182,6 @@ namespace Android.Widget
 		public int ImageResource { get; private set; }
 
 		public void SetImageResource(int resId) => ImageResource = resId;
-
-		internal override void Apply(string name, string value)
-		{
-			if (name == "src")
-			{
-				ImageResource = ResourceTable.Id(value.TrimStart('@'));
-			}
-			else
-			{
-				base.Apply(name, value);
-			}
-		}
 	}
 
 	public class LinearLayout : ViewGroup
@@ -250,13 +194,6 @@ namespace Android.Widget
 	public class FrameLayout : ViewGroup
 	{
 		public FrameLayout(Context context) : base(context)
-		{
-		}
-	}
-
-	public class RelativeLayout : ViewGroup
-	{
-		public RelativeLayout(Context context) : base(context)
 		{
 		}
 	}
@@ -302,8 +239,6 @@ namespace Android.Widget
 
 	public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
 	{
-		internal event Action Changed;
-
 		public abstract int Count { get; }
 
 		public abstract Java.Lang.Object GetItem(int position);
@@ -311,8 +246,6 @@ namespace Android.Widget
 		public abstract long GetItemId(int position);
 
 		public abstract View GetView(int position, View convertView, ViewGroup parent);
-
-		public virtual void NotifyDataSetChanged() => Changed?.Invoke();
 	}
 
 	public abstract class BaseAdapter<T> : BaseAdapter
@@ -338,8 +271,6 @@ namespace Android.Widget
 
 	public abstract class BaseExpandableListAdapter : Java.Lang.Object, IExpandableListAdapter
 	{
-		internal event Action Changed;
-
 		public abstract int GroupCount { get; }
 		public abstract int GetChildrenCount(int groupPosition);
 		public abstract Java.Lang.Object GetGroup(int groupPosition);
@@ -350,8 +281,6 @@ namespace Android.Widget
 		public abstract View GetGroupView(int groupPosition, bool isExpanded, View convertView, ViewGroup parent);
 		public abstract View GetChildView(int groupPosition, int childPosition, bool isLastChild, View convertView, ViewGroup parent);
 		public abstract bool IsChildSelectable(int groupPosition, int childPosition);
-
-		public virtual void NotifyDataSetChanged() => Changed?.Invoke();
 	}
 
 	public class AdapterView : ViewGroup
@@ -371,7 +300,7 @@ namespace Android.Widget
 		public bool PerformItemClick(View view, int position, long id)
 		{
 			var handler = ItemClick;
-			handler?.Invoke(this, new ItemClickEventArgs(this, view, position, id));
+			handler?.Invoke(this, new ItemClickEventArgs(position));
 			return handler != null;
 		}
 
@@ -410,18 +339,12 @@ namespace Android.Widget
 
 		public class ItemClickEventArgs : EventArgs
 		{
-			public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+			public ItemClickEventArgs(int position)
 			{
-				Parent = parent;
-				View = view;
 				Position = position;
-				Id = id;
 			}
 
-			public AdapterView Parent { get; }
-			public View View { get; }
 			public int Position { get; }
-			public long Id { get; }
 		}
 
 	}
@@ -475,15 +398,7 @@ namespace Android.Widget
 			get => _adapter;
 			set
 			{
-				if (_adapter is BaseAdapter old)
-				{
-					old.Changed -= InvalidateViews;
-				}
 				_adapter = value;
-				if (value is BaseAdapter now)
-				{
-					now.Changed += InvalidateViews;
-				}
 				Rows.Clear();
 				Dirty = true;
 			}
@@ -549,15 +464,7 @@ namespace Android.Widget
 
 		public void SetAdapter(IExpandableListAdapter adapter)
 		{
-			if (_adapter is BaseExpandableListAdapter old)
-			{
-				old.Changed -= InvalidateViews;
-			}
 			_adapter = adapter;
-			if (adapter is BaseExpandableListAdapter now)
-			{
-				now.Changed += InvalidateViews;
-			}
 			_views.Clear();
 			Dirty = true;
 		}
@@ -644,7 +551,7 @@ namespace Android.Widget
 				throw new ArgumentOutOfRangeException(nameof(groupPos), "no group " + groupPos);
 			}
 			var handler = GroupClick;
-			var args = new GroupClickEventArgs(handler != null, this, FlatRows[row].View, groupPos, _adapter.GetGroupId(groupPos));
+			var args = new GroupClickEventArgs(handler != null, groupPos);
 			handler?.Invoke(this, args);
 			if (!args.Handled && !CollapseGroup(groupPos))
 			{
@@ -660,45 +567,31 @@ namespace Android.Widget
 			{
 				throw new ArgumentOutOfRangeException(nameof(childPos), "no shown child " + groupPos + "/" + childPos);
 			}
-			ChildClick?.Invoke(this, new ChildClickEventArgs(true, this, FlatRows[row].View, groupPos, childPos, _adapter.GetChildId(groupPos, childPos)));
+			ChildClick?.Invoke(this, new ChildClickEventArgs(groupPos, childPos));
 		}
 
 		public class GroupClickEventArgs : EventArgs
 		{
-			public GroupClickEventArgs(bool handled, ExpandableListView parent, View clickedView, int groupPosition, long id)
+			public GroupClickEventArgs(bool handled, int groupPosition)
 			{
 				Handled = handled;
-				Parent = parent;
-				ClickedView = clickedView;
 				GroupPosition = groupPosition;
-				Id = id;
 			}
 
 			public bool Handled { get; set; }
-			public ExpandableListView Parent { get; }
-			public View ClickedView { get; }
 			public int GroupPosition { get; }
-			public long Id { get; }
 		}
 
 		public class ChildClickEventArgs : EventArgs
 		{
-			public ChildClickEventArgs(bool handled, ExpandableListView parent, View clickedView, int groupPosition, int childPosition, long id)
+			public ChildClickEventArgs(int groupPosition, int childPosition)
 			{
-				Handled = handled;
-				Parent = parent;
-				ClickedView = clickedView;
 				GroupPosition = groupPosition;
 				ChildPosition = childPosition;
-				Id = id;
 			}
 
-			public bool Handled { get; set; }
-			public ExpandableListView Parent { get; }
-			public View ClickedView { get; }
 			public int GroupPosition { get; }
 			public int ChildPosition { get; }
-			public long Id { get; }
 		}
 
 	}
@@ -732,8 +625,7 @@ namespace Android.Webkit
 		/// <summary>The page's URL (with its query), null before a page loads.</summary>
 		public string Url { get; private set; }
 
-		/// <summary>Stub-only: the page's text and the scripts run in it since it loaded.</summary>
-		public string PageSource { get; private set; }
+		/// <summary>Stub-only: the scripts run in the page since it loaded.</summary>
 		public List<string> Scripts { get; } = new List<string>();
 
 		public void SetWebViewClient(WebViewClient client) => WebViewClient = client;
@@ -749,14 +641,7 @@ namespace Android.Webkit
 			if (url.StartsWith(asset))
 			{
 				var path = url.Substring(asset.Length).Split('?', '#')[0];
-				using (var reader = new System.IO.StreamReader(Context.Assets.Open(Uri.UnescapeDataString(path))))
-				{
-					PageSource = reader.ReadToEnd();
-				}
-			}
-			else
-			{
-				PageSource = null;
+				Context.Assets.Open(Uri.UnescapeDataString(path)).Dispose();
 			}
 			Url = url;
 			Scripts.Clear();
@@ -797,14 +682,11 @@ namespace Android.Graphics
 		public int ToArgb() => _argb;
 
 		public static readonly Color White = new Color(unchecked((int)0xffffffff));
-
-		public override string ToString() => "#" + _argb.ToString("x8");
 	}
 
 	public enum TypefaceStyle
 	{
-		Normal = 0,
-		Bold = 1
+		Normal = 0
 	}
 
 	public class Typeface : Java.Lang.Object

@@ -47,11 +47,6 @@ namespace AndroidDevice
 
 		public Activity CurrentActivity => ActivityThread.Top;
 
-		public IReadOnlyList<string> Toasts => ActivityThread.Toasts;
-
-		/// <summary>Screen hits sent to the analytics tracker: "trackingId screenName".</summary>
-		public IReadOnlyList<string> Hits => ActivityThread.Hits;
-
 		/// <summary>Resets every static part (MvvmCross, the activity manager, the looper), points the app at apiUrl and starts its launcher.</summary>
 		public static Device Start(string apiUrl, string dataFolder = null, bool throwOnAppError = true)
 		{
@@ -163,7 +158,7 @@ namespace AndroidDevice
 			return Touch(() => bar.SelectTab(tab));
 		}
 
-		/// <summary>A tap on an options menu item by id name, "home" for the home/up button; with a context menu open, on its item.</summary>
+		/// <summary>A tap on an options menu item by id name, "home" for the home/up button.</summary>
 		public string Menu(string itemId)
 		{
 			var activity = CurrentActivity ?? throw new InvalidOperationException("no activity");
@@ -176,10 +171,6 @@ namespace AndroidDevice
 				return Touch(() => activity.PerformOptionsItem(Android.Resource.Id.Home));
 			}
 			var id = IdOf(itemId);
-			if (activity.OpenContextMenu != null)
-			{
-				return Touch(() => activity.PerformContextItem(id));
-			}
 			if (activity.OptionsMenu?.FindItem(id) == null)
 			{
 				throw new InvalidOperationException("no menu item " + itemId);
@@ -247,7 +238,7 @@ namespace AndroidDevice
 			return null;
 		}
 
-		private static bool WaitingOnUser() => TopDialog != null || ActivityThread.Top?.OpenContextMenu != null;
+		private static bool WaitingOnUser() => TopDialog != null;
 
 		/// <summary>What the phone shows now, with the toasts, hits and app errors since the last print.</summary>
 		public string Screen()
@@ -279,10 +270,6 @@ namespace AndroidDevice
 				if (items.Count > 0)
 				{
 					sb.AppendLine("menu: " + string.Join(" | ", items));
-				}
-				if (activity.OpenContextMenu != null)
-				{
-					sb.AppendLine("context menu: " + string.Join(" | ", MenuItems(activity.OpenContextMenu)));
 				}
 				foreach (var dialog in activity.Dialogs)
 				{
@@ -442,13 +429,9 @@ namespace AndroidDevice
 			var worth = id != "";
 			if (v is TextView text)
 			{
-				if (text.Text != "" || (text.Hint == null && !(v is CompoundButton)))
+				if (text.Text != "" || !(v is CompoundButton))
 				{
 					parts.Add("\"" + text.Text.Replace("\n", "\\n") + "\"");
-				}
-				if (text.Text == "" && text.Hint != null)
-				{
-					parts.Add("hint \"" + text.Hint + "\"");
 				}
 				worth |= text.Text != "";
 			}
