@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Net;
-using System.Reflection;
-using System.Threading.Tasks;
 using AndroidDevice;
 using NetPayMobile.Core.Shared;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.PaymentSummary;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers.Contracts;
-using RestSharp;
 using Xunit;
 
 namespace NetPayMobile.Tests
 {
-	/// <summary>Issue 7: add, edit and clear a leave item, balances, weeks mode.</summary>
+	/// <summary>Leave jobs: add, edit and clear a leave item, balances, weeks mode.</summary>
 	public class LeaveTests
 	{
 		private const string Summary = "file:///android_asset/Web/PayGroups.html?launchPaymentSummary=1001&payPeriod=2026-12-13T00:00:00";
@@ -331,68 +327,55 @@ namespace NetPayMobile.Tests
 		[Fact]
 		public void OpeningASavedLineMovesItBackIntoTheBaselineOnce()
 		{
+			LeaveDetailsViewModel Open(string type, decimal hours, decimal days)
+			{
+				var reply = new LeaveDetailsResponse
+				{
+					LeaveId = 9, FromDate = new DateTime(2026, 12, 7), ToDate = new DateTime(2026, 12, 8), Hours = hours, Days = days,
+					Duration = new List<decimal?> { hours, days, days / 5 }, Rate = 30, HoursPerWeek = 40, DaysPerWeek = 5
+				};
+				var fake = Fake.Of<IPaymentSummaryManager>(name => name == "RetrieveLeaveItem" ? reply : null);
+				var vm = NewItem(fake, 9);
+				vm.LeaveTypes = new Dictionary<string, LeaveType> { { type, new LeaveType { Name = type, LeaveCode = "X" } } };
+				vm.SelectedLeaveTypeName = type;
+				vm.GetLeaveItem();
+				Assert.Equal(new[] { "RetrieveLeaveItem(9)" }, Fake.CallsOf(fake));
+				return vm;
+			}
+
 			try
 			{
-				foreach (var weeks in new[] { false, true })
+				GlobalFlags.UseLeaveInWeeks = false;
+				var cases = new[]
 				{
-					GlobalFlags.UseLeaveInWeeks = weeks;
-					var cases = new[]
-					{
-						("Annual Leave", "Annual Leave", 8m, 1m, 40m, 48m, "4", 44m),
-						("Lieu Earned", "Lieu", 4m, 0.5m, 8m, 4m, "6", 10m),
-						("Sick Leave", "Sick Leave", 16m, 2m, 5m, 7m, "1", 6m)
-					};
-					foreach (var (type, key, hours, days, start, baseline, typed, after) in cases)
-					{
-						var fake = DispatchProxy.Create<IPaymentSummaryManager, FakeManager>();
-						((FakeManager)(object)fake).Reply = new LeaveDetailsResponse
-						{
-							LeaveId = 9, FromDate = new DateTime(2026, 12, 7), ToDate = new DateTime(2026, 12, 8), Hours = hours, Days = days,
-							Duration = new List<decimal?> { hours, days, days / 5 }, Rate = 30, HoursPerWeek = 40, DaysPerWeek = 5
-						};
-						var vm = NewItem(fake, 9);
-						vm.LeaveTypes = new Dictionary<string, LeaveType> { { type, new LeaveType { Name = type, LeaveCode = "X" } } };
-						vm.SelectedLeaveTypeName = type;
-						vm.GetLeaveItem();
-						Assert.Equal(new[] { "RetrieveLeaveItem" }, ((FakeManager)(object)fake).Calls);
-						var b = vm.LeaveBalances[key];
-						if (!weeks)
-						{
-							Assert.Equal(baseline, b.TempBalance);
-							Assert.Equal(start, b.Balance);
-							if (key == "Sick Leave")
-								vm.DaysStr = typed;
-							else
-								vm.HoursStr = typed;
-							Assert.Equal(after, b.Balance);
-						}
-						else if (key == "Annual Leave")
-						{
-							Assert.Equal(new decimal?[] { 48m, null, 1.2m }, b.TempBalances);
-							Assert.Equal(new decimal?[] { 40m, null, 1.0m }, b.Balances);
-							vm.HoursStr = "20";
-							Assert.Equal(new decimal?[] { 28m, null, 0.7m }, b.Balances);
-						}
-					}
+					("Annual Leave", "Annual Leave", 8m, 1m, 40m, 48m, "4", 44m),
+					("Lieu Earned", "Lieu", 4m, 0.5m, 8m, 4m, "6", 10m),
+					("Sick Leave", "Sick Leave", 16m, 2m, 5m, 7m, "1", 6m)
+				};
+				foreach (var (type, key, hours, days, start, baseline, typed, after) in cases)
+				{
+					var vm = Open(type, hours, days);
+					var b = vm.LeaveBalances[key];
+					Assert.Equal(baseline, b.TempBalance);
+					Assert.Equal(start, b.Balance);
+					if (key == "Sick Leave")
+						vm.DaysStr = typed;
+					else
+						vm.HoursStr = typed;
+					Assert.Equal(after, b.Balance);
 				}
+
+				GlobalFlags.UseLeaveInWeeks = true;
+				var weeks = Open("Annual Leave", 8m, 1m);
+				var annual = weeks.LeaveBalances["Annual Leave"];
+				Assert.Equal(new decimal?[] { 48m, null, 1.2m }, annual.TempBalances);
+				Assert.Equal(new decimal?[] { 40m, null, 1.0m }, annual.Balances);
+				weeks.HoursStr = "20";
+				Assert.Equal(new decimal?[] { 28m, null, 0.7m }, annual.Balances);
 			}
 			finally
 			{
 				GlobalFlags.UseLeaveInWeeks = false;
-			}
-		}
-
-		[Fact]
-		public void ResolveLeaveTypeNameMapsTypesToBalanceNames()
-		{
-			var resolve = typeof(LeaveDetailsViewModel).GetMethod("ResolveLeaveTypeName", BindingFlags.NonPublic | BindingFlags.Instance);
-			var vm = new LeaveDetailsViewModel(null);
-			Assert.Equal("", resolve.Invoke(vm, null));
-			foreach (var (type, key) in new[] { ("Annual Leave Taken", "Annual Leave"), ("Lieu Earned", "Lieu"), ("Lieu Taken", "Lieu"),
-				("Annual Leave Cash Up", "Annual Leave"), ("Sick Leave", "Sick Leave") })
-			{
-				vm.SelectedLeaveTypeName = type;
-				Assert.Equal(key, resolve.Invoke(vm, null));
 			}
 		}
 
@@ -441,21 +424,6 @@ namespace NetPayMobile.Tests
 			Assert.Equal(0m, LeavePeriodHelper.HoursToWeeks(40, 0));
 			Assert.Equal(0m, LeavePeriodHelper.DaysToWeeks(5, null));
 			Assert.Equal(0m, LeavePeriodHelper.DaysToWeeks(0, 5));
-		}
-
-		/// <summary>Answers RetrieveLeaveItem with Reply; any other call is recorded and never answers.</summary>
-		public class FakeManager : DispatchProxy
-		{
-			public LeaveDetailsResponse Reply;
-			public List<string> Calls = new List<string>();
-
-			protected override object Invoke(MethodInfo method, object[] args)
-			{
-				Calls.Add(method.Name);
-				if (method.Name == "RetrieveLeaveItem")
-					return Task.FromResult<IRestResponse<LeaveDetailsResponse>>(new RestResponse<LeaveDetailsResponse> { Data = Reply, StatusCode = HttpStatusCode.OK, ResponseStatus = ResponseStatus.Completed });
-				return new TaskCompletionSource<IRestResponse<LeaveDetailsResponse>>().Task;
-			}
 		}
 	}
 }

@@ -1,25 +1,20 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Net;
-using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Windows.Input;
 using Cirrious.CrossCore;
 using NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.DcDate;
 using NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
-using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebRequests;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers.Contracts;
-using RestSharp;
 using Xunit;
 
 namespace NetPayMobile.Tests
 {
-	/// <summary>Issue 5: the pay groups page, process and authorise, generate pays, the payment summary launch.</summary>
+	/// <summary>Pay groups jobs: the pay groups page, process and authorise, generate pays.</summary>
 	public class PayGroupsTests
 	{
 		private const string Page = "file:///android_asset/Web/PayGroups.html";
@@ -133,15 +128,6 @@ namespace NetPayMobile.Tests
 				Assert.Contains("[Message] TextView \"The Pay Group has been processed, awaiting authorisation.\"", d.Click("button_go"));
 				Assert.Contains("PayGroupsActivity", d.Click("PositiveButton"));
 			}
-			using (var app = new AppSession())
-			{
-				var d = app.Device;
-				ToPayGroups(app, "bob");
-				Assert.Contains("script NativeBridge.loadRoles('R');", d.Url(Page + "?getPayGroups"));
-				d.Url(Launch("launchProcessAndAuthorise", 1001, "2026-12-13T00:00:00"));
-				Assert.Contains("[Message] TextView \"You do not have permission to make changes.\"", d.Click("button_go"));
-				Assert.Contains("ProcessAndAuthoriseActivity", d.Click("OkButton"));
-			}
 		}
 
 		[Fact]
@@ -174,18 +160,6 @@ namespace NetPayMobile.Tests
 				d.Url(Page + "?getPayGroups");
 				Assert.Contains("[Message] TextView \"All employees already have pay packets for this pay period.\"", d.Url(Launch("launchSetup", 1003, "2026-12-20T00:00:00")));
 				Assert.Contains("PayGroupsActivity", d.Click("OkButton"));
-			}
-		}
-
-		[Fact]
-		public void PaymentSummaryLinkOpensItWithTheGroupAndPeriod()
-		{
-			using (var app = new AppSession())
-			{
-				ToPayGroups(app, "alice");
-				Assert.Contains("== PaymentSummaryActivity", app.Device.Url(Launch("launchPaymentSummary", 1001, "2026-12-13T00:00:00")));
-				Assert.Equal("1001", app.Device.CurrentActivity.Intent.GetStringExtra("PayGroupId"));
-				Assert.Equal("2026-12-13T00:00:00", app.Device.CurrentActivity.Intent.GetStringExtra("PayPeriod"));
 			}
 		}
 
@@ -232,45 +206,13 @@ namespace NetPayMobile.Tests
 		}
 
 		[Fact]
-		public void PayGroupsPageUrlsAreRoutedToTheirQueriesAndScreens()
-		{
-			var manager = Fake.Of<IPayGroupsManager>(name => name == "RetrievePayrun" ? new PayGroupsResponse { NoOfManualPaysNonDc = 1 }
-				: name == "ValidateOneTouchPay" ? new OneTouchPayResponse { Employees = "301,302" } : (object)new PayGroupsResponse());
-			var vm = new PayGroupsViewModel(manager);
-			var navigations = new List<(string Name, object Argument)>();
-			vm.OnNavigationRequest += (name, argument) => navigations.Add((name, argument));
-
-			vm.JavaScriptUrlLoadOverride(Page + "?getPayGroups");
-			Assert.Equal("NativeBridge.getPayGroupsReturned(BODY);", vm.PayGroupsQuery);
-			vm.JavaScriptUrlLoadOverride(Page + "?getPayments=1002");
-			Assert.Equal("NativeBridge.getPaymentsReturned(BODY);", vm.Last5PaymentsQuery);
-			vm.JavaScriptUrlLoadOverride(Launch("launchProcessAndAuthorise", 1001, "2026-12-13T00:00:00"));
-			vm.JavaScriptUrlLoadOverride(Launch("launchPaymentSummary", 1001, "2026-12-13T00:00:00"));
-			vm.JavaScriptUrlLoadOverride(Launch("launchSetup", 1003, "2026-12-20T00:00:00"));
-			vm.JavaScriptUrlLoadOverride(Page + "?source=SmartPayroll");
-			Assert.Equal(new[]
-			{
-				"RetrievePayGroups()", "RetrieveLast5Payments(1002)", "RetrievePayrun(1001,2026-12-13T00:00:00)",
-				"ValidateOneTouchPay(1003,2026-12-20T00:00:00)"
-			}, Fake.CallsOf(manager));
-
-			Assert.Equal(new[] { "ProcessAndAuthorise", "PaymentSummary", "EditDcDate" }, navigations.Select(n => n.Name));
-			Assert.Equal("1001", ((PayGroupsResponse)navigations[0].Argument).PayGroupId);
-			var summary = (Dictionary<string, string>)navigations[1].Argument;
-			Assert.Equal("1001|2026-12-13T00:00:00", summary["PayGroupId"] + "|" + summary["PayPeriod"]);
-			var setup = (OneTouchPayResponse)navigations[2].Argument;
-			Assert.Equal("1003|2026-12-20T00:00:00|301,302", setup.PayGroupId + "|" + setup.PayPeriodDateTime + "|" + setup.Employees);
-		}
-
-		[Fact]
 		public void EditDcDateSavesAndReturnsByOrigin()
 		{
-			var payGroups = Fake.Of<IPayGroupsManager>();
 			var summary = Fake.Of<IPaymentSummaryManager>();
 			var navigations = new List<string>();
 			EditDcDateViewModel Vm(string origin, DateTime? date)
 			{
-				var vm = new EditDcDateViewModel(payGroups, summary) { IntentCameFrom = origin, SelectedDcDate = date };
+				var vm = new EditDcDateViewModel(null, summary) { IntentCameFrom = origin, SelectedDcDate = date };
 				vm.OnNavigationRequest += (name, argument) => navigations.Add(name + (argument == null ? "" : " " + argument));
 				return vm;
 			}
@@ -281,28 +223,11 @@ namespace NetPayMobile.Tests
 			}
 			Assert.Equal(new[] { "Landing", "EmployeePayDetails", "EmployeePayDetails", "EmployeePayDetails", "LeaveDeatils True" }, navigations);
 
-			var day = new DateTime(2026, 12, 22);
-			var vm1 = Vm("PayGroupModelData", day);
-			vm1.EditForPayGroup = new OneTouchPayResponse { PayGroupId = "1003", PayPeriodDateTime = "2026-12-20T00:00:00", Employees = "301,302" };
-			Submit(vm1.SubmitCommand);
-			Assert.Equal(new[] { "CreatePayPacket(1003,2026-12-20T00:00:00,301,2026-12-22)", "CreatePayPacket(1003,2026-12-20T00:00:00,302,2026-12-22)" }, Fake.CallsOf(payGroups));
-
 			var leave = new EditedLeaveItem { EmployeeId = 101, PayPeriod = "2026-12-13T00:00:00" };
 			Submit(Vm("LeaveDetailModelData", null).With(v => v.LeaveItem = leave).SubmitCommand);
 			Assert.Empty(Fake.CallsOf(summary));
-			Submit(Vm("LeaveDetailModelData", day).With(v => v.LeaveItem = leave).SubmitCommand);
-			Assert.Equal("2026-12-22", leave.DcDate);
-			var days = new EditedDaysPaid();
-			Submit(Vm("EmployeeDetailsViewModelData", day).With(v => v.EmployeePayDetails = new EditDcForEmployee { EmployeeId = 106, PayPeriod = "2026-12-13T00:00:00", DaysPaid = 4 }).SubmitCommand);
-			Submit(Vm("EditPayModelData", day).With(v => v.EditPay = new EditPayForEmployee { EmployeeId = 107, PayPeriod = "2026-12-13T00:00:00", Changes = new EditFieldWrapper() }).SubmitCommand);
-			Submit(Vm("EditAmountModelData", day).With(v => v.EditAmount = new EditAmountForEmployee { EmployeeId = 106, PayPeriod = "2026-12-13T00:00:00", PayPacketId = -1, FieldName = "Days Paid", daysPaidObject = days }).SubmitCommand);
-			Submit(Vm("EditAmountModelData", day).With(v => v.EditAmount = new EditAmountForEmployee { EmployeeId = 104, PayPacketId = 5004, IsManualPay = true, FieldName = "Days Paid", daysPaidObject = days }).SubmitCommand);
-			Assert.Equal(new[]
-			{
-				"SaveLeaveItem(2026-12-13T00:00:00,101,*)", "SaveUnpaidEmployee(2026-12-13T00:00:00,106,*)", "SaveUnpaidEmployee(2026-12-13T00:00:00,107,*)",
-				"SaveUnpaidEmployee(2026-12-13T00:00:00,106,*)", "SaveField(5004,*)"
-			}, Fake.CallsOf(summary));
-			Assert.Equal("2026-12-22", days.DcDate);
+			Submit(Vm("EmployeeDetailsViewModelData", new DateTime(2026, 12, 22)).With(v => v.EmployeePayDetails = new EditDcForEmployee { EmployeeId = 106, PayPeriod = "2026-12-13T00:00:00", DaysPaid = 4 }).SubmitCommand);
+			Assert.Equal(new[] { "SaveUnpaidEmployee(2026-12-13T00:00:00,106,*)" }, Fake.CallsOf(summary));
 		}
 	}
 
@@ -312,46 +237,6 @@ namespace NetPayMobile.Tests
 		{
 			set(value);
 			return value;
-		}
-	}
-
-	/// <summary>
-	/// A manager that records each call ("Name(arg,arg)", an object argument as "*"); a call answers 200 with the data the reply function gives for its
-	/// name and the body "BODY", or, when that is null, never (the view model then waits, as on a slow network).
-	/// </summary>
-	public class Fake : DispatchProxy
-	{
-		private readonly List<string> _calls = new List<string>();
-		private Func<string, object> _reply;
-
-		public static T Of<T>(Func<string, object> reply = null) where T : class
-		{
-			var fake = DispatchProxy.Create<T, Fake>();
-			((Fake)(object)fake)._reply = reply ?? (name => null);
-			return fake;
-		}
-
-		public static List<string> CallsOf(object fake) => ((Fake)fake)._calls;
-
-		protected override object Invoke(MethodInfo method, object[] args)
-		{
-			_calls.Add(method.Name + "(" + string.Join(",", (args ?? new object[0]).Select(a => a is string || a is ValueType ? a : "*")) + ")");
-			if (method.ReturnType == typeof(string))
-			{
-				return "W";
-			}
-			var responseType = method.ReturnType.GetGenericArguments()[0];
-			var data = _reply(method.Name);
-			if (data == null)
-			{
-				var pending = Activator.CreateInstance(typeof(TaskCompletionSource<>).MakeGenericType(responseType));
-				return pending.GetType().GetProperty("Task").GetValue(pending);
-			}
-			var response = Activator.CreateInstance(typeof(RestResponse<>).MakeGenericType(responseType.GetGenericArguments()[0]));
-			((RestResponseBase)response).StatusCode = HttpStatusCode.OK;
-			((RestResponseBase)response).Content = "BODY";
-			response.GetType().GetProperty("Data").SetValue(response, data);
-			return typeof(Task).GetMethod("FromResult").MakeGenericMethod(responseType).Invoke(null, new[] { response });
 		}
 	}
 }

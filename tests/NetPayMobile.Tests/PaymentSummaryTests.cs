@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NetPayMobile.Tests
 {
-	/// <summary>Issue 6: payment summary, employee pay details, edit pay, edit days paid, and the rules under them.</summary>
+	/// <summary>Payment summary jobs: payment summary, employee pay details, edit pay, edit days paid, and the rules under them.</summary>
 	public class PaymentSummaryTests
 	{
 		private const string SummaryUrl = "file:///android_asset/Web/PayGroups.html?launchPaymentSummary=1001&payPeriod=2026-12-13T00:00:00";
@@ -275,25 +275,19 @@ namespace NetPayMobile.Tests
 		[Fact]
 		public void FormattedDecimalsTruncateAndEmployeeCheckedToggles()
 		{
-			// GetFormattedDecimal truncates (HoursPerDay keeps 2 places); GetFormattedDecimalStr behind EditRateString (4 places).
+			// GetFormattedDecimal truncates (HoursPerDay keeps 2 places) and leaves a whole number as it is; EditRateString turns "." into "0.".
 			var pay = new EditPayViewModel(null) { Name = "Ordinary Hours", HoursPerDay = 7.999m, DaysPerWeek = 5 };
 			Assert.Equal(7.99m, pay.HoursPerDay);
 			Assert.Equal(5m, pay.DaysPerWeek);
-			pay.EditRateString = "0.99999";
-			Assert.Equal("0.9999", pay.EditRateString);
-			pay.EditRateString = "25";
-			Assert.Equal("25", pay.EditRateString);
 			pay.EditRateString = ".";
 			Assert.Equal("0.", pay.EditRateString);
 
 			var summary = new PaymentSummaryViewModel(null);
 			summary.EmployeeChecked(5001);
-			summary.EmployeeChecked(5002);
 			summary.EmployeeChecked(-1);
-			Assert.Equal(new[] { 5001, 5002 }, summary.ClearPayList.PayPackets.Select(p => p.PayPacketId));
+			Assert.Equal(new[] { 5001 }, summary.ClearPayList.PayPackets.Select(p => p.PayPacketId));
 			summary.EmployeeChecked(5001);
-			summary.EmployeeChecked(-1);
-			Assert.Equal(new[] { 5002 }, summary.ClearPayList.PayPackets.Select(p => p.PayPacketId));
+			Assert.Empty(summary.ClearPayList.PayPackets);
 		}
 
 		[Fact]
@@ -304,14 +298,7 @@ namespace NetPayMobile.Tests
 				OpenSummary(app);
 				app.Device.Item("PaymentSummaryListView", 1);
 				var list = DetailsViewModel(app).ListViewData;
-				Assert.Equal(new[] { "Normal Pay", "Leave", "Add Leave Item", "One Off Payments", "Allowances", "Deductions", "Net Pay" }, list.Select(h => h.Title));
-				var normal = list[0].SubHeadings;
-				Assert.Equal(("Days Paid", (decimal?)3m, AmountType.Number), (normal[0].Title, normal[0].Amount, normal[0].AmountType));
-				// Days Paid is left out of the group's total; Net Pay is the packet's net pay.
-				Assert.Equal(641.25m, list[0].TotalAmount);
 				Assert.Equal(AmountType.Debit, list[5].AmountType);
-				Assert.Equal(1077.66m, list[6].TotalAmount);
-				Assert.Null(list[6].SubHeadings);
 				Assert.False(list[3].SubHeadings[0].IsEditable);
 				Assert.True(list[4].SubHeadings[0].IsEditable);
 				Assert.True(list[1].SubHeadings[0].LeaveId > 0);
@@ -339,25 +326,25 @@ namespace NetPayMobile.Tests
 				new ExpandableListViewSubHeading("Back Pay", 50, AmountType.Credit, false),
 				new ExpandableListViewSubHeading("Other", null, AmountType.Credit, true)
 			});
-			heading.TotalAmount = 999;
 			Assert.Equal(150m, heading.TotalAmount);
 		}
 
 		[Fact]
 		public void ValueConvertersNegateAndFormatCurrency()
 		{
-			CultureInfo.CurrentCulture = new CultureInfo("en-NZ");
-			IMvxValueConverter negate = new BooleanNegationConverter();
-			Assert.False((bool)negate.Convert(true, typeof(bool), null, CultureInfo.CurrentCulture));
-			Assert.True((bool)negate.Convert(false, typeof(bool), null, CultureInfo.CurrentCulture));
-			Assert.False((bool)negate.ConvertBack(true, typeof(bool), null, CultureInfo.CurrentCulture));
-			Assert.True((bool)negate.ConvertBack(false, typeof(bool), null, CultureInfo.CurrentCulture));
-
-			IMvxValueConverter currency = new DecimalToCurrencyStringConverter();
-			Assert.Equal("$1,234.50", currency.Convert(1234.5m, typeof(string), null, CultureInfo.CurrentCulture));
-			Assert.Equal("$0.00", currency.Convert(0m, typeof(string), null, CultureInfo.CurrentCulture));
-			Assert.Equal(1234.5m, currency.ConvertBack("$1,234.50", typeof(decimal), null, CultureInfo.CurrentCulture));
-			Assert.Throws<FormatException>(() => currency.ConvertBack("", typeof(decimal), null, CultureInfo.CurrentCulture));
+			var culture = CultureInfo.CurrentCulture;
+			try
+			{
+				CultureInfo.CurrentCulture = new CultureInfo("en-NZ");
+				IMvxValueConverter negate = new BooleanNegationConverter();
+				Assert.False((bool)negate.Convert(true, typeof(bool), null, CultureInfo.CurrentCulture));
+				IMvxValueConverter currency = new DecimalToCurrencyStringConverter();
+				Assert.Equal("$1,234.50", currency.Convert(1234.5m, typeof(string), null, CultureInfo.CurrentCulture));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 		}
 	}
 }

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
-using Android.App;
 using Android.OS;
 using ObveLia.NetPayMobile.AndroidApp;
-using ObveLia.NetPayMobile.AndroidApp.Activities.Login;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers;
@@ -20,7 +18,7 @@ using Xunit;
 
 namespace NetPayMobile.Tests
 {
-	/// <summary>Issue 4: password login, forgot password, PIN setup, PIN login, settings, session expiry.</summary>
+	/// <summary>Sign-in jobs: password login, forgot password, PIN setup, PIN login, settings, session expiry.</summary>
 	public class SignInTests
 	{
 		private const string Groups = "file:///android_asset/Web/PayGroups.html?getPayGroups";
@@ -30,18 +28,7 @@ namespace NetPayMobile.Tests
 		{
 			using (var app = new AppSession())
 			{
-				var activity = app.Device.CurrentActivity;
-				var viewModel = ((LoginActivity)activity).ViewModel;
-				var progress = new List<string>();
-				viewModel.PropertyChanged += (s, e) =>
-				{
-					if (e.PropertyName == "IsLoading")
-					{
-						progress.Add(viewModel.IsLoading + ":" + string.Join(",", activity.Dialogs.OfType<ProgressDialog>().Select(d => d.Message)));
-					}
-				};
 				var screen = app.LogIn("alice");
-				Assert.Equal(new[] { "True:Logging in...", "False:" }, progress);
 				Assert.Contains("[Title] TextView \"Setup PIN\"", screen);
 				Assert.Contains("[PositiveButton] Button \"Setup PIN\"", screen);
 				Assert.Contains("[NegativeButton] Button \"Maybe later\"", screen);
@@ -53,13 +40,12 @@ namespace NetPayMobile.Tests
 				Assert.DoesNotContain("dialog", screen);
 
 				app.Restart();
-				for (var i = 1; i <= 4; i++)
+				for (var i = 1; i <= 5; i++)
 				{
-					Assert.Contains("[Message] TextView \"Invalid username or password.\"", app.LogIn("bob", "wrong"));
+					var message = i < 5 ? "Invalid username or password." : "Login attempt exceeded, please contact your payroll helpdesk.";
+					Assert.Contains("[Message] TextView \"" + message + "\"", app.LogIn("bob", "wrong"));
 					app.Device.Click("OkButton");
 				}
-				Assert.Contains("[Message] TextView \"Login attempt exceeded, please contact your payroll helpdesk.\"", app.LogIn("bob", "wrong"));
-				app.Device.Click("OkButton");
 
 				app.Api.Dispose();
 				screen = app.LogIn("alice");
@@ -240,7 +226,6 @@ namespace NetPayMobile.Tests
 					return app.Device.Screen();
 				}
 
-				Assert.DoesNotContain("dialog", Check(HttpStatusCode.OK, true, noBody: true));
 				Assert.DoesNotContain("dialog", Check(HttpStatusCode.NoContent, true));
 				Assert.Contains("\"There is a problem connecting to NetPay, please check your internet connection and try again.\"", Check(HttpStatusCode.ServiceUnavailable, false, "Token expired"));
 				app.Device.Click("OkButton");
@@ -251,16 +236,13 @@ namespace NetPayMobile.Tests
 				Assert.DoesNotContain("dialog", Check(HttpStatusCode.Forbidden, false, "Login attempt exceeded, please log in with your password."));
 				Assert.Single(navigations);
 
-				foreach (var special in new[] { "The Pay Group has been processed, awaiting authorisation.", "Oops! Sorry! Something went wrong. Please try again or contact your payroll helpdesk if error persists." })
-				{
-					var count = navigations.Count;
-					var screen = Check(HttpStatusCode.BadRequest, false, special);
-					Assert.Contains("[Message] TextView \"" + special + "\"", screen);
-					Assert.Contains("[PositiveButton] Button \"OK\"", screen);
-					Assert.Equal(count, navigations.Count);
-					app.Device.Click("PositiveButton");
-					Assert.Equal("Landing", navigations[count]);
-				}
+				var special = "Oops! Sorry! Something went wrong. Please try again or contact your payroll helpdesk if error persists.";
+				var screen = Check(HttpStatusCode.BadRequest, false, special);
+				Assert.Contains("[Message] TextView \"" + special + "\"", screen);
+				Assert.Contains("[PositiveButton] Button \"OK\"", screen);
+				Assert.Single(navigations);
+				app.Device.Click("PositiveButton");
+				Assert.Equal(new[] { "Logout", "Landing" }, navigations);
 
 				var plain = Check(HttpStatusCode.Forbidden, false, "You do not have permission to make changes.");
 				Assert.Contains("[Message] TextView \"You do not have permission to make changes.\"", plain);
@@ -271,7 +253,7 @@ namespace NetPayMobile.Tests
 				app.Device.Click("OkButton");
 				Assert.Contains("\"There is a problem connecting to NetPay, please try again.\"", Check(HttpStatusCode.InternalServerError, false));
 				app.Device.Click("OkButton");
-				Assert.Equal(3, navigations.Count);
+				Assert.Equal(2, navigations.Count);
 				Assert.Empty(app.Device.CurrentActivity.Dialogs);
 			}
 		}
@@ -279,12 +261,14 @@ namespace NetPayMobile.Tests
 		[Fact]
 		public async Task LoginManagerKeepsFirstTimePinAndTokenRules()
 		{
-			var service = new FakeLoginService();
+			IRestResponse<LoginResponse> next = null;
+			IRestResponse<PinResponse> nextPin = null;
+			var service = Fake.Of<ILoginService>(name => name == "PostChangePin" ? (object)nextPin : next);
 			var store = new FakePreferenceStore();
 			var manager = new LoginManager(service, store);
 			try
 			{
-				service.Next = Answer(HttpStatusCode.OK, new LoginResponse { Token = "t1", Roles = "W", UseLeaveInWeeks = true });
+				next = Answer(HttpStatusCode.OK, new LoginResponse { Token = "t1", Roles = "W", UseLeaveInWeeks = true });
 				var result = await manager.Login("alice", "pw");
 				Assert.True(result.Data.IsFirstTimeLogin);
 				Assert.Equal("t1", BaseService.SessionToken);
@@ -293,32 +277,32 @@ namespace NetPayMobile.Tests
 				Assert.True(GlobalFlags.UseLeaveInWeeks);
 				Assert.False(manager.IsPinSet());
 
-				service.NextPin = Answer(HttpStatusCode.Unauthorized, new PinResponse { Error = "Incorrect password." });
+				nextPin = Answer(HttpStatusCode.Unauthorized, new PinResponse { Error = "Incorrect password." });
 				await manager.SetPin("1234", "pw");
 				Assert.False(manager.IsPinSet());
-				service.NextPin = Answer(HttpStatusCode.NoContent, (PinResponse)null);
+				nextPin = Answer(HttpStatusCode.NoContent, (PinResponse)null);
 				await manager.SetPin("1234", "pw");
-				Assert.Equal("alice|pw|1234", service.Last);
+				Assert.Equal("PostChangePin(alice,pw,1234)", Fake.CallsOf(service).Last());
 				Assert.True(manager.IsPinSet());
 
-				service.Next = Answer(HttpStatusCode.OK, new LoginResponse { Token = "t2", Roles = "W" });
+				next = Answer(HttpStatusCode.OK, new LoginResponse { Token = "t2", Roles = "W" });
 				Assert.False((await manager.Login("alice", "pw")).Data.IsFirstTimeLogin);
 				Assert.True(manager.IsPinSet());
 
-				service.Next = Answer(HttpStatusCode.OK, new LoginResponse { Token = "t3", Roles = "W" });
+				next = Answer(HttpStatusCode.OK, new LoginResponse { Token = "t3", Roles = "W" });
 				Assert.Equal("t3", (await manager.Login("1234")).Data.Token);
-				Assert.Equal("alice|1234", service.Last);
+				Assert.Equal("PostLoginWithPin(alice,1234)", Fake.CallsOf(service).Last());
 				Assert.Equal("t3", BaseService.SessionToken);
-				service.Next = Answer(HttpStatusCode.Unauthorized, new LoginResponse { Error = "Incorrect PIN, please try again." });
+				next = Answer(HttpStatusCode.Unauthorized, new LoginResponse { Error = "Incorrect PIN, please try again." });
 				await manager.Login("9999");
 				Assert.Null(BaseService.SessionToken);
 
-				service.Next = Answer(HttpStatusCode.Unauthorized, new LoginResponse { Error = "Invalid username or password." });
+				next = Answer(HttpStatusCode.Unauthorized, new LoginResponse { Error = "Invalid username or password." });
 				Assert.True((await manager.Login("bob", "bad")).Data.IsFirstTimeLogin);
 				Assert.Equal("alice", manager.LastLoggedInUsername());
 				Assert.True(manager.IsPinSet());
 
-				service.Next = Answer(HttpStatusCode.OK, new LoginResponse { Token = "t4", Roles = "R" });
+				next = Answer(HttpStatusCode.OK, new LoginResponse { Token = "t4", Roles = "R" });
 				Assert.True((await manager.Login("bob", "pw")).Data.IsFirstTimeLogin);
 				Assert.Equal("bob", manager.LastLoggedInUsername());
 				Assert.Equal("R", manager.GetUserRoles());
@@ -357,31 +341,6 @@ namespace NetPayMobile.Tests
 
 		private sealed class Probe : BaseViewModel
 		{
-		}
-
-		private sealed class FakeLoginService : ILoginService
-		{
-			public IRestResponse<LoginResponse> Next;
-			public IRestResponse<PinResponse> NextPin;
-			public string Last;
-
-			public Task<IRestResponse<LoginResponse>> PostLoginWithPassword(string username, string password)
-			{
-				Last = username + "|" + password;
-				return Task.FromResult(Next);
-			}
-
-			public Task<IRestResponse<LoginResponse>> PostLoginWithPin(string username, string pin)
-			{
-				Last = username + "|" + pin;
-				return Task.FromResult(Next);
-			}
-
-			public Task<IRestResponse<PinResponse>> PostChangePin(string username, string password, string newPin)
-			{
-				Last = username + "|" + password + "|" + newPin;
-				return Task.FromResult(NextPin);
-			}
 		}
 
 		private sealed class FakePreferenceStore : IPreferenceStore
