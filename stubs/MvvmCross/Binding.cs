@@ -1,5 +1,5 @@
 // Stand-in for MvvmCross 3 Android bindings (local:MvxBind): parses each view's MvxBind text and binds Text, Click,
-// Checked, Enabled, Visibility/Visible (others by property name) to dotted view-model paths, with converters by name.
+// Checked and Enabled to dotted view-model paths, with converters by name.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -68,7 +68,7 @@ namespace Cirrious.MvvmCross.Binding.Droid
 		}
 	}
 
-	/// <summary>One clause "Target Path[, Converter=Name][, ConverterParameter=x][, CommandParameter=x]".</summary>
+	/// <summary>One clause "Target Path[, Converter=Name][, CommandParameter=x]".</summary>
 	internal class MvxViewBinding : IDisposable
 	{
 		private readonly View _view;
@@ -76,10 +76,8 @@ namespace Cirrious.MvvmCross.Binding.Droid
 		private readonly string _target;
 		private readonly MvxPathObserver _source;
 		private readonly IMvxValueConverter _converter;
-		private readonly object _converterParameter;
 		private readonly object _commandParameter;
 		private readonly MvxEnabledState _enabled;
-		private ICommand _command;
 		private bool _writingView;
 
 		public MvxViewBinding(View view, object dataContext, string clause, MvxEnabledState enabled)
@@ -98,10 +96,6 @@ namespace Cirrious.MvvmCross.Binding.Droid
 				if (key == "Converter")
 				{
 					_converter = FindConverter(value);
-				}
-				else if (key == "ConverterParameter")
-				{
-					_converterParameter = value;
 				}
 				else if (key == "CommandParameter")
 				{
@@ -131,7 +125,6 @@ namespace Cirrious.MvvmCross.Binding.Droid
 		public void Dispose()
 		{
 			_source.Dispose();
-			SetCommand(null);
 			_view.Click -= OnClick;
 			if (_dataContext is INotifyPropertyChanged npc)
 			{
@@ -160,14 +153,13 @@ namespace Cirrious.MvvmCross.Binding.Droid
 
 		private object Convert(object value, Type targetType)
 		{
-			return _converter == null ? value : _converter.Convert(value, targetType, _converterParameter, CultureInfo.CurrentUICulture);
+			return _converter == null ? value : _converter.Convert(value, targetType, null, CultureInfo.CurrentUICulture);
 		}
 
 		private void UpdateView()
 		{
 			if (_target == "Click")
 			{
-				SetCommand(_source.GetValue() as ICommand);
 				RefreshCanExecute();
 				return;
 			}
@@ -199,27 +191,8 @@ namespace Cirrious.MvvmCross.Binding.Droid
 						_enabled.Bound = ToBool(Convert(value, typeof(bool)));
 						_enabled.Apply();
 						break;
-					case "Visibility":
-					case "Visible":
-						var converted = Convert(value, typeof(ViewStates));
-						var state = converted is ViewStates vs ? vs : (ToBool(converted) ? ViewStates.Visible : ViewStates.Gone);
-						if (_view.Visibility != state)
-						{
-							_view.Visibility = state;
-						}
-						break;
 					default:
-						var property = MvxPathObserver.FindProperty(_view.GetType(), _target);
-						if (property == null || !property.CanWrite)
-						{
-							Console.Error.WriteLine("Mvx binding: " + _view.GetType().Name + " has no target " + _target);
-							break;
-						}
-						var newValue = MvxValueConverterRegistry.ChangeType(Convert(value, property.PropertyType), property.PropertyType);
-						if (!Equals(property.GetValue(_view), newValue))
-						{
-							property.SetValue(_view, newValue);
-						}
+						Console.Error.WriteLine("Mvx binding: " + _view.GetType().Name + " has no target " + _target);
 						break;
 				}
 			}
@@ -248,13 +221,11 @@ namespace Cirrious.MvvmCross.Binding.Droid
 			}
 			try
 			{
-				var value = _converter == null ? viewValue
-					: _converter.ConvertBack(viewValue, _source.PropertyType ?? typeof(object), _converterParameter, CultureInfo.CurrentUICulture);
-				_source.SetValue(value);
+				_source.SetValue(viewValue);
 			}
 			catch (Exception e)
 			{
-				// As MvvmCross does: a value the converter or the property cannot take is not written back.
+				// As MvvmCross does: a value the property cannot take is not written back.
 				Console.Error.WriteLine("Mvx binding: write-back to " + _source.Path + " ignored: " + (e.InnerException ?? e).Message);
 			}
 		}
@@ -278,38 +249,16 @@ namespace Cirrious.MvvmCross.Binding.Droid
 			}
 		}
 
-		private void SetCommand(ICommand command)
-		{
-			if (ReferenceEquals(command, _command))
-			{
-				return;
-			}
-			if (_command != null)
-			{
-				_command.CanExecuteChanged -= OnCanExecuteChanged;
-			}
-			_command = command;
-			if (_command != null)
-			{
-				_command.CanExecuteChanged += OnCanExecuteChanged;
-			}
-		}
-
 		private void RefreshCanExecute()
 		{
-			_enabled.CanExecute = _command == null || _command.CanExecute(_commandParameter);
+			var command = _source.GetValue() as ICommand;
+			_enabled.CanExecute = command == null || command.CanExecute(_commandParameter);
 			_enabled.Apply();
-		}
-
-		private void OnCanExecuteChanged(object sender, EventArgs e)
-		{
-			RefreshCanExecute();
 		}
 
 		/// <summary>The app's commands are often new per get: any view-model change re-reads the command.</summary>
 		private void OnAnyPropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
-			SetCommand(_source.GetValue() as ICommand);
 			RefreshCanExecute();
 		}
 	}
@@ -347,16 +296,6 @@ namespace Cirrious.MvvmCross.Binding.Droid
 		}
 
 		public string Path { get; private set; }
-
-		public Type PropertyType
-		{
-			get
-			{
-				var last = Last();
-				var property = last == null ? null : FindProperty(last.GetType(), _parts[_parts.Length - 1]);
-				return property == null ? null : property.PropertyType;
-			}
-		}
 
 		public object GetValue()
 		{

@@ -58,31 +58,13 @@ namespace Cirrious.MvvmCross.Droid.Platform
 			var top = MvxAndroidCurrentTopActivity.Instance;
 			var registry = new MvxValueConverterRegistry();
 			Mvx.RegisterSingleton<IMvxValueConverterRegistry>(registry);
-			var app = CreateApp();
-			Mvx.RegisterSingleton<IMvxApplication>(app);
-			app.Initialize();
+			CreateApp();
 			FillValueConverters(registry);
-			InitializeLastChance();
 		}
 
 		protected abstract IMvxApplication CreateApp();
 
-		/// <summary>Default: every IMvxValueConverter class of the setup's and the app's assemblies, named without its suffix.</summary>
-		protected virtual void FillValueConverters(IMvxValueConverterRegistry registry)
-		{
-			var assemblies = new[] { GetType().Assembly, Mvx.Resolve<IMvxApplication>().GetType().Assembly }.Distinct();
-			foreach (var type in assemblies.SelectMany(a => a.GetTypes()))
-			{
-				if (typeof(IMvxValueConverter).IsAssignableFrom(type) && !type.IsAbstract && !type.IsGenericTypeDefinition && type.GetConstructor(Type.EmptyTypes) != null)
-				{
-					registry.AddOrOverwrite(MvxValueConverterRegistry.StripSuffix(type.Name), (IMvxValueConverter)Activator.CreateInstance(type));
-				}
-			}
-		}
-
-		protected virtual void InitializeLastChance()
-		{
-		}
+		protected abstract void FillValueConverters(IMvxValueConverterRegistry registry);
 	}
 
 	public class MvxAndroidSetupSingleton
@@ -96,15 +78,13 @@ namespace Cirrious.MvvmCross.Droid.Platform
 			_setup = setup;
 		}
 
-		/// <summary>Finds the one concrete MvxAndroidSetup (caller's assembly first, then loaded assemblies) and makes it with the context.</summary>
+		/// <summary>Finds the one concrete MvxAndroidSetup in the caller's assembly and makes it with the context.</summary>
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static MvxAndroidSetupSingleton EnsureSingletonAvailable(Context applicationContext)
 		{
 			if (_instance == null)
 			{
-				var caller = Assembly.GetCallingAssembly();
-				var type = FindSetupTypes(new[] { caller }).FirstOrDefault()
-					?? FindSetupTypes(AppDomain.CurrentDomain.GetAssemblies()).FirstOrDefault();
+				var type = Assembly.GetCallingAssembly().GetTypes().FirstOrDefault(t => typeof(MvxAndroidSetup).IsAssignableFrom(t) && !t.IsAbstract);
 				if (type == null)
 				{
 					throw new InvalidOperationException("Mvx: no MvxAndroidSetup subclass found");
@@ -126,27 +106,6 @@ namespace Cirrious.MvvmCross.Droid.Platform
 		internal static void ResetInstance()
 		{
 			_instance = null;
-		}
-
-		private static IEnumerable<Type> FindSetupTypes(IEnumerable<Assembly> assemblies)
-		{
-			var own = typeof(MvxAndroidSetup).Assembly;
-			foreach (var assembly in assemblies.Where(a => !a.IsDynamic && a != own && a.GetReferencedAssemblies().Any(n => n.Name == own.GetName().Name)))
-			{
-				Type[] types;
-				try
-				{
-					types = assembly.GetTypes();
-				}
-				catch (ReflectionTypeLoadException e)
-				{
-					types = e.Types.Where(t => t != null).ToArray();
-				}
-				foreach (var type in types.Where(t => typeof(MvxAndroidSetup).IsAssignableFrom(t) && !t.IsAbstract))
-				{
-					yield return type;
-				}
-			}
 		}
 	}
 }

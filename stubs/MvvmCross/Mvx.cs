@@ -1,4 +1,4 @@
-// Stand-in for MvvmCross 3 IoC (Cirrious.CrossCore.Mvx and its simple IoC container): singletons, types,
+// Stand-in for MvvmCross 3 IoC (Cirrious.CrossCore.Mvx and its simple IoC container): singletons,
 // constructor injection. Mvx.Reset() is stub-only: the device calls it at each new device start.
 using System;
 using System.Collections.Generic;
@@ -19,11 +19,6 @@ namespace Cirrious.CrossCore
 			_container.RegisterSingleton(typeof(TInterface), instance);
 		}
 
-		public static void RegisterType<TFrom, TTo>() where TFrom : class where TTo : class, TFrom
-		{
-			_container.RegisterType(typeof(TFrom), typeof(TTo));
-		}
-
 		public static T Resolve<T>() where T : class
 		{
 			return (T)_container.Resolve(typeof(T));
@@ -37,11 +32,6 @@ namespace Cirrious.CrossCore
 		public static object IocConstruct(Type type)
 		{
 			return _container.IocConstruct(type);
-		}
-
-		public static T IocConstruct<T>()
-		{
-			return (T)_container.IocConstruct(typeof(T));
 		}
 
 		/// <summary>Stub-only: forgets every registration, the value converters and the setup singleton.</summary>
@@ -65,14 +55,6 @@ namespace Cirrious.MvvmCross.Ioc
 			lock (_lock)
 			{
 				_factories[type] = () => instance;
-			}
-		}
-
-		public void RegisterType(Type from, Type to)
-		{
-			lock (_lock)
-			{
-				_factories[from] = () => IocConstruct(to);
 			}
 		}
 
@@ -102,12 +84,12 @@ namespace Cirrious.MvvmCross.Ioc
 		{
 			var ctor = type.GetConstructors(BindingFlags.Public | BindingFlags.Instance)
 				.OrderByDescending(c => c.GetParameters().Length)
-				.FirstOrDefault(c => c.GetParameters().All(p => CanResolve(p.ParameterType) || p.HasDefaultValue));
+				.FirstOrDefault(c => c.GetParameters().All(p => CanResolve(p.ParameterType)));
 			if (type.IsAbstract || ctor == null)
 			{
 				throw new InvalidOperationException("Mvx: cannot construct " + type.FullName + " (abstract, or a constructor parameter is not registered)");
 			}
-			var args = ctor.GetParameters().Select(p => CanResolve(p.ParameterType) ? Resolve(p.ParameterType) : p.DefaultValue).ToArray();
+			var args = ctor.GetParameters().Select(p => Resolve(p.ParameterType)).ToArray();
 			try
 			{
 				return ctor.Invoke(args);

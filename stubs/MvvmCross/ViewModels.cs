@@ -66,16 +66,12 @@ namespace Cirrious.MvvmCross.ViewModels
 			_canExecute = canExecute;
 		}
 
-		public event EventHandler CanExecuteChanged;
+		/// <summary>Never raised: a Click binding re-reads CanExecute on each view-model change.</summary>
+		public event EventHandler CanExecuteChanged { add { } remove { } }
 
 		public bool CanExecute(object parameter)
 		{
 			return _canExecute == null || _canExecute();
-		}
-
-		public bool CanExecute()
-		{
-			return CanExecute(null);
 		}
 
 		public void Execute(object parameter)
@@ -83,20 +79,6 @@ namespace Cirrious.MvvmCross.ViewModels
 			if (CanExecute(parameter))
 			{
 				_execute();
-			}
-		}
-
-		public void Execute()
-		{
-			Execute(null);
-		}
-
-		public void RaiseCanExecuteChanged()
-		{
-			var handler = CanExecuteChanged;
-			if (handler != null)
-			{
-				handler(this, EventArgs.Empty);
 			}
 		}
 	}
@@ -112,7 +94,8 @@ namespace Cirrious.MvvmCross.ViewModels
 			_canExecute = canExecute;
 		}
 
-		public event EventHandler CanExecuteChanged;
+		/// <summary>Never raised: a Click binding re-reads CanExecute on each view-model change.</summary>
+		public event EventHandler CanExecuteChanged { add { } remove { } }
 
 		public bool CanExecute(object parameter)
 		{
@@ -124,15 +107,6 @@ namespace Cirrious.MvvmCross.ViewModels
 			if (CanExecute(parameter))
 			{
 				_execute(Cast(parameter));
-			}
-		}
-
-		public void RaiseCanExecuteChanged()
-		{
-			var handler = CanExecuteChanged;
-			if (handler != null)
-			{
-				handler(this, EventArgs.Empty);
 			}
 		}
 
@@ -153,13 +127,9 @@ namespace Cirrious.MvvmCross.ViewModels
 
 	public interface IMvxApplication
 	{
-		void Initialize();
 	}
 
 	public abstract class MvxApplication : IMvxApplication
 	{
-		public virtual void Initialize()
-		{
-		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the payroll web API (shared/API.md): ASP.NET Core minimal APIs on 127.0.0.1, routes 1 to 20 under /api,
+// Stand-in for the payroll web API: ASP.NET Core minimal APIs on 127.0.0.1, routes 1 to 20 under /api (Map, below),
 // the program's Main and the in-process entry point for tests (ApiHost.Start).
 using System;
 using System.Globalization;
@@ -73,9 +73,9 @@ namespace PayrollApi
 		class PacketRef { public int PayPacketId { get; set; } }
 
 		/// <summary>Starts the stand-in in-process on a free loopback port with a fresh copy of the seed.</summary>
-		public static ApiServer Start(double sessionMinutes = 30)
+		public static ApiServer Start()
 		{
-			var s = Build(new string[0], "http://127.0.0.1:0", sessionMinutes);
+			var s = Build(new string[0], "http://127.0.0.1:0", 30);
 			s.App.StartAsync().GetAwaiter().GetResult();
 			s.BaseUrl = s.App.Urls.First().TrimEnd('/') + "/api";
 			return s;

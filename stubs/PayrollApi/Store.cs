@@ -1,4 +1,4 @@
-// Stand-in for the payroll web API (shared/API.md): the in-memory data loaded from seed.json and the pay rules.
+// Stand-in for the payroll web API (routes in stubs/PayrollApi/ApiHost.cs): the in-memory data loaded from seed.json and the pay rules.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
