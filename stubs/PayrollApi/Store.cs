@@ -101,6 +101,9 @@ namespace PayrollApi
 			return new { Token = token, IsFirstTimeLogin = false, u.Roles, u.UseLeaveInWeeks };
 		}
 
+		/// <summary>A PIN is kept per user and device; PinKey(name, "") is the prefix of all the user's PINs.</summary>
+		static string PinKey(string name, string device) => (name ?? "").ToLowerInvariant() + "|" + device;
+
 		void CheckLocked(User u)
 		{
 			if (u != null && _locked.Contains(u.Username))
@@ -121,7 +124,7 @@ namespace PayrollApi
 				throw new ApiError(401, "Invalid username or password.");
 			}
 			_failures[u.Username] = 0;
-			foreach (var pin in _pins.Where(kv => kv.Key.StartsWith(u.Username.ToLowerInvariant() + "|")))
+			foreach (var pin in _pins.Where(kv => kv.Key.StartsWith(PinKey(u.Username, ""))))
 				pin.Value.Fails = 0;
 			return Session(u);
 		}
@@ -130,8 +133,7 @@ namespace PayrollApi
 		{
 			var u = FindUser(name);
 			CheckLocked(u);
-			var key = (name ?? "").ToLowerInvariant() + "|" + device;
-			if (u == null || !_pins.TryGetValue(key, out var p))
+			if (u == null || !_pins.TryGetValue(PinKey(name, device), out var p))
 				throw new ApiError(401, "PIN is not set up on this device.");
 			// The third wrong PIN in a row locks the PIN, kept, until the user's next password login.
 			if (p.Fails >= 3 || p.Value != pin)
@@ -150,7 +152,7 @@ namespace PayrollApi
 				throw new ApiError(401, "Incorrect password.");
 			if (newPin == null || newPin.Length != 4 || !newPin.All(char.IsAsciiDigit))
 				throw new ApiError(400, "The PIN must be four digits.");
-			_pins[u.Username.ToLowerInvariant() + "|" + device] = new Pin { Value = newPin };
+			_pins[PinKey(u.Username, device)] = new Pin { Value = newPin };
 		}
 
 		public User Auth(string key, string name)
