@@ -228,6 +228,11 @@ namespace NetPayMobile.Tests
 			Assert.Empty(Fake.CallsOf(summary));
 			Submit(Vm("EmployeeDetailsViewModelData", new DateTime(2026, 12, 22)).With(v => v.EmployeePayDetails = new EditDcForEmployee { EmployeeId = 106, PayPeriod = "2026-12-13T00:00:00", DaysPaid = 4 }).SubmitCommand);
 			Assert.Equal(new[] { "SaveUnpaidEmployee(2026-12-13T00:00:00,106,*)" }, Fake.CallsOf(summary));
+
+			// The submit waits for the edit-pay save: loading lasts until the server answers.
+			var editPay = Vm("EditPayModelData", new DateTime(2026, 12, 22)).With(v => v.EditPay = new EditPayForEmployee { EmployeeId = 102, PayPeriod = "2026-12-13T00:00:00", Changes = new EditFieldWrapper() });
+			Submit(editPay.SubmitCommand);
+			Assert.True(editPay.IsLoading);
 		}
 	}
 

@@ -157,7 +157,7 @@ namespace NetPayMobile.Tests
 				Assert.Contains("== SetPinActivity", screen);
 				Assert.DoesNotContain("pinBanner", screen);
 				Assert.Contains("menu: home", screen);
-				Assert.Equal(Resource.Style.MyAppWithTitleBar, app.Device.CurrentActivity.ThemeResId);
+				Assert.Equal(Resource.Style.myAppWithTitleBar, app.Device.CurrentActivity.ThemeResId);
 				Assert.Contains("== SettingsActivity", app.Device.Back());
 				app.Device.Click("usePinSwitch");
 				Assert.Contains("== SettingsActivity", app.Device.Menu("home"));
@@ -289,8 +289,9 @@ namespace NetPayMobile.Tests
 				Assert.False((await manager.Login("alice", "pw")).Data.IsFirstTimeLogin);
 				Assert.True(manager.IsPinSet());
 
-				next = Answer(HttpStatusCode.OK, new LoginResponse { Token = "t3", Roles = "W" });
+				next = Answer(HttpStatusCode.OK, new LoginResponse { Token = "t3", Roles = "W", UseLeaveInWeeks = true });
 				Assert.Equal("t3", (await manager.Login("1234")).Data.Token);
+				Assert.True(GlobalFlags.UseLeaveInWeeks);
 				Assert.Equal("PostLoginWithPin(alice,1234)", Fake.CallsOf(service).Last());
 				Assert.Equal("t3", BaseService.SessionToken);
 				next = Answer(HttpStatusCode.Unauthorized, new LoginResponse { Error = "Incorrect PIN, please try again." });

@@ -17,11 +17,7 @@ namespace MyPayAndroid.Fragments.Dialogs
     {
         private string _title;
         private string _message;
-        /// <summary>
-        /// Static field, so the most recently constructed dialog's activity is shared by all
-        /// instances and stays referenced after it closes.
-        /// </summary>
-        private static Activity _activity;
+        private Activity _activity;
         private View _view;
 
         private string _posButtonLabel;

@@ -22,7 +22,7 @@ namespace ObveLia.NetPayMobile.AndroidApp
 		{
 			var app = new MvxApp();
 
-			// After MvxApp: each new service resets the environment to Production.
+			// After MvxApp, whose services set the production default.
 			var apiUrl = System.Environment.GetEnvironmentVariable("NETPAY_API_URL");
 			if (!string.IsNullOrWhiteSpace(apiUrl))
 			{

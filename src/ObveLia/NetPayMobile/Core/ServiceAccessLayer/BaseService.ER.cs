@@ -20,9 +20,11 @@ namespace ObveLia.NetPayMobile.Core.ServiceAccessLayer
 
         public BaseService()
         {
-            // Every new service instance resets the environment to Production, replacing any
-            // earlier choice.
-            Environment = Environments.Production; // use production as default
+            // Production is the default until an environment has been chosen.
+            if (BaseUrl == null)
+            {
+                Environment = Environments.Production; // use production as default
+            }
         }
 
         public enum Environments

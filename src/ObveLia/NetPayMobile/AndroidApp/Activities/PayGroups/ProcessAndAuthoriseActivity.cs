@@ -172,9 +172,9 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups
             }
             else
             {
-                normalPayTitle.Alpha = 100;
-                numberOfPaysContainer.Alpha = 100;
-                normalPaysDcAmountContainer.Alpha = 100;
+                normalPayTitle.Alpha = 1;
+                numberOfPaysContainer.Alpha = 1;
+                normalPaysDcAmountContainer.Alpha = 1;
             }
         }
 

@@ -36,7 +36,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.Pin
 			password = Intent.GetStringExtra ("Password");
 
 			if (password == null) {
-				SetTheme (Resource.Style.MyAppWithTitleBar);
+				SetTheme (Resource.Style.myAppWithTitleBar);
 			} else {
 				SetTheme (Resource.Style.myApp);
 			}
@@ -269,7 +269,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.Pin
 			password = Intent.GetStringExtra ("Password");
 
 			if (password == null) {
-				SetTheme (Resource.Style.MyAppWithTitleBar);
+				SetTheme (Resource.Style.myAppWithTitleBar);
 			} else {
 				SetTheme (Resource.Style.myApp);
 			}

@@ -99,6 +99,8 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Managers
                 BaseService.SessionToken = serviceResponse.Data.Token;
 
                 _preferenceStore.SaveDevicePreference(PreferenceStoreKey.Roles, serviceResponse.Data.Roles);
+
+                GlobalFlags.UseLeaveInWeeks = serviceResponse.Data.UseLeaveInWeeks;
             }
             else
             {

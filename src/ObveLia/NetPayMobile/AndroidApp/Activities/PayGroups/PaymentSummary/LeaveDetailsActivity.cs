@@ -209,9 +209,8 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
                 weeksContainer.Visibility = ViewStates.Gone;
             }
 
-            // A null warning list hides the panel. An empty list still shows the container, with
-            // no rows in it.
-            if (ViewModel.LeaveDetailsResponse.Data.Warnings != null)
+            // A null or empty warning list hides the panel.
+            if (ViewModel.LeaveDetailsResponse.Data.Warnings != null && ViewModel.LeaveDetailsResponse.Data.Warnings.Count > 0)
                 DisplayWarnings(ViewModel.LeaveDetailsResponse.Data.Warnings);
             else
                 DismissWarnings();

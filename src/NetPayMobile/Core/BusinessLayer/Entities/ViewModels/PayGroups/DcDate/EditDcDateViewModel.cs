@@ -149,8 +149,12 @@ namespace NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.DcDate
 
         private async Task SaveEmployeeDetails()
         {
-            // Throws when no date has been picked, unlike the other save paths, which check
-            // HasValue first. DaysPaid must also be set.
+            // Like the other save paths, nothing happens until a date is picked. DaysPaid must
+            // also be set.
+            if (!_selectedDcDate.HasValue)
+            {
+                return;
+            }
             EmployeePayDetails.TempDcDate = _selectedDcDate.Value;
             EditedDaysPaid changes = new EditedDaysPaid()
             {
@@ -184,11 +188,7 @@ namespace NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.DcDate
             }
         }
 
-        /// <summary>
-        /// async void, so the submit command does not wait for it. IsLoading is cleared before the
-        /// save finishes, and exceptions here skip the command's catch.
-        /// </summary>
-        private async void SaveQuantityAndRate()
+        private async Task SaveQuantityAndRate()
         {
             if (SelectedDcDate.HasValue)
             {
@@ -202,7 +202,7 @@ namespace NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.DcDate
             }
         }
 
-        private async void SaveAmount()
+        private async Task SaveAmount()
         {
             if (SelectedDcDate.HasValue)
             {
@@ -260,10 +260,10 @@ namespace NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.DcDate
                                 await SaveLeave();
                                 break;
                             case "EditPayModelData":
-                                SaveQuantityAndRate();
+                                await SaveQuantityAndRate();
                                 break;
                             case "EditAmountModelData":
-                                SaveAmount();
+                                await SaveAmount();
                                 break;
                         }
                         IsLoading = false;

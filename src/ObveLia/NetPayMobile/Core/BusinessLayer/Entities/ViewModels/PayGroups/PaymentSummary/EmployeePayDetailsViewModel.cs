@@ -123,8 +123,12 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
             {
                 IsLoading = true;
                 // Adds the current packet to the shared list, which may already hold packets
-                // checked through EmployeeChecked; all of them are sent together.
-                ClearPayList.PayPackets.Add(new PayPacket(PayPacketId));
+                // checked through EmployeeChecked (or this packet from a failed try); all of them
+                // are sent together.
+                if (!ClearPayList.Contains(PayPacketId))
+                {
+                    ClearPayList.PayPackets.Add(new PayPacket(PayPacketId));
+                }
                 IRestResponse<PaymentSummaryResponse> clearPayResult = await _paymentSummaryManager.ClearPay(ClearPayList);
                 IsLoading = false;
                 if (IsResponseOkAndHandleError(clearPayResult))
