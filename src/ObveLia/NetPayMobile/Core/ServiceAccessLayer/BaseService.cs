@@ -6,6 +6,7 @@ using RestSharp;
 using System;
 using ObveLia.NetPayMobile.Core.DataAccessLayer;
 using Cirrious.CrossCore;
+using ObveLia.NetPayMobile.Core.ServiceAccessLayer.Constants;
 
 namespace ObveLia.NetPayMobile.Core.ServiceAccessLayer
 {
@@ -102,7 +103,7 @@ namespace ObveLia.NetPayMobile.Core.ServiceAccessLayer
             return new RestClient()
             {
                 BaseUrl = new Uri(BaseUrl),
-                Timeout = 60000
+                Timeout = ServiceConstants.TimeoutMs
             };
         }
 

@@ -21,6 +21,7 @@ using ObveLia.NetPayMobile.Core.BusinessLayer;
 using ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.DcDate;
 using Android.OS;
 using Newtonsoft.Json;
+using ObveLia.NetPayMobile.Globalisation;
 
 namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups
 {
@@ -87,20 +88,20 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups
             ImageView statusImage2 = FindViewById<ImageView>(Resource.Id.imageview_manual_pay);
 
             // A status other than 1 or 2 leaves the image set by the layout.
-            if(ViewModel.PayRun.NormalPayRunStatus == 1)
+            if(ViewModel.PayRun.NormalPayRunStatus == (int)PayRunStatus.Processed)
             {
                 statusImage.SetImageResource(ResourceManager.NormalPayStatus1);
             }
-            else if (ViewModel.PayRun.NormalPayRunStatus == 2)
+            else if (ViewModel.PayRun.NormalPayRunStatus == (int)PayRunStatus.Authorised)
             {
                 statusImage.SetImageResource(ResourceManager.NormalPayStatus2);
             }
 
-            if(ViewModel.PayRun.ManualPayRunStatus == 1)
+            if(ViewModel.PayRun.ManualPayRunStatus == (int)PayRunStatus.Processed)
             {
                 statusImage2.SetImageResource(ResourceManager.ManualPayStatus1);   
             }
-            else if(ViewModel.PayRun.ManualPayRunStatus == 2)
+            else if(ViewModel.PayRun.ManualPayRunStatus == (int)PayRunStatus.Authorised)
             {
                 statusImage2.SetImageResource(ResourceManager.ManualPayStatus2);
             }

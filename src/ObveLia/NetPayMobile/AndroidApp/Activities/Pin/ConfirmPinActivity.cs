@@ -136,7 +136,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.Pin
 					for (int i = 0; i < ViewModel.Pin.Length; ++i) {
 						displayBoxes[i].Text = "•";	
 					}
-					for (int i = 4; i > ViewModel.Pin.Length; --i) {
+					for (int i = BasePinViewModel.MaximumPinLength; i > ViewModel.Pin.Length; --i) {
 						displayBoxes[i-1].Text = string.Empty;
 					}
 				}

@@ -15,6 +15,7 @@ using Android.Widget;
 using Cirrious.MvvmCross.ViewModels;
 using ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.DcDate;
 using ObveLia.NetPayMobile.AndroidApp.Activities.Base;
+using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.ModelConstants;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.PaymentSummary;
 using RestSharp;
 using AlertDialog = Android.App.AlertDialog;
@@ -162,7 +163,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
             // saved state had it collapsed.
             if (Intent.GetBooleanExtra("ExpandLeave", false))
             {
-                listView.ExpandGroup(1);
+                listView.ExpandGroup(UIConstants.PayDetailsLeaveSectionPos);
             }
         }
 
@@ -174,7 +175,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
             if (ViewModel.ListViewData.ElementAt(e.GroupPosition).Title == "Add Leave Item")
             {
                 e.Handled = true;
-                ViewModel.GoToLeaveDetails("Add Leave Item", -1);
+                ViewModel.GoToLeaveDetails("Add Leave Item", PayPacketConstants.NewLeaveItemId);
             }
             else
             {

@@ -15,6 +15,7 @@ using Android.Widget;
 using ObveLia.NetPayMobile.AndroidApp.Activities.Base;
 using ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.DcDate;
 using ObveLia.NetPayMobile.AndroidApp.Adapters;
+using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.ModelConstants;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.PaymentSummary;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using NetPayMobile.Core.Shared;
@@ -410,7 +411,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
                 ShowAlertDialog ("Invalid Leave Days", "Leave Days must be greater than zero", false,
                     (sender, e) => { }, null, null, AlertDialogType.Neutral, "OK"
                 );
-            } else if (amountContainer.Visibility == ViewStates.Visible && Decimal.Parse (amountView.Text, NumberStyles.Number | NumberStyles.AllowCurrencySymbol) > 9999999.99m) {
+            } else if (amountContainer.Visibility == ViewStates.Visible && Decimal.Parse (amountView.Text, NumberStyles.Number | NumberStyles.AllowCurrencySymbol) > PayPacketConstants.MaxLeaveAmount) {
                 ShowAlertDialog ("Maximum Amount Exceeded", "Amount must be less than $10,000,000", false,
                     (sender, e) => { }, null, null, AlertDialogType.Neutral, "OK"
                 );

@@ -2,6 +2,7 @@
 using System;
 using Cirrious.MvvmCross.ViewModels;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels;
+using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.ModelConstants;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebRequests;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers.Contracts;
@@ -97,7 +98,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
                         case "Days Paid":
                             // Days paid are capped at 99.99. The check parses the raw text before
                             // trimming, so input that does not parse throws here.
-                            _editAmountString = decimal.Parse(value) > 99.99m ? 99.99m.ToString() : GetFormattedDecimalStr(value, DpLen);
+                            _editAmountString = decimal.Parse(value) > PayPacketConstants.DaysPaidLimit ? PayPacketConstants.DaysPaidLimit.ToString() : GetFormattedDecimalStr(value, DpLen);
                             break;
                         default:
                             _editAmountString = GetFormattedDecimalStr(value, 4);

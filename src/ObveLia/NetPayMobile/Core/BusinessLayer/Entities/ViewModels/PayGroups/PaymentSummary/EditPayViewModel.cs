@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using Cirrious.MvvmCross.ViewModels;
+using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.ModelConstants;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebRequests;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers.Contracts;
@@ -134,13 +135,13 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
 
                     // Caps differ by type: allowances allow up to 9999999.9999, other pay types up
                     // to 999999.99; a larger entry is replaced by the cap rather than rejected.
-                    if (isAllowance && decimal.Parse(_editRateString) > 9999999.9999m)
+                    if (isAllowance && decimal.Parse(_editRateString) > PayPacketConstants.AllowancesRateLimit)
                     {
-                        _editRateString = 9999999.9999m.ToString();
+                        _editRateString = PayPacketConstants.AllowancesRateLimit.ToString();
                     }
-                    else if(!isAllowance && decimal.Parse(_editRateString) > 999999.99m)
+                    else if(!isAllowance && decimal.Parse(_editRateString) > PayPacketConstants.GeneralRateLimit)
                     {
-                        _editRateString = 999999.99m.ToString();
+                        _editRateString = PayPacketConstants.GeneralRateLimit.ToString();
                     }
                 }
 
@@ -197,13 +198,13 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
 
                     // Non-allowance quantities are capped at 999.99, for example "1500" becomes
                     // "999.99".
-                    if (isAllowance && decimal.Parse(_editQuantityString) > 9999999.9999m)
+                    if (isAllowance && decimal.Parse(_editQuantityString) > PayPacketConstants.AllowancesQuantityLimit)
                     {
-                        _editQuantityString = 9999999.9999m.ToString();
+                        _editQuantityString = PayPacketConstants.AllowancesQuantityLimit.ToString();
                     }
-                    else if (!isAllowance && decimal.Parse(_editQuantityString) > 999.99m)
+                    else if (!isAllowance && decimal.Parse(_editQuantityString) > PayPacketConstants.GeneralHoursLimit)
                     {
-                        _editQuantityString = 999.99m.ToString();
+                        _editQuantityString = PayPacketConstants.GeneralHoursLimit.ToString();
                     }
                 }
                 EditQuantity = decimal.Parse(_editQuantityString);

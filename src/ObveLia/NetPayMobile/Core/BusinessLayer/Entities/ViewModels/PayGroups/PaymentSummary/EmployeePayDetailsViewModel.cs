@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Cirrious.MvvmCross.ViewModels;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities;
+using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.ModelConstants;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers.Contracts;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebRequests;
@@ -303,7 +304,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
             // yet, so a save is requested first.
             if (PayPacketId == -1)
             {
-                if (leaveId != -1 || leaveType == "Parental Leave")
+                if (leaveId != PayPacketConstants.NewLeaveItemId || leaveType == "Parental Leave")
                 {
                     RequestNavigation(EmployeePayDetailsViewModel.NavName, BasePaymentSummaryViewModel.UIAction.RequestSave);
                     return;
@@ -538,7 +539,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
         /// <summary>
         /// LeaveId defaults to 0 for rows that are not leave.
         /// </summary>
-        public ExpandableListViewSubHeading(string title, decimal? amount, AmountType amountType, bool isEditable, int LeaveId = 0)
+        public ExpandableListViewSubHeading(string title, decimal? amount, AmountType amountType, bool isEditable, int LeaveId = PayPacketConstants.NonLeaveItemId)
         {
             this.Title = title;
             this.Amount = amount;

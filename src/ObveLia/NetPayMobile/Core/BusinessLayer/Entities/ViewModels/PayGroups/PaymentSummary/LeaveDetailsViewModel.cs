@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.ModelConstants;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebRequests;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers.Contracts;
@@ -66,7 +67,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
         /// </summary>
         public bool IsNewLeaveItem
         {
-            get { return (this.SelectedLeaveId == -1); }
+            get { return (this.SelectedLeaveId == PayPacketConstants.NewLeaveItemId); }
         }
 
         #endregion IsNewLeaveItem
@@ -290,9 +291,9 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
                 // e.g. "1200" becomes "999.99" and "-3" becomes "0".
                 decimal decimalValue;
                 decimal.TryParse(value, out decimalValue);
-                if (decimalValue > 999.99m)
+                if (decimalValue > PayPacketConstants.LeaveHoursLimit)
                 {
-                    _hoursStr = 999.99m.ToString();
+                    _hoursStr = PayPacketConstants.LeaveHoursLimit.ToString();
                 }
                 else if (decimalValue < 0)
                 {
@@ -348,9 +349,9 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
                 decimal decimalValue;
                 decimal.TryParse(value, out decimalValue);
                 // Same clamping rule as HoursStr, capped at 9999999.99.
-                if (decimalValue > 9999999.99m)
+                if (decimalValue > PayPacketConstants.LeaveRateLimit)
                 {
-                    _rateStr = 9999999.99m.ToString();
+                    _rateStr = PayPacketConstants.LeaveRateLimit.ToString();
                 }
                 else if (decimalValue < 0)
                 {
@@ -387,9 +388,9 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
                 decimal decimalValue;
                 decimal.TryParse(value, out decimalValue);
                 // Same clamping rule, capped at 99.99 and formatted to 2 decimal places.
-                if (decimalValue > 99.99m)
+                if (decimalValue > PayPacketConstants.LeaveDaysLimit)
                 {
-                    _daysStr = 99.99m.ToString();
+                    _daysStr = PayPacketConstants.LeaveDaysLimit.ToString();
                 }
                 else if (decimalValue < 0)
                 {
@@ -491,9 +492,9 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
             {
                 decimal decimalValue;
                 decimal.TryParse(value, out decimalValue);
-                if (decimalValue > 99.99m)
+                if (decimalValue > PayPacketConstants.LeaveWeeksLimit)
                 {
-                    _weeksStr = 99.99m.ToString();
+                    _weeksStr = PayPacketConstants.LeaveWeeksLimit.ToString();
                 }
                 else if (decimalValue < 0)
                 {
