@@ -38,7 +38,7 @@ namespace NetPayMobile.Core.Shared
         public static decimal? GetBalance(this IList<decimal?> balances)
         {
             // Hours win over days, and the weeks slot is never used here.
-            return balances[0] ?? balances[1] ?? (decimal?)null;
+            return balances[0] ?? balances[1];
         }
     }
 }

@@ -60,8 +60,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups
 
             // The listener keeps vertical drag from moving the page while it still receives the
             // touch.
-            View.IOnTouchListener touchListener = new MyTouchListener();
-            webView.SetOnTouchListener(touchListener);
+            webView.SetOnTouchListener(new MyTouchListener());
 
             FindViewById<TextView>(Resource.Id.button_open_settings).Click += (a, b) =>
             {

@@ -144,10 +144,6 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.Pin
 
 
 			var banner = FindViewById<ImageView> (Resource.Id.pinBanner);
-			var inputBox1 = FindViewById<TextView> (Resource.Id.firstChar);
-			var inputBox2 = FindViewById<TextView> (Resource.Id.secondChar);
-			var inputBox3 = FindViewById<TextView> (Resource.Id.thirdChar);
-			var inputBox4 = FindViewById<TextView> (Resource.Id.fourthChar);
 			var keyOne = FindViewById<TextView> (Resource.Id.keyOne);
 			var keyTwo = FindViewById<TextView> (Resource.Id.keyTwo);
 			var keyThree= FindViewById<TextView> (Resource.Id.keyThree);
@@ -172,10 +168,10 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.Pin
 			var colorLayout = FindViewById <LinearLayout> (Resource.Id.colour_layout);
 
 			banner.SetImageResource (ResourceManager.Banner);
-			inputBox1.SetBackgroundResource (ResourceManager.PinInput);
-			inputBox2.SetBackgroundResource (ResourceManager.PinInput);
-			inputBox3.SetBackgroundResource (ResourceManager.PinInput);
-			inputBox4.SetBackgroundResource (ResourceManager.PinInput);
+			firstChar.SetBackgroundResource (ResourceManager.PinInput);
+			secondChar.SetBackgroundResource (ResourceManager.PinInput);
+			thirdChar.SetBackgroundResource (ResourceManager.PinInput);
+			fourthChar.SetBackgroundResource (ResourceManager.PinInput);
 
 
 			keyOne.SetTextColor (Resources.GetColor (ResourceManager.PinpadKeyTextColor));

@@ -69,9 +69,8 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Managers
         public async Task<IRestResponse<PinResponse>> SetPin(string pin, string userPassword)
         {
             var username = _preferenceStore.GetDevicePreference(PreferenceStoreKey.LastLoggedInUsername);
-            var password = userPassword;
 
-            var serviceReponse = await _loginService.PostChangePin(username, password, pin);
+            var serviceReponse = await _loginService.PostChangePin(username, userPassword, pin);
 
             // Only a 204 No Content reply marks the PIN as set on the device.
             if (serviceReponse.StatusCode == System.Net.HttpStatusCode.NoContent)

@@ -41,8 +41,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.DcDate
             // compare against the literal strings.
             if (Intent.HasExtra("PayGroupModelData"))
             {
-                var payGroupData = SimpleJson.DeserializeObject<OneTouchPayResponse>(Intent.GetStringExtra("PayGroupModelData"));
-                ViewModel.EditForPayGroup = payGroupData;
+                ViewModel.EditForPayGroup = SimpleJson.DeserializeObject<OneTouchPayResponse>(Intent.GetStringExtra("PayGroupModelData"));
                 ViewModel.IntentCameFrom = "PayGroupModelData";
             }
 
@@ -58,21 +57,18 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.DcDate
 
             else if (Intent.HasExtra("LeaveDetailModelData"))
             {
-                var leaveItemData = SimpleJson.DeserializeObject<EditedLeaveItem>(Intent.GetStringExtra("LeaveDetailModelData"));
-                ViewModel.LeaveItem = leaveItemData;
+                ViewModel.LeaveItem = SimpleJson.DeserializeObject<EditedLeaveItem>(Intent.GetStringExtra("LeaveDetailModelData"));
                 ViewModel.IntentCameFrom = "LeaveDetailModelData";
             }
             else if (Intent.HasExtra("EditPayModelData"))
             {
-                var editPayModelData = SimpleJson.DeserializeObject<EditPayForEmployee>(Intent.GetStringExtra("EditPayModelData"));
-                ViewModel.EditPay = editPayModelData;
+                ViewModel.EditPay = SimpleJson.DeserializeObject<EditPayForEmployee>(Intent.GetStringExtra("EditPayModelData"));
                 ViewModel.IntentCameFrom = "EditPayModelData";
 
             }
             else if (Intent.HasExtra("EditAmountModelData"))
             {
-                var editAmountModelData = SimpleJson.DeserializeObject<EditAmountForEmployee>(Intent.GetStringExtra("EditAmountModelData"));
-                ViewModel.EditAmount = editAmountModelData;
+                ViewModel.EditAmount = SimpleJson.DeserializeObject<EditAmountForEmployee>(Intent.GetStringExtra("EditAmountModelData"));
                 ViewModel.IntentCameFrom = "EditAmountModelData";
             }
 
@@ -249,8 +245,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.DcDate
                         leaveDetails.PutExtra("PayPeriod", ViewModel.LeaveItem.PayPeriod);
                         leaveDetails.PutExtra("PayGroupId", ViewModel.LeaveItem.PayGroupId);
                         leaveDetails.PutExtra("PayPacketId", ViewModel.LeaveItem.PayPacketId.ToString());
-                        var isManualPay = ViewModel.LeaveItem.IsManualPay;
-                        leaveDetails.PutExtra("IsManualPay", isManualPay.ToString());
+                        leaveDetails.PutExtra("IsManualPay", ViewModel.LeaveItem.IsManualPay.ToString());
                         leaveDetails.PutExtra("LeaveId", ViewModel.LeaveItem.LeaveId.ToString());
                         leaveDetails.PutExtra("LeaveType", ViewModel.LeaveItem.SelectedLeaveTypeName.ToString());
 

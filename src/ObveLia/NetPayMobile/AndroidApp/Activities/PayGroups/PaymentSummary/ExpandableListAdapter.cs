@@ -132,7 +132,6 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
         {
             var childSubHeading = groupHeadings.ElementAt(groupPosition).SubHeadings.ElementAt(childPosition);
             var childAmount = childSubHeading.Amount;
-            var childTitle = groupHeadings.ElementAt(groupPosition).Title;
 
             if(convertView == null)
                 convertView = activity.LayoutInflater.Inflate(Resource.Layout.EmployeePayDetailsChildView, null);

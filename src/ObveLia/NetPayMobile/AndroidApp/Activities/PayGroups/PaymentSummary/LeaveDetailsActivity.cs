@@ -279,8 +279,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
             // here. If any of them is missing or malformed, creation throws.
             ViewModel.PayPacketId = int.Parse (Intent.GetStringExtra ("PayPacketId"));
 
-            var isManualPay = Intent.GetStringExtra ("IsManualPay");
-            ViewModel.IsManualPay = bool.Parse (isManualPay);
+            ViewModel.IsManualPay = bool.Parse (Intent.GetStringExtra ("IsManualPay"));
 
             ViewModel.SelectedLeaveId = int.Parse (Intent.GetStringExtra ("LeaveId"));
             // A new item has no leave type yet, so the placeholder name is shown until the picker

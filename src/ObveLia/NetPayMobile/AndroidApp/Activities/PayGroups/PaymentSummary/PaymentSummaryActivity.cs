@@ -173,7 +173,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
             {
                 // Only the clear-selections item is also hidden; every other item is just
                 // disabled, so it stays visible.
-                IMenuItem item = menu.FindItem((int)id);
+                IMenuItem item = menu.FindItem(id);
                 item.SetEnabled(false);
                 if (id == Resource.Id.action_clear_selections)
                 {
@@ -186,7 +186,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
         {
             if (!ViewModel.IsUserReadOnly())
             {
-                IMenuItem item = menu.FindItem((int)id);
+                IMenuItem item = menu.FindItem(id);
                 item.SetEnabled(true);
                 if (id == Resource.Id.action_clear_selections)
                 {
@@ -266,7 +266,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
                     }
                     else
                     {
-                        Toast.MakeText(this, string.Format("No employees selected. No pays cleared."), ToastLength.Long).Show();
+                        Toast.MakeText(this, "No employees selected. No pays cleared.", ToastLength.Long).Show();
                     }
                     break;
                 case (Resource.Id.action_select_all):
@@ -338,7 +338,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
             return isOneChecked;
         }
 
-        public new void HideCheckBoxes()
+        public void HideCheckBoxes()
         {
             // The checked flags are cleared before IsEditMode turns false. Otherwise the redraw
             // would keep stale ticks for the next time selection mode is entered.
@@ -411,7 +411,7 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
 
             // Taps on a row are ignored while checkboxes are showing, so selecting rows never
             // opens the pay details.
-            if (!((PaymentSummaryActivity)Activity).IsEditMode)
+            if (!this.PaymentSummaryActivity.IsEditMode)
             {
                 this.PaymentSummaryActivity.ViewModel.EmployeeId = clickedItem.EmployeeId;
                 // IsManualPay is passed on to the details screen, so it has to follow the tab the

@@ -430,8 +430,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
             {
                 // This one leave type, matched by exact name, is shown as read-only.
                 bool isEditable = leave.Name != "8.00% Leave Entitlement (Pay as you go)";
-                int leaveId = leave.LeaveId;
-                subHeadings.Add(new ExpandableListViewSubHeading(leave.Name, leave.Amount, AmountType.Credit, isEditable, leaveId));
+                subHeadings.Add(new ExpandableListViewSubHeading(leave.Name, leave.Amount, AmountType.Credit, isEditable, leave.LeaveId));
             }
             if (subHeadings.Count > 0)
             {
@@ -444,8 +443,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
             List<ExpandableListViewSubHeading> subHeadings = new List<ExpandableListViewSubHeading>();
             foreach (Pay pay in EmployeePayDetails.Data.Allowances)
             {
-                bool isEditable = true;
-                subHeadings.Add(new ExpandableListViewSubHeading(pay.Name, pay.Amount, AmountType.Credit,isEditable));
+                subHeadings.Add(new ExpandableListViewSubHeading(pay.Name, pay.Amount, AmountType.Credit, true));
             }
             if (subHeadings.Count > 0)
             {
