@@ -151,10 +151,10 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.Login
 
 			SetContentView (Resource.Layout.ForgotPassword);
 
-			var forgotPasswordLayout = FindViewById<ImageView> (Resource.Id.forgotPasswordBanner);
+			var forgotPasswordBanner = FindViewById<ImageView> (Resource.Id.forgotPasswordBanner);
 			var okButton = FindViewById<Button> (Resource.Id.forgotPW_btn_ok);
 
-			forgotPasswordLayout.SetImageResource (ResourceManager.Flag);
+			forgotPasswordBanner.SetImageResource (ResourceManager.Flag);
 
 			okButton.SetBackgroundResource (ResourceManager.Button);
 		}

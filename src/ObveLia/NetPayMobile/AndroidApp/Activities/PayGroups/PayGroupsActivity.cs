@@ -104,9 +104,9 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups
             }
             else if (navigationName == ObveLia.NetPayMobile.Core.BusinessLayer.Constants.NavigationConstants.EditDcDate)
             {
-                Intent processAndAuthorise = new Intent(this, typeof(ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.DcDate.EditDcDateActivity));
-                processAndAuthorise.PutExtra("PayGroupModelData", SimpleJson.SerializeObject(parameter));
-                this.StartActivity(processAndAuthorise);
+                Intent editDcDate = new Intent(this, typeof(ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.DcDate.EditDcDateActivity));
+                editDcDate.PutExtra("PayGroupModelData", SimpleJson.SerializeObject(parameter));
+                this.StartActivity(editDcDate);
             }
         }
 

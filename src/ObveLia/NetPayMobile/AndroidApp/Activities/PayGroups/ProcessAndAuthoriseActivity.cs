@@ -84,26 +84,26 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups
 
             payTypeLabel.Text = payTypes[payTypeInt];
 
-            ImageView statusImage = FindViewById<ImageView>(Resource.Id.imageview_normal_pay);
-            ImageView statusImage2 = FindViewById<ImageView>(Resource.Id.imageview_manual_pay);
+            ImageView normalPayStatusImage = FindViewById<ImageView>(Resource.Id.imageview_normal_pay);
+            ImageView manualPayStatusImage = FindViewById<ImageView>(Resource.Id.imageview_manual_pay);
 
             // A status other than 1 or 2 leaves the image set by the layout.
             if(ViewModel.PayRun.NormalPayRunStatus == (int)PayRunStatus.Processed)
             {
-                statusImage.SetImageResource(ResourceManager.NormalPayStatus1);
+                normalPayStatusImage.SetImageResource(ResourceManager.NormalPayStatus1);
             }
             else if (ViewModel.PayRun.NormalPayRunStatus == (int)PayRunStatus.Authorised)
             {
-                statusImage.SetImageResource(ResourceManager.NormalPayStatus2);
+                normalPayStatusImage.SetImageResource(ResourceManager.NormalPayStatus2);
             }
 
             if(ViewModel.PayRun.ManualPayRunStatus == (int)PayRunStatus.Processed)
             {
-                statusImage2.SetImageResource(ResourceManager.ManualPayStatus1);   
+                manualPayStatusImage.SetImageResource(ResourceManager.ManualPayStatus1);   
             }
             else if(ViewModel.PayRun.ManualPayRunStatus == (int)PayRunStatus.Authorised)
             {
-                statusImage2.SetImageResource(ResourceManager.ManualPayStatus2);
+                manualPayStatusImage.SetImageResource(ResourceManager.ManualPayStatus2);
             }
 
             var payTypeCircle = FindViewById<TextView>(Resource.Id.textview_pay_type_status);

@@ -48,9 +48,9 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
             // list is not missed.
             ViewModel.PropertyChanged += PayPacketViewModelChanged;
             expandedGroups = new List<int>();
-            var title = SupportActionBar;
-            title.SetDisplayHomeAsUpEnabled(true);
-            title.SetHomeButtonEnabled(true);
+            var actionBar = SupportActionBar;
+            actionBar.SetDisplayHomeAsUpEnabled(true);
+            actionBar.SetHomeButtonEnabled(true);
             SetContentView(Resource.Layout.EmployeePayDetails);
             // Every id comes from the intent. PayPacketId and IsManualPay are parsed from strings,
             // so both extras must be present and well formed or parsing throws.
@@ -61,8 +61,8 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
             ViewModel.IsManualPay = bool.Parse(this.Intent.GetStringExtra("IsManualPay"));
             ViewModel.GetEmployeePayDetails();
             Title = ViewModel.IsManualPay ? "Manual Pay Details" : "Pay Details";
-            var textTab = FindViewById<TextView>(Resource.Id.EmployeePayDetails_Name);
-            textTab.SetBackgroundResource(ResourceManager.MainColor);
+            var title = FindViewById<TextView>(Resource.Id.EmployeePayDetails_Name);
+            title.SetBackgroundResource(ResourceManager.MainColor);
             var listView = FindViewById<ExpandableListView>(Resource.Id.expandableListView);
 
             var divider = new ColorDrawable(Resources.GetColor(ResourceManager.ListDividerColor));

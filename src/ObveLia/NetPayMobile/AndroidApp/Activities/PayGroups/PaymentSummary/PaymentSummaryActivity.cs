@@ -41,10 +41,10 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
             // The divider height is read before the divider is replaced and written back
             // afterwards. Setting a new divider drawable makes the list take its height from the
             // drawable, and a ColorDrawable has no intrinsic height.
-            ColorDrawable sage = new ColorDrawable(Resources.GetColor(ResourceManager.ListDividerColor));
+            ColorDrawable divider = new ColorDrawable(Resources.GetColor(ResourceManager.ListDividerColor));
             int dividerHeight = listView.DividerHeight;
 
-            listView.Divider = sage;
+            listView.Divider = divider;
             listView.DividerHeight = dividerHeight;
             ActionBar actionBar = SupportActionBar;
             actionBar.SetDisplayHomeAsUpEnabled(true);
@@ -92,10 +92,10 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
                 SupportActionBar.AddTab(manualPaysTab);
 
                 //Set the Tab Titles
-                var titleOne = normalPaysTab.CustomView.FindViewById<TextView>(Resource.Id.tabTitle);
-                var titleTwo = manualPaysTab.CustomView.FindViewById<TextView>(Resource.Id.tabTitle);
-                titleOne.Text = "Normal Pays";
-                titleTwo.Text = "Manual Pays";
+                var normalPaysTitle = normalPaysTab.CustomView.FindViewById<TextView>(Resource.Id.tabTitle);
+                var manualPaysTitle = manualPaysTab.CustomView.FindViewById<TextView>(Resource.Id.tabTitle);
+                normalPaysTitle.Text = "Normal Pays";
+                manualPaysTitle.Text = "Manual Pays";
 
                 // This must stay after both tabs are added. ToggleTabs reads tabs 0 and 1, and
                 // would fail if it ran while only one tab existed.
@@ -112,8 +112,8 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
                 if(showManualTab)
                 {
                     SupportActionBar.SelectTab(manualPaysTab);
-                    titleTwo.Tag = "selected";
-                    titleOne.Tag = string.Empty;
+                    manualPaysTitle.Tag = "selected";
+                    normalPaysTitle.Tag = string.Empty;
                 }
                 else
                 {
@@ -128,16 +128,16 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
             {
                 //Toggle between selected and unselected tabs, giving the selected one a custom 'selected' tag
                 int unselected = (selectedTab == 0) ? 1 : 0;
-                View tabOne = this.SupportActionBar.GetTabAt(selectedTab).CustomView;
-                TextView labelOne = tabOne.FindViewById<TextView>(Resource.Id.tabTitle);
-                labelOne.Tag = "selected";
+                View selectedTabView = this.SupportActionBar.GetTabAt(selectedTab).CustomView;
+                TextView selectedLabel = selectedTabView.FindViewById<TextView>(Resource.Id.tabTitle);
+                selectedLabel.Tag = "selected";
 
-                View tabTwo = this.SupportActionBar.GetTabAt(unselected).CustomView;
-                TextView labelTwo = tabTwo.FindViewById<TextView>(Resource.Id.tabTitle);
-                labelTwo.Tag = string.Empty;
+                View unselectedTabView = this.SupportActionBar.GetTabAt(unselected).CustomView;
+                TextView unselectedLabel = unselectedTabView.FindViewById<TextView>(Resource.Id.tabTitle);
+                unselectedLabel.Tag = string.Empty;
 
-                tabOne.Alpha = 1.0f;
-                tabTwo.Alpha = 0.4f;
+                selectedTabView.Alpha = 1.0f;
+                unselectedTabView.Alpha = 0.4f;
             }
         }
 
@@ -531,8 +531,8 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
                 {
                     // The row position is read from the checkbox tag at click time, because a
                     // recycled view can show a different row from the one it was created for.
-                    var clickedCheckbox = (CheckBoxTag)((sender as CheckBox).Tag);
-                    int currentPosition = clickedCheckbox.Position;
+                    var checkBoxTag = (CheckBoxTag)((sender as CheckBox).Tag);
+                    int currentPosition = checkBoxTag.Position;
 
                     activity.CheckedBoxStatus[currentPosition] = (viewHolder.Checkbox.Checked);
                 };
@@ -720,23 +720,23 @@ namespace ObveLia.NetPayMobile.AndroidApp.Activities.PayGroups.PaymentSummary
 
         private void NavigateToEmployeePayDetails()
         {
-            var paymentSummaryActivity = new Intent(this, typeof(EmployeePayDetailsActivity));
-            paymentSummaryActivity.PutExtra("PayPacketId", ViewModel.PayPacketId.ToString());
-            paymentSummaryActivity.PutExtra("PayGroupId", ViewModel.PayGroupId);
-            paymentSummaryActivity.PutExtra("PayPeriod", ViewModel.PayPeriod);
-            paymentSummaryActivity.PutExtra("IsManualPay", ViewModel.IsManualPay.ToString());
-            paymentSummaryActivity.PutExtra("EmployeeId", ViewModel.EmployeeId);
+            var employeePayDetailsActivity = new Intent(this, typeof(EmployeePayDetailsActivity));
+            employeePayDetailsActivity.PutExtra("PayPacketId", ViewModel.PayPacketId.ToString());
+            employeePayDetailsActivity.PutExtra("PayGroupId", ViewModel.PayGroupId);
+            employeePayDetailsActivity.PutExtra("PayPeriod", ViewModel.PayPeriod);
+            employeePayDetailsActivity.PutExtra("IsManualPay", ViewModel.IsManualPay.ToString());
+            employeePayDetailsActivity.PutExtra("EmployeeId", ViewModel.EmployeeId);
             // The expanded groups and list position are handed back so the details screen can
             // restore its previous state.
-            paymentSummaryActivity.PutExtra("ExpandedGroupsCount", expandedGroups.Count);
+            employeePayDetailsActivity.PutExtra("ExpandedGroupsCount", expandedGroups.Count);
             for (int j = 0; j < expandedGroups.Count; j++)
             {
-                paymentSummaryActivity.PutExtra("ExpandedGroup" + j, expandedGroups.ElementAt(j));
+                employeePayDetailsActivity.PutExtra("ExpandedGroup" + j, expandedGroups.ElementAt(j));
             }
-            paymentSummaryActivity.PutExtra("list_pos", Intent.GetIntExtra("list_pos", 0));
-            paymentSummaryActivity.PutExtra("list_state", Intent.GetParcelableExtra("list_state"));
-            paymentSummaryActivity.PutExtra("item_pos", Intent.GetIntExtra("item_pos", 0));
-            StartActivity(paymentSummaryActivity);
+            employeePayDetailsActivity.PutExtra("list_pos", Intent.GetIntExtra("list_pos", 0));
+            employeePayDetailsActivity.PutExtra("list_state", Intent.GetParcelableExtra("list_state"));
+            employeePayDetailsActivity.PutExtra("item_pos", Intent.GetIntExtra("item_pos", 0));
+            StartActivity(employeePayDetailsActivity);
         }
 
         public override void OnBackPressed()

@@ -98,8 +98,8 @@ namespace NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.DcDate
         {
             if (!string.IsNullOrEmpty(EditForPayGroup.Employees))
             {
-                string[] stringArray = EditForPayGroup.Employees.Split(',');
-                await CreatePayPackets(EditForPayGroup.PayGroupId, EditForPayGroup.PayPeriodDateTime, stringArray, _selectedDcDate.Value);
+                string[] employees = EditForPayGroup.Employees.Split(',');
+                await CreatePayPackets(EditForPayGroup.PayGroupId, EditForPayGroup.PayPeriodDateTime, employees, _selectedDcDate.Value);
             }
         }
 

@@ -161,23 +161,23 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
                 }
                 else if (EmployeePayDetails.Data.TempDcDate == null)
                 {
-                    var employeeAmount = EmployeePayDetails.Data;
+                    var payDetails = EmployeePayDetails.Data;
                     // Hands the full current pay data to the date screen.
                     var request = new EditDcForEmployee
                     {
                         PayPeriod = PayPeriod,
                         EmployeeId = EmployeeId,
-                        PayPacketId = employeeAmount.PayPacketId,
-                        EmployeeName = employeeAmount.EmployeeName,
-                        NetPay = employeeAmount.NetPay,
-                        DaysPaid = employeeAmount.DaysPaid,
-                        TempDcDate = employeeAmount.TempDcDate,
-                        Payments = employeeAmount.Payments,
-                        Leaves = employeeAmount.Leaves,
-                        OneOffPayments = employeeAmount.OneOffPayments,
-                        Allowances = employeeAmount.Allowances,
-                        Deductions = employeeAmount.Deductions,
-                        EmployeeInfo = employeeAmount.EmployeeInfo,
+                        PayPacketId = payDetails.PayPacketId,
+                        EmployeeName = payDetails.EmployeeName,
+                        NetPay = payDetails.NetPay,
+                        DaysPaid = payDetails.DaysPaid,
+                        TempDcDate = payDetails.TempDcDate,
+                        Payments = payDetails.Payments,
+                        Leaves = payDetails.Leaves,
+                        OneOffPayments = payDetails.OneOffPayments,
+                        Allowances = payDetails.Allowances,
+                        Deductions = payDetails.Deductions,
+                        EmployeeInfo = payDetails.EmployeeInfo,
                         PayGroupId = PayGroupId,
                         IsManualPay = IsManualPay
                     };
@@ -220,7 +220,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
         /// </summary>
         public void EditRateAndQuantity(string fieldToEditName, string headingName)
         {
-            Pay foundNormalPay = null;
+            Pay foundPay = null;
             if (EmployeePayDetails.Data.DaysPaid == null)
             {
                 ForceDaysPaidInput();
@@ -234,7 +234,7 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
                 {
                     if (fieldToEditName == payment.Name)
                     {
-                        foundNormalPay = payment;
+                        foundPay = payment;
                         break;
                     }
                 }
@@ -245,16 +245,16 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
                 {
                     if (fieldToEditName == allowance.Name)
                     {
-                        foundNormalPay = allowance;
+                        foundPay = allowance;
                         break;
                     }     
                 }
             }
             var navData = new Dictionary<string, string>();
-            navData.Add("EditQuantity", foundNormalPay.Quantity.ToString());
-            navData.Add("EditRate", foundNormalPay.Rate.ToString());
+            navData.Add("EditQuantity", foundPay.Quantity.ToString());
+            navData.Add("EditRate", foundPay.Rate.ToString());
             navData.Add("EditItemName", fieldToEditName);
-            navData.Add("EditAmount", foundNormalPay.Amount.ToString());
+            navData.Add("EditAmount", foundPay.Amount.ToString());
             navData.Add("HeadingName", headingName);
             var empInfo = EmployeePayDetails.Data.EmployeeInfo;
             navData.Add("PayType", empInfo.PayType);
@@ -264,15 +264,15 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
 
             // Only AllowancePay and NormalPay carry EditableQuantity, so the key is added only
             // when the row is one of those types.
-            if (foundNormalPay is AllowancePay)
+            if (foundPay is AllowancePay)
             {
-                navData.Add("QuantityEditable", ((AllowancePay)foundNormalPay).EditableQuantity.ToString());
+                navData.Add("QuantityEditable", ((AllowancePay)foundPay).EditableQuantity.ToString());
             }
-            if (foundNormalPay is NormalPay)
+            if (foundPay is NormalPay)
             {
-                navData.Add("QuantityEditable", ((NormalPay)foundNormalPay).EditableQuantity.ToString());
+                navData.Add("QuantityEditable", ((NormalPay)foundPay).EditableQuantity.ToString());
             }
-            navData.Add("IsAllowance", (foundNormalPay is AllowancePay).ToString());
+            navData.Add("IsAllowance", (foundPay is AllowancePay).ToString());
             RequestNavigation("EditRateAndQuantity", navData);
         }
         /// <summary>
@@ -387,10 +387,9 @@ namespace ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.
             List<ExpandableListViewSubHeading> subHeadings = new List<ExpandableListViewSubHeading>();
             foreach (NormalPay pay in EmployeePayDetails.Data.Payments)
             {
-                // The flag is false for names containing "Termination", so those rows are passed
-                // to the fourth (editable) parameter as not editable.
-                bool isTerminationPay = pay.Name.Contains("Termination") ? false : true;
-                subHeadings.Add(new ExpandableListViewSubHeading(pay.Name, pay.Amount, AmountType.Credit, isTerminationPay));
+                // Rows whose names contain "Termination" are not editable.
+                bool isEditable = pay.Name.Contains("Termination") ? false : true;
+                subHeadings.Add(new ExpandableListViewSubHeading(pay.Name, pay.Amount, AmountType.Credit, isEditable));
             }
             
             // The heading holds the same list object, so the Days Paid row inserted below still
