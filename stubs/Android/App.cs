@@ -693,8 +693,7 @@ namespace Android.App
 		public void Pick(DateTime date)
 		{
 			DatePicker.UpdateDate(date.Year, date.Month - 1, date.Day);
-			var args = new DateSetEventArgs(DatePicker, date.Year, date.Month - 1, date.Day);
-			_callBack?.Invoke(this, args);
+			_callBack?.Invoke(this, new DateSetEventArgs(DatePicker, date.Year, date.Month - 1, date.Day));
 			Dismiss();
 		}
 

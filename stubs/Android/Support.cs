@@ -44,7 +44,7 @@ namespace Android.Support.V4.App
 
 namespace Android.Support.V4.View
 {
-	/// <summary>Nothing in the app calls a member of this namespace; the class keeps it in existence.</summary>
+	/// <summary>Nothing in the app calls a member of this namespace; the drawer toggle uses Start.</summary>
 	public static class GravityCompat
 	{
 		public const int Start = 8388611;
@@ -148,6 +148,7 @@ namespace Android.Support.Design.Widget
 namespace Android.Support.V7.App
 {
 	using Android.Support.V4.App;
+	using Android.Support.V4.View;
 	using Android.Support.V4.Widget;
 
 	public class AppCompatActivity : FragmentActivity
@@ -283,18 +284,16 @@ namespace Android.Support.V7.App
 			{
 				return false;
 			}
-			if (_drawer.IsDrawerOpen(GravityCompatStart))
+			if (_drawer.IsDrawerOpen(GravityCompat.Start))
 			{
-				_drawer.CloseDrawer(GravityCompatStart);
+				_drawer.CloseDrawer(GravityCompat.Start);
 			}
 			else
 			{
-				_drawer.OpenDrawer(GravityCompatStart);
+				_drawer.OpenDrawer(GravityCompat.Start);
 			}
 			return true;
 		}
-
-		private const int GravityCompatStart = 8388611;
 
 		public virtual void OnDrawerOpened(Android.Views.View drawerView)
 		{

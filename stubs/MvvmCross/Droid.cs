@@ -55,7 +55,7 @@ namespace Cirrious.MvvmCross.Droid.Platform
 		/// <summary>Registers the top-activity tracker and converter registry, creates the app, fills the converters.</summary>
 		public virtual void Initialize()
 		{
-			var top = MvxAndroidCurrentTopActivity.Instance;
+			_ = MvxAndroidCurrentTopActivity.Instance;
 			var registry = new MvxValueConverterRegistry();
 			Mvx.RegisterSingleton<IMvxValueConverterRegistry>(registry);
 			CreateApp();

@@ -1,4 +1,4 @@
-// Stand-in for the payroll web API: ASP.NET Core minimal APIs on 127.0.0.1, routes 1 to 20 under /api (Map, below),
+// Stand-in for the payroll web API: ASP.NET Core minimal APIs on 127.0.0.1, the routes under /api (Map, below),
 // the program's Main and the in-process entry point for tests (ApiHost.Start).
 using System;
 using System.Globalization;
@@ -148,12 +148,12 @@ namespace PayrollApi
 			void Post(string path, int mode, Func<Ctx, object> h) => app.MapPost("/api" + path, c => Exec(c, st, mode, h));
 			object Id(int id) => new { PayPacketId = id };
 
-			// Sign-in (1-3)
+			// Sign-in
 			Post("/login/v1", 0, x => { var b = x.B<Creds>(); return st.Login(b.Username, b.Password); });
 			Post("/pinlogin/v1", 0, x => st.PinLogin(x.Hd("X-Username"), x.Hd("X-DeviceId"), x.Hd("X-Pin")));
 			Post("/pin/v1", 1, x => { st.SetPin(x.U, x.Hd("X-DeviceId"), x.Hd("X-NewPin"), x.B<Creds>().Password); return new Reply(204, null); });
 
-			// Pay groups (4-9)
+			// Pay groups
 			Get("/paygroups/v1", x => new { PayGroups = st.PayGroups.Select(g => st.PayRun(g, g.PayPeriodEndDate, true)).ToList() });
 			Get("/paygroup/v1/{id}", x => st.LastPayments(st.Group(x.R("id"))));
 			Get("/payrun/v1/{id}", x => { var g = st.Group(x.R("id")); return st.PayRun(g, Store.Period(x.Q("PayPeriod"), g), false); });
@@ -187,7 +187,7 @@ namespace PayrollApi
 				return new { };
 			});
 
-			// Payment summary and pay packets (10-15)
+			// Payment summary and pay packets
 			Get("/paymentsummary/v1/{id}", x => { var g = st.Group(x.R("id")); return st.Summary(g, Store.Period(x.Q("PayPeriod"), g)); });
 			Get("/paypacket/v1/{id}", x => st.View(st.Packet(x.R("id"))));
 			Get("/unpaidemployee/v1/{emp}", x =>
@@ -224,7 +224,7 @@ namespace PayrollApi
 				return Id(p.PayPacketId);
 			});
 
-			// Leave (16-20)
+			// Leave
 			Get("/leavebalances/v1/{emp}", x => st.Balances(st.Emp(x.R("emp"))));
 			Get("/leaveitem/v1/{id}", x =>
 			{

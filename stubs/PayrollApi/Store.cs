@@ -447,7 +447,7 @@ namespace PayrollApi
 			};
 		}
 
-		/// <summary>Route 18: the leave computed for the asked dates (an existing line keeps its id, rate and flags).</summary>
+		/// <summary>GET /leavehoursandrates/v1/{emp}: the leave computed for the asked dates (an existing line keeps its id, rate and flags).</summary>
 		public object LeaveHours(Emp e, string leaveId, string packetId, string code, string period, string from, string to, User u)
 		{
 			Leave old = int.TryParse(leaveId, out var id) && id > 0 ? FindLeave(leaveId).L : null;
@@ -471,7 +471,7 @@ namespace PayrollApi
 			public decimal? Hours { get; set; } public decimal? Days { get; set; } public decimal? Rate { get; set; } public bool? LeaveIsSplit { get; set; } public int? LeaveRequestId { get; set; } public string DcDate { get; set; }
 		}
 
-		/// <summary>Route 19: adds (LeaveId -1) or replaces a leave line, making the standard packet first when there is none.</summary>
+		/// <summary>POST /leaveitem/v1/{emp}: adds (LeaveId -1) or replaces a leave line, making the standard packet first when there is none.</summary>
 		public int SaveLeave(Emp e, string period, LeaveBody b, User u)
 		{
 			Packet p;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using AndroidDevice;
 using NetPayMobile.Core.Shared;
+using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.ModelConstants;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.ViewModels.PayGroups.PaymentSummary;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Entities.WebResponses;
 using ObveLia.NetPayMobile.Core.BusinessLayer.Managers.Contracts;
@@ -40,8 +41,7 @@ namespace NetPayMobile.Tests
 
 		private static string Dialog(Device d, string text)
 		{
-			var s = d.Menu("selectDone");
-			Assert.Contains("[Title] TextView \"" + text + "\"", s);
+			Assert.Contains("[Title] TextView \"" + text + "\"", d.Menu("selectDone"));
 			return d.Click("OkButton");
 		}
 
@@ -267,7 +267,7 @@ namespace NetPayMobile.Tests
 				TempBalances = new List<decimal?> { unit == "Hours" ? balance : null, unit == "Days" ? balance : null, weeks }
 			};
 
-		private static LeaveDetailsViewModel NewItem(IPaymentSummaryManager manager = null, int leaveId = -1)
+		private static LeaveDetailsViewModel NewItem(IPaymentSummaryManager manager = null, int leaveId = PayPacketConstants.NewLeaveItemId)
 		{
 			return new LeaveDetailsViewModel(manager)
 			{

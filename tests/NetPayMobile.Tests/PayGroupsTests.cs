@@ -236,7 +236,7 @@ namespace NetPayMobile.Tests
 		}
 	}
 
-	internal static class With_
+	internal static class WithExtension
 	{
 		public static T With<T>(this T value, Action<T> set)
 		{

@@ -244,8 +244,7 @@ namespace NetPayMobile.Tests
 				app.Device.Click("PositiveButton");
 				Assert.Equal(new[] { "Logout", "Landing" }, navigations);
 
-				var plain = Check(HttpStatusCode.Forbidden, false, "You do not have permission to make changes.");
-				Assert.Contains("[Message] TextView \"You do not have permission to make changes.\"", plain);
+				Assert.Contains("[Message] TextView \"You do not have permission to make changes.\"", Check(HttpStatusCode.Forbidden, false, "You do not have permission to make changes."));
 				app.Device.Click("OkButton");
 				Assert.Contains("[Message] TextView \"Just a notice.\"", Check(HttpStatusCode.BadRequest, false, null, "Just a notice."));
 				app.Device.Click("OkButton");
